@@ -1,0 +1,29 @@
+using Cybevel.Core.Attributes;
+using System.Collections.Generic;
+using System.Text.Json.Serialization;
+
+namespace Cybevel.TestPlanAutomation.Results
+{
+    /// <summary>
+    /// Top-level result for one device under test. Every property is JsonRequired, so
+    /// deserialization fails when a key is absent, though a key present with null still passes.
+    /// </summary>
+    public class CombinedDUTResults
+    {
+        [JsonPropertyName("dutSerialNumber")]
+        [JsonRequired]
+        public string DUTSerialNumber { get; set; }
+
+        [JsonPropertyName("rl1")]
+        [JsonRequired]
+        public CombinedILRLResults ILRLResults { get; set; }
+
+        [JsonPropertyName("pt1")]
+        [JsonRequired]
+        public CombinedPolarityResults PolarityResults { get; set; }
+
+        [JsonPropertyName("legacy")]
+        [JsonRequired]
+        public List<object> LegacyResults { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+namespace Cybevel.TestPlanAutomation.TestPlans
+{
+    /// <summary>
+    /// Defines options for specifying test block type.
+    /// </summary>
+    public enum ETestBlockType
+    {
+        #region Properties
+
+        /// <summary>
+        /// Kind of test block: IL and RL readings, polarity, or both in one block.
+        /// </summary>
+        ILRL,
+        Polarity,
+        PolarityAndILRL,
+
+        #endregion
+    }
+}

@@ -1,0 +1,31 @@
+namespace Cybevel.TestPlanAutomation.TestPlans.TestBlockActions
+{
+    /// <summary>
+    /// Defines options for specifying a test block action.
+    /// </summary>
+    public enum ETestBlockAction
+    {
+        #region Options
+
+        /// <summary>
+        /// Actions an operator can ask for. A runner only accepts those listed in its supported
+        /// actions.
+        /// </summary>
+        Start,
+        Continue,
+        Retry,
+        RetryPolarity,
+        RetryCable,
+        RetryAll,
+        RetryFailed,
+        ChangeFiber,
+        SavePartialResults,
+        End,
+        Abort,
+        LoadExistingResults,
+        SkipLoadingExistingResults,
+        ReferenceILOnly
+
+        #endregion
+    }
+}

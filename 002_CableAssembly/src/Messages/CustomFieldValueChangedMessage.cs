@@ -1,0 +1,12 @@
+namespace CableAssembly.Messages
+{
+    /// <summary>
+    /// Signals that a custom field value has changed.
+    /// </summary>
+    internal class CustomFieldValueChangedMessage
+    {
+        public CustomFieldValueChangedMessage()
+        {
+        }
+    }
+}

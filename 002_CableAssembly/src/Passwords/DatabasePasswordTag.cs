@@ -1,0 +1,10 @@
+namespace CableAssembly.Passwords
+{
+    /// <summary>
+    /// Holds the tag under which the database password is requested.
+    /// </summary>
+    public class DatabasePasswordTag(string loginPasswordTag)
+    {
+        public string Tag { get; private set; } = loginPasswordTag;
+    }
+}

@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Linq;
+using CableAssembly.Converters;
+using Cybevel.TestPlanAutomation.TestPlans.Results;
+
+namespace CableAssembly.UI
+{
+    /// <summary>
+    /// Data Grid Builder Helper
+    /// </summary>
+    public class DataGridBuilderHelper
+    {
+        private readonly MeasurementTypeToColumnHeaderConverter measurementTypeToColumnHeaderConverter;
+
+        public DataGridBuilderHelper()
+        {
+            measurementTypeToColumnHeaderConverter = new MeasurementTypeToColumnHeaderConverter();
+        }
+
+        /// <summary>
+        /// Creates the measurement header.
+        /// </summary>
+        /// <param name="measurement">The measurement.</param>
+        /// <param name="allMeasurementTypes"></param>
+        /// <returns></returns>
+        public TextBlock CreateMeasurementHeader(EMeasurementType measurement,
+            IEnumerable<EMeasurementType> allMeasurementTypes)
+        {
+            var tb = new TextBlock
+            {
+                HorizontalAlignment = HorizontalAlignment.Center,
+                FontSize = (double)Application.Current.Resources["tableFontSize"],
+                TextAlignment = TextAlignment.Center
+            };
+
+            // Subscript suppression depends on every measurement shown, so all columns use the
+            // same choice.
+            var convertedMeasurment = measurementTypeToColumnHeaderConverter.Convert(measurement, DetermineSuppressRLSubscripts(allMeasurementTypes));
+            tb.Inlines.Add(new Run(convertedMeasurment.Header));
+
+            var sub = new Run(convertedMeasurment.Subscript)
+            {
+                BaselineAlignment = System.Windows.BaselineAlignment.Subscript
+            };
+            tb.Inlines.Add(sub);
+            // The space is always added, even when the suffix is empty.
+            tb.Inlines.Add(new Run(" " + convertedMeasurment.Suffix));
+
+            return tb;
+        }
+
+        private bool DetermineSuppressRLSubscripts(IEnumerable<EMeasurementType> measurementTypes)
+        {
+            // For XMD, SRL measurement does not have any primary or secondary channel.
+            if (measurementTypes.Contains(EMeasurementType.SRL))
+                return false;
+
+            // If both primary and secondary are selected then the subscripts are kept.
+            if (measurementTypes.Contains(EMeasurementType.RLp) && measurementTypes.Contains(EMeasurementType.RLs))
+                return false;
+
+            // For other cases, we don't need the subscripts in the header.
+            return true;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using SDK_TestPlanAutomation;
+
+namespace CableAssembly.Views
+{
+    /// <summary>
+    /// Interaction logic for AutomatedPolarityDetectionControl.xaml
+    /// </summary>
+    public partial class AutomatedPolarityDetectionControl : UserControl
+    {
+        public AutomatedPolarityDetectionControl()
+        {
+            // Loads the XAML layout; no extra setup is done here.
+            InitializeComponent();
+        }
+    }
+}

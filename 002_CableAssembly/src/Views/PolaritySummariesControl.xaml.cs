@@ -1,0 +1,17 @@
+using SDK_TestPlanAutomation;
+using System.Windows.Controls;
+
+namespace CableAssembly.Views
+{
+    /// <summary>
+    /// Interaction logic for PolaritySummariesControl.xaml
+    /// </summary>
+    public partial class PolaritySummariesControl : UserControl
+    {
+        public PolaritySummariesControl()
+        {
+            // Loads the XAML layout for the summary view.
+            this.InitializeComponent();
+        }
+    }
+}
