@@ -57,7 +57,7 @@ class ServerResultsToRunnerResultsConverter
 
                         bool passedMeasurementTypeSpecification = passFailSpecificationEvaluator.Evaluate(fiber, measurementType, serverResult.Value);
 
-                        TestReadingResult result = new TestReadingResult(fiber.Name, EMeasurementMode.Measurement, measurementType, wavelength, ReadingValue.FromDouble(serverResult.Value), passedMeasurementTypeSpecification, isComplete: true);
+                        TestReadingResult result = new TestReadingResult(fiber.Name, EMeasurementMode.Measurement, measurementType, wavelength, ReadingValue.FromDouble(serverResult.Value), passedMeasurementTypeSpecification, advancedSpecificationsPassed: true);
 
                         // neverFlip is true, so the text always names the measurement type as
                         // stored, keeping it consistent with the lookup.

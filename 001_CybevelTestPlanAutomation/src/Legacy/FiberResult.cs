@@ -1,6 +1,5 @@
 namespace Cybevel.TestPlanAutomation.Legacy
 {
-    using Cybevel.TestPlanAutomation.Information;
     using Cybevel.TestPlanAutomation.Results;
 
     /// <summary>

@@ -11,19 +11,19 @@ namespace Cybevel.TestPlanAutomation.Results
     public class CombinedDUTResults
     {
         [JsonPropertyName("dutSerialNumber")]
-        [JsonRequired]
+        [System.Text.Json.Serialization.JsonRequired]
         public string DUTSerialNumber { get; set; }
 
         [JsonPropertyName("rl1")]
-        [JsonRequired]
+        [System.Text.Json.Serialization.JsonRequired]
         public CombinedILRLResults ILRLResults { get; set; }
 
         [JsonPropertyName("pt1")]
-        [JsonRequired]
+        [System.Text.Json.Serialization.JsonRequired]
         public CombinedPolarityResults PolarityResults { get; set; }
 
         [JsonPropertyName("legacy")]
-        [JsonRequired]
+        [System.Text.Json.Serialization.JsonRequired]
         public List<object> LegacyResults { get; set; }
     }
 }

@@ -46,7 +46,7 @@ namespace Cybevel.TestPlanAutomation.Runners
             IActionBufferProvider actionBufferProvider = new ActionBufferProvider(new ActionBuffer(cancellationTokenProvider));
             runnerComponentsProvider = new RunnerComponentsWithLegacySupportProvider(new RunnerCoreWithLegacySupport(legacyDatabase, cancellationTokenProvider, actionBufferProvider, catalogProvider), (IInternalXNS)server, actionBufferProvider);
 
-            IPolarityCore polarityCore = new PolarityCore(runnerComponentsProvider);
+            PolarityCore polarityCore = new PolarityCore(runnerComponentsProvider);
             // The real-time actions runner is built with a return-loss core even though this
             // runner tests polarity.
             RLMCore rtsCore = new RLMCore();

@@ -1,15 +1,12 @@
 using Cybevel.Core.Localization;
 using Cybevel.Hardware.Devices.Polarity;
-using Cybevel.TestPlanAutomation.Core;
 using Cybevel.TestPlanAutomation.Legacy;
 using Cybevel.TestPlanAutomation.Runners.Core;
 using Cybevel.TestPlanAutomation.Servers;
 using Cybevel.TestPlanAutomation.TestPlans;
 using Cybevel.TestPlanAutomation.TestPlans.Results;
-using Cybevel.TestPlanAutomation.TestPlans.Results.ReferenceFile.DeviceInformation;
 using Cybevel.TestPlanAutomation.TestPlans.Status;
 using Cybevel.TestPlanAutomation.TestPlans.TestBlockActions;
-using Cybevel.TestPlanAutomation.TestPlans.TestElements.Calculated;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -187,11 +187,11 @@ namespace Cybevel.TestPlanAutomation.Servers
             CombinedDUTResults combinedDUTResults = await GetLatestResultsForDUTAsync(serialNumber);
             if (combinedDUTResults.ILRLResults.IsTestCompleted != null)
             {
-                return combinedDUTResults.ILRLResults.IsTestCompleted == true ? EDUTTestState.TESTED_PASS : EDUTTestState.TESTED_FAIL;
+                return combinedDUTResults.ILRLResults.IsTestCompleted == true ? EDUTTestState.Complete : EDUTTestState.Incomplete;
             }
             else
             {
-                return combinedDUTResults.PolarityResults.OverallPassed == null ? EDUTTestState.NOT_TESTED : EDUTTestState.TESTED_FAIL;
+                return combinedDUTResults.PolarityResults.OverallPassed == null ? EDUTTestState.NoResults : EDUTTestState.Incomplete;
             }
         }
         public async Task<CombinedDUTResults> GetLatestResultsForDUTAsync(string serialNumber)

@@ -153,7 +153,7 @@ namespace Cybevel.TestPlanAutomation.TestPlans
                     testBlockHasRealTimeDisplayMeasurements = ilrlTestBlock.Specification.Procedures[0].RealTimeDisplaySettings.Measurements.Count > 0;
                 }
                 
-                ilrlTestBlock.RealTimeDisplayMode = testBlockHasRealTimeDisplayMeasurements ? testPlan.WizardData.RealTimeDisplayMode : ERealTimeDisplayMode.NotDefined;
+                ilrlTestBlock.RealTimeDisplayMode = testBlockHasRealTimeDisplayMeasurements ? testPlan.WizardData.RealTimeDisplayMode : ERealTimeDisplayMode.Disabled;
             }
         }
 
@@ -208,7 +208,7 @@ namespace Cybevel.TestPlanAutomation.TestPlans
             {
                 new PolarityCable(
                     name: $"1-{numberOfFibersInAssembly}", index: 1, numberOfFibers: numberOfFibersInAssembly,
-                    offset: 0, lowestChannelNumber: 0
+                    offset: 0, mappingOffset: 0
                 )
             };
 
@@ -240,7 +240,7 @@ namespace Cybevel.TestPlanAutomation.TestPlans
                 polarityTestBlock.Specification.Procedures[0].MultiCablePolarityStructure.Add(
                     new PolarityCable(
                         name: $"{offset + 1}-{offset + polarityTestBlock.ParentTestPlan.WizardData.FibersPerCable}", index: i + 1, numberOfFibers: polarityTestBlock.ParentTestPlan.WizardData.FibersPerCable,
-                        offset: offset, lowestChannelNumber: lowestChannelNumber 
+                        offset: offset, mappingOffset: lowestChannelNumber 
                     )
                 );
             }

@@ -193,7 +193,7 @@ internal class CableFinishedStateActionsRunner(
         {
             testStateInformation.RetestFailedOnly = false;
         }
-        testStateInformation.PromptMode = testStateInformation.RetestFailedOnly ? EPromptMode.RetestFailedSkipPrompt : EPromptMode.SkipPrompt;
+        testStateInformation.PromptMode = EPromptMode.SkipPrompt;
 
         if (testStateInformation.CablesTestQueue.Count > 0)
         {

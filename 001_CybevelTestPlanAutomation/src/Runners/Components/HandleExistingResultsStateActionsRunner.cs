@@ -108,11 +108,11 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
 
                 if (dutResultsStateForTestBlock != EFullDUTResultsStateForTestBlock.NoDUTResultsExistForTestBlock)
                 {
-                    ITestBlockStatus testStatus;
+                    RealTimeStatus testStatus;
                     var actionToPerform = new List<ETestBlockAction>();
                     string message;
 
-                    if (dutResultsStateForTestBlock == EFullDUTResultsStateForTestBlock.DUTResultsExistForTestBlock_TestComplete_SameTestPlan)
+                    if (dutResultsStateForTestBlock == EFullDUTResultsStateForTestBlock.DUTResultsExistForTestBlock_TestComplete)
                     {
                         message = runnerComponentsProvider.CurrentRunnerCore.CatalogProvider.CurrentCatalog.GetString("There are previous results for this serial number from the same test plan. Do you want to load the previous results?");
                         actionToPerform = new List<ETestBlockAction>() { ETestBlockAction.LoadExistingResults, ETestBlockAction.SkipLoadingExistingResults, ETestBlockAction.Abort };
@@ -151,7 +151,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
 
                         // A complete earlier run on the same plan needs no more measuring: both
                         // queues are emptied and the run goes straight to the summary.
-                        if (dutResultsStateForTestBlock == EFullDUTResultsStateForTestBlock.DUTResultsExistForTestBlock_TestComplete_SameTestPlan)
+                        if (dutResultsStateForTestBlock == EFullDUTResultsStateForTestBlock.DUTResultsExistForTestBlock_TestComplete)
                         {
                             testStateInformation.CablesTestQueue.Clear();
                             testStateInformation.PolarityCablesTestQueue.Clear();
@@ -255,7 +255,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
                 else
                 {
                     runnerComponentsProvider.CurrentRunnerCore.ReportRunningStatus(testBlockStatusProgress);
-                    testStateInformation.PromptMode = testStateInformation.MeasurementMode == EMeasurementMode.Reference ? EPromptMode.Default : EPromptMode.Retest;
+                    testStateInformation.PromptMode = testStateInformation.MeasurementMode == EMeasurementMode.Reference ? EPromptMode.Normal : EPromptMode.ForcePrompt;
                     return ETestState.ConfigureReference;
                 }
             }

@@ -378,7 +378,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
                                     {
                                         foreach (EMeasurementType measurementType in rlMeasurementTypes)
                                         {
-                                            IReadingValue value;
+                                            ReadingValue value;
 
                                             switch (measurementType)
                                             {

@@ -19,7 +19,6 @@ using Cybevel.TestPlanAutomation.TestPlans.Results;
 using Cybevel.TestPlanAutomation.TestPlans.Results.Expressions;
 using Cybevel.TestPlanAutomation.TestPlans.Status;
 using Cybevel.TestPlanAutomation.TestPlans.TestBlockActions;
-using Cybevel.TestPlanAutomation.TestPlans.TestElements.Specification;
 using Cybevel.TestPlanAutomation.TestPlans.TestElements.Structured;
 using Cybevel.TestPlanAutomation.TestPlans.Wizard;
 
@@ -245,7 +244,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
             // operator is waiting.
             if (hasIL && hasRL && wizardData.Assembly.CableCoreSize.IsMultimode())
             {
-                var realTimeStatus = new PausedStatus(new List<ETestBlockAction>() { ETestBlockAction.Continue, ETestBlockAction.Abort }, cable.Fibers.Select(cableFiber => cableFiber.Name), ilFibers.First().Name, fiberToOpticalPathMap[ilFibers.First().Name], "Make sure MTJ is connected to detector.");
+                var realTimeStatus = new PausedStatus(new List<ETestBlockAction>() { ETestBlockAction.Continue, ETestBlockAction.Abort }, cable.Fibers.Select(cableFiber => cableFiber.Name), ilFibers.First().Name, fiberToOpticalPathMap[ilFibers.First().Name], "Make sure MTJ is connected to detector.", true);
                 await realTimeActionsRunner.RunRealTimeAndWaitForAction(rlm, testProcedure, fiberToOpticalPathMap, realTimeStatus, true, testBlockStatusProgress, resultsProgress, cancellationToken);
 
                 if (runnerComponentsProvider.CurrentRunnerCore.InternalCancellationToken.IsCancellationRequested)
@@ -461,7 +460,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
                         // Length custom field.
                         switch (wizardData.Equipment.MTJ1Mode)
                         {
-                            case EMTJMode.Automatic:
+                            case EMTJMode.Auto:
                                 result = await ReferenceRL(rlm, fiber, cancellationToken);
                                 break;
                             case EMTJMode.Manual:
@@ -478,7 +477,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
                         // a multimode RLM100 it is loaded directly only for angled end-A
                         // terminations when peak-height modes are supported; otherwise the peak
                         // height is referenced with that length.
-                        if (wizardData.Equipment.MTJ1Mode != EMTJMode.Automatic)
+                        if (wizardData.Equipment.MTJ1Mode != EMTJMode.Auto)
                         {
                             if (rlm.IsMultimodeRLM100() && wizardData.Assembly.TerminationTypeEndA == ETerminationType.Angled && await rlm.GetSupportsPeakHeightModesAsync(runnerComponentsProvider.CurrentRunnerCore.CatalogProvider, cancellationToken))
                             {

@@ -203,10 +203,10 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
         private int LastIndexOfResult<T>(ResultsStateWithDetails<T> resultsStateWithDetails) where T : class
         {
             // Scans from the end because the most recent results sit at the highest index; returns
-            // -1 when every entry is None or the list is empty.
+            // -1 when every entry is NoResults or the list is empty.
             for (var i = resultsStateWithDetails.CableResultStates.Count - 1; i >= 0; i--)
             {
-                if (resultsStateWithDetails.CableResultStates[i].ResultsState != EResultsState.None)
+                if (resultsStateWithDetails.CableResultStates[i].ResultsState != EResultsState.NoResults)
                 {
                     return i;
                 }

@@ -47,10 +47,10 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
             CustomFields = customFields;
             IntegratedPolarityTest = integratedPolarityTest;
 
-            // Polarity is tested as its own block only in sequential mode; in any other mode this
-            // flag stays false even for polarity block types.
-            TestBlockHasPolarity = measurementMode == EMeasurementMode.Sequential ? TestBlock.Type == ETestBlockType.Polarity || TestBlock.Type == ETestBlockType.PolarityAndILRL : false;
-            TestBlockHasILRL = TestBlock.Type == ETestBlockType.ILandRL || TestBlock.Type == ETestBlockType.PolarityAndILRL;
+            // Polarity is tested only in measurement runs; a reference run leaves this flag false
+            // even for polarity block types.
+            TestBlockHasPolarity = measurementMode == EMeasurementMode.Measurement ? TestBlock.Type == ETestBlockType.Polarity || TestBlock.Type == ETestBlockType.PolarityAndILRL : false;
+            TestBlockHasILRL = TestBlock.Type == ETestBlockType.ILRL || TestBlock.Type == ETestBlockType.PolarityAndILRL;
 
             RetestsOnlyMode = false;
             RetestFailedOnly = false;

@@ -5,7 +5,6 @@ using Cybevel.TestPlanAutomation.Runners.Core;
 using Cybevel.TestPlanAutomation.Servers;
 using Cybevel.TestPlanAutomation.TestPlans.Results;
 using Cybevel.TestPlanAutomation.TestPlans.TestBlockActions;
-using Cybevel.TestPlanAutomation.Utilities.Service;
 using System;
 using System.Linq;
 

@@ -1,6 +1,5 @@
 using Castle.DynamicProxy;
 using Cybevel.TestPlanAutomation.Servers;
-using Cybevel.TestPlanAutomation.Utilities.Service;
 
 namespace Cybevel.TestPlanAutomation.Runners.Core
 {

@@ -47,6 +47,11 @@ internal class RunnerCore : IRunnerCore
     public IReadOnlyList<ETestBlockAction> AvailableActions { get; set; } = null!;
 
     /// <summary>
+    /// The actions of the runner that last called ExecuteAction; empty until then.
+    /// </summary>
+    public IReadOnlyList<ETestBlockAction> SupportedActions { get; private set; } = [];
+
+    /// <summary>
     /// Returns to a clean state before a run: drops buffered actions and re-arms cancellation so a
     /// stale action or a leftover cancel does not carry into the next block.
     /// </summary>
@@ -65,6 +70,7 @@ internal class RunnerCore : IRunnerCore
     /// </summary>
     public void ExecuteAction(IReadOnlyList<ETestBlockAction> supportedActions, ITestBlockAction testBlockAction)
     {
+        SupportedActions = supportedActions;
         ThrowExceptionIfUnsupportedAction(supportedActions, testBlockAction);
 
         if (!AvailableActions.Contains(testBlockAction.Action))

@@ -4,7 +4,6 @@ using Cybevel.TestPlanAutomation.Proxy;
 using Cybevel.TestPlanAutomation.Runners.Core;
 using Cybevel.TestPlanAutomation.Servers;
 using Cybevel.TestPlanAutomation.Trace;
-using Cybevel.TestPlanAutomation.Utilities.Service;
 using System.Collections.Generic;
 
 namespace Cybevel.TestPlanAutomation.Runners.Trace

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using Cybevel.Hardware.Devices.ReturnLoss;
-using Cybevel.TestPlanAutomation.Client;
 using Cybevel.TestPlanAutomation.Converters;
 using Cybevel.TestPlanAutomation.Servers;
 using Cybevel.TestPlanAutomation.TestPlans.TestElements.Structured;
@@ -98,10 +97,10 @@ namespace Cybevel.TestPlanAutomation.TestPlans.Results
             var passFailResults = new Dictionary<string, bool>();
             foreach (var testResult in testResults)
             {
-                var expressionText = resultToExpressionTextConverter.Convert(testResult, useNullCharacters: false);
-                // Return loss must be at or below its limit; Length has no limit and is skipped;
+                var expressionText = resultToExpressionTextConverter.Convert(testResult, neverFlip: false);
+                // Insertion loss must be at or below its limit; Length has no limit and is skipped;
                 // any other type must be at or above.
-                if (testResult.MeasurementType == EMeasurementType.ReturnLoss)
+                if (testResult.MeasurementType == EMeasurementType.IL)
                     expressionText += "<=";
                 else if (testResult.MeasurementType == EMeasurementType.Length)
                     continue;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Cybevel.Hardware.Devices.General;
-using Cybevel.TestPlanAutomation.Client;
-using Cybevel.TestPlanAutomation.CustomFields;
 
 namespace Cybevel.TestPlanAutomation.TestPlans.Results
 {

@@ -27,7 +27,7 @@ namespace Cybevel.TestPlanAutomation.TestPlans.TestBlockActions
         /// <summary>
         /// Cable index for testing.
         /// </summary>
-        [JsonRequired]
+        [Cybevel.Core.Attributes.JsonRequired]
         public int CableIndex { get; private set; }
     }
 }

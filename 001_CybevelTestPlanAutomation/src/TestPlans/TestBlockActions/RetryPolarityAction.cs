@@ -27,7 +27,7 @@ namespace Cybevel.TestPlanAutomation.TestPlans.TestBlockActions
         /// <summary>
         /// Polarity test cable index for retesting.
         /// </summary>
-        [JsonRequired]
+        [Cybevel.Core.Attributes.JsonRequired]
         public int PolarityCableIndex { get; private set; }
     }
 }

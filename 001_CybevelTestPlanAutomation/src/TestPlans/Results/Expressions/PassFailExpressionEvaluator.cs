@@ -59,13 +59,13 @@ namespace Cybevel.TestPlanAutomation.TestPlans.Results.Expressions
 
             // First throws if a braced variable has no matching result.
             var matchedResults = expressionVariableMatches.Cast<Match>().
-                Select(match => results.First(result => match.Value == resultToExpressionTextConverter.Convert(result, useNullCharacters: true)));
+                Select(match => results.First(result => match.Value == resultToExpressionTextConverter.Convert(result, neverFlip: true)));
 
             foreach (var matchedResult in matchedResults)
             {
                 // The sequence is lazy, so each enumeration repeats the lookups; replacement text
                 // must match the converter output exactly.
-                expression = expression.Replace(resultToExpressionTextConverter.Convert(matchedResult, useNullCharacters: true), "(" + matchedResult.Reading.Value.ToString(CultureInfo.InvariantCulture) + ")");
+                expression = expression.Replace(resultToExpressionTextConverter.Convert(matchedResult, neverFlip: true), "(" + matchedResult.Reading.Value.ToString(CultureInfo.InvariantCulture) + ")");
             }
 
             // If possible, use the simple method of evaluating the expression

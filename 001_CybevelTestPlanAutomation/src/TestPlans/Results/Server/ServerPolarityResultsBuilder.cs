@@ -1,5 +1,4 @@
 using Cybevel.Hardware.Devices.Polarity;
-using Cybevel.TestPlanAutomation.Client;
 using Cybevel.TestPlanAutomation.Servers;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,0 +1,68 @@
+// Stand-in for Cybevel.Core.Proxy.PlaybackInterceptor of the maker's core library.
+using Castle.DynamicProxy;
+using System.Reflection;
+
+namespace Cybevel.Core.Proxy
+{
+    /// <summary>
+    /// Answers the target calls from a recorded call trace, without the proxy's target: each call waits until the
+    /// head of the trace is a record of its own object and method, dequeues it, sets its <c>out</c> arguments and
+    /// returns the recorded value (or throws the recorded exception). Synchronous calls wait blocking, asynchronous
+    /// ones return a task that completes once the record has been dequeued. Other calls go to the target.
+    /// </summary>
+    public class PlaybackInterceptor : ITargetedInterceptor
+    {
+        private readonly string id;
+        private readonly CallTrace<CallRecord> callTrace;
+        private readonly List<string>? targetCalls;
+
+        /// <param name="id">The name of the proxied object in the trace.</param>
+        /// <param name="callTrace">The trace to answer from.</param>
+        /// <param name="targetCalls">The method names to answer; null answers every call.</param>
+        public PlaybackInterceptor(string id, CallTrace<CallRecord> callTrace, List<string>? targetCalls)
+        {
+            this.id = id;
+            this.callTrace = callTrace;
+            this.targetCalls = targetCalls;
+        }
+
+        public bool IsTarget(MethodInfo method)
+        {
+            return targetCalls == null || targetCalls.Contains(method.Name);
+        }
+
+        public void InterceptSynchronous(IInvocation invocation)
+        {
+            if (!IsTarget(invocation.Method))
+            {
+                invocation.Proceed();
+                return;
+            }
+
+            CallRecord record = callTrace.DequeueNext(call => call.IsCallOf(id, invocation));
+            invocation.ReturnValue = record.Replay(invocation, invocation.Method.ReturnType);
+        }
+
+        public void InterceptAsynchronous(IInvocation invocation)
+        {
+            InterceptAsynchronous<object?>(invocation);
+        }
+
+        public void InterceptAsynchronous<TResult>(IInvocation invocation)
+        {
+            if (!IsTarget(invocation.Method))
+            {
+                invocation.Proceed();
+                return;
+            }
+
+            invocation.ReturnValue = ReplayAsync<TResult>(invocation);
+        }
+
+        private async Task<TResult> ReplayAsync<TResult>(IInvocation invocation)
+        {
+            CallRecord record = await callTrace.DequeueNextAsync(call => call.IsCallOf(id, invocation));
+            return (TResult)record.Replay(invocation, typeof(TResult))!;
+        }
+    }
+}
