@@ -1,7 +1,7 @@
 // Stand-in for the XNS test server: renders the labels it hands out as one-page PDF documents.
 using System.Text;
 
-namespace XNS
+namespace TestServer
 {
     /// <summary>
     /// Writes lines of text as a minimal one-page PDF document (Helvetica, one line under the other).

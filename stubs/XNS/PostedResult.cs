@@ -1,7 +1,7 @@
 // Stand-in for the XNS test server: the results bodies that instruments post to device/results.
 using System.Text.Json.Nodes;
 
-namespace XNS
+namespace TestServer
 {
     /// <summary>
     /// One body posted to <c>device/results</c>: the IL/RL form carries <see cref="Tests"/>, the polarity form

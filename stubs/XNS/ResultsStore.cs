@@ -2,7 +2,7 @@
 using System.Globalization;
 using System.Text.Json.Nodes;
 
-namespace XNS
+namespace TestServer
 {
     /// <summary>
     /// Keeps every body posted to <c>device/results</c> in memory and builds the combined measurements of a DUT

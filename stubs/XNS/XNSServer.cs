@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
-namespace XNS
+namespace TestServer
 {
     /// <summary>
     /// Builds the stand-in XNS test server. Version, users, stations, devices, peripherals, device types and test

@@ -10,52 +10,24 @@ namespace Cybevel.Core.Proxy
     /// returns the recorded value (or throws the recorded exception). Synchronous calls wait blocking, asynchronous
     /// ones return a task that completes once the record has been dequeued. Other calls go to the target.
     /// </summary>
-    public class PlaybackInterceptor : ITargetedInterceptor
+    /// <param name="id">The name of the proxied object in the trace.</param>
+    /// <param name="callTrace">The trace to answer from.</param>
+    /// <param name="targetCalls">The method names to answer; null answers every call.</param>
+    public class PlaybackInterceptor(string id, CallTrace<CallRecord> callTrace, List<string>? targetCalls) : ITargetedInterceptor
     {
-        private readonly string id;
-        private readonly CallTrace<CallRecord> callTrace;
-        private readonly List<string>? targetCalls;
-
-        /// <param name="id">The name of the proxied object in the trace.</param>
-        /// <param name="callTrace">The trace to answer from.</param>
-        /// <param name="targetCalls">The method names to answer; null answers every call.</param>
-        public PlaybackInterceptor(string id, CallTrace<CallRecord> callTrace, List<string>? targetCalls)
-        {
-            this.id = id;
-            this.callTrace = callTrace;
-            this.targetCalls = targetCalls;
-        }
-
         public bool IsTarget(MethodInfo method)
         {
-            return targetCalls == null || targetCalls.Contains(method.Name);
+            return ITargetedInterceptor.IsNamedIn(targetCalls, method);
         }
 
-        public void InterceptSynchronous(IInvocation invocation)
+        void ITargetedInterceptor.InterceptTarget(IInvocation invocation)
         {
-            if (!IsTarget(invocation.Method))
-            {
-                invocation.Proceed();
-                return;
-            }
-
             CallRecord record = callTrace.DequeueNext(call => call.IsCallOf(id, invocation));
             invocation.ReturnValue = record.Replay(invocation, invocation.Method.ReturnType);
         }
 
-        public void InterceptAsynchronous(IInvocation invocation)
+        void ITargetedInterceptor.InterceptTargetAsynchronous<TResult>(IInvocation invocation)
         {
-            InterceptAsynchronous<object?>(invocation);
-        }
-
-        public void InterceptAsynchronous<TResult>(IInvocation invocation)
-        {
-            if (!IsTarget(invocation.Method))
-            {
-                invocation.Proceed();
-                return;
-            }
-
             invocation.ReturnValue = ReplayAsync<TResult>(invocation);
         }
 

@@ -9,35 +9,18 @@ namespace Cybevel.Core.Proxy
     /// trace. A synchronous call is put in the trace when it starts, an asynchronous one when its task ends, so
     /// a call that waits for a user action lands after the action that released it.
     /// </summary>
-    public class RecordingInterceptor : ITargetedInterceptor
+    /// <param name="id">The name of the proxied object in the trace.</param>
+    /// <param name="callTrace">The trace to record into.</param>
+    /// <param name="targetCalls">The method names to record; null records every call.</param>
+    public class RecordingInterceptor(string id, CallTrace<CallRecord> callTrace, List<string>? targetCalls) : ITargetedInterceptor
     {
-        private readonly string id;
-        private readonly CallTrace<CallRecord> callTrace;
-        private readonly List<string>? targetCalls;
-
-        /// <param name="id">The name of the proxied object in the trace.</param>
-        /// <param name="callTrace">The trace to record into.</param>
-        /// <param name="targetCalls">The method names to record; null records every call.</param>
-        public RecordingInterceptor(string id, CallTrace<CallRecord> callTrace, List<string>? targetCalls)
-        {
-            this.id = id;
-            this.callTrace = callTrace;
-            this.targetCalls = targetCalls;
-        }
-
         public bool IsTarget(MethodInfo method)
         {
-            return targetCalls == null || targetCalls.Contains(method.Name);
+            return ITargetedInterceptor.IsNamedIn(targetCalls, method);
         }
 
-        public void InterceptSynchronous(IInvocation invocation)
+        void ITargetedInterceptor.InterceptTarget(IInvocation invocation)
         {
-            if (!IsTarget(invocation.Method))
-            {
-                invocation.Proceed();
-                return;
-            }
-
             var record = new CallRecord(id, invocation);
             callTrace.Enqueue(record);
             try
@@ -56,25 +39,13 @@ namespace Cybevel.Core.Proxy
             }
         }
 
-        public void InterceptAsynchronous(IInvocation invocation)
+        void ITargetedInterceptor.InterceptTargetAsynchronous<TResult>(IInvocation invocation)
         {
-            InterceptAsynchronous<object?>(invocation);
-        }
-
-        public void InterceptAsynchronous<TResult>(IInvocation invocation)
-        {
-            if (!IsTarget(invocation.Method))
-            {
-                invocation.Proceed();
-                return;
-            }
-
             invocation.ReturnValue = RecordAsync<TResult>(invocation, invocation.CaptureProceedInfo());
         }
 
         /// <summary>
-        /// Runs the call on the target and records it once its task has ended. For a <see cref="Task"/> without a
-        /// result <typeparamref name="TResult"/> is object and the recorded result null.
+        /// Runs the call on the target and records it once its task has ended.
         /// </summary>
         private async Task<TResult> RecordAsync<TResult>(IInvocation invocation, IInvocationProceedInfo proceedInfo)
         {

@@ -8,46 +8,24 @@ namespace Cybevel.Core.Proxy
     /// Swallows the target calls: they never reach the proxy's target and return the default value (an
     /// asynchronous one a completed task). Other calls go to the target.
     /// </summary>
-    public class SuppressionInterceptor : ITargetedInterceptor
+    /// <param name="targetSuppressionCalls">The method names to swallow.</param>
+    public class SuppressionInterceptor(List<string> targetSuppressionCalls) : ITargetedInterceptor
     {
-        private readonly List<string> targetSuppressionCalls;
-
-        /// <param name="targetSuppressionCalls">The method names to swallow.</param>
-        public SuppressionInterceptor(List<string> targetSuppressionCalls)
-        {
-            this.targetSuppressionCalls = targetSuppressionCalls;
-        }
-
         public bool IsTarget(MethodInfo method)
         {
             return targetSuppressionCalls.Contains(method.Name);
         }
 
-        public void InterceptSynchronous(IInvocation invocation)
+        void ITargetedInterceptor.InterceptTarget(IInvocation invocation)
         {
-            if (!IsTarget(invocation.Method))
-            {
-                invocation.Proceed();
-            }
-            else if (invocation.Method.ReturnType != typeof(void))
+            if (invocation.Method.ReturnType != typeof(void))
             {
                 invocation.ReturnValue = CallRecord.ToType(null, invocation.Method.ReturnType);
             }
         }
 
-        public void InterceptAsynchronous(IInvocation invocation)
+        void ITargetedInterceptor.InterceptTargetAsynchronous<TResult>(IInvocation invocation)
         {
-            InterceptAsynchronous<object?>(invocation);
-        }
-
-        public void InterceptAsynchronous<TResult>(IInvocation invocation)
-        {
-            if (!IsTarget(invocation.Method))
-            {
-                invocation.Proceed();
-                return;
-            }
-
             invocation.ReturnValue = Task.FromResult(default(TResult));
         }
     }
