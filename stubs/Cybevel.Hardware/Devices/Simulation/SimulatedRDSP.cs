@@ -9,16 +9,12 @@ namespace Cybevel.Hardware.Devices.Simulation
     /// A simulated RD-SP: a <see cref="SimulatedRLM"/> that also maps polarity. It is its own
     /// first subdevice and maps at its first wavelength over its first switch behind the
     /// outputs. Each collected fiber reaches the detector <see cref="FiberMapping"/> gives for its
-    /// assembly position (the fibers of the cables before it come first); a fiber not collected
-    /// maps to null. Mapping mode, sensitivity and loss compensation do not change the result.
+    /// assembly position (see <see cref="PolarityMappingSession"/>). Mapping mode, sensitivity
+    /// and loss compensation do not change the result.
     /// </summary>
     public class SimulatedRDSP : SimulatedRLM, IRDSP
     {
-        private readonly HashSet<(int CableIndex, int FiberNumber)> collectedFibers = [];
-
-        private List<CableInformation> cables = [];
-
-        private bool mappingInProgress;
+        private readonly PolarityMappingSession session = new PolarityMappingSession();
 
         /// <inheritdoc cref="SimulatedRLM(string, string, List{int}, int, List{int}, Version, EFiberType, ECoreSize, ERLMModel)"/>
         public SimulatedRDSP(string address, string serialNumber, List<int> wavelengths, int numberOfDetectors, List<int> switchChannels, Version firmwareVersion, EFiberType fiberType, ECoreSize coreSize, ERLMModel model)
@@ -48,51 +44,26 @@ namespace Cybevel.Hardware.Devices.Simulation
 
         public Task SetLossCompensationAsync(double lossCompensation) => Run(() => { }, CancellationToken.None);
 
-        public Task StartMappingPolarityAsync(IEnumerable<CableInformation> cables)
-        {
-            return Run(() =>
-            {
-                this.cables = cables.ToList();
-                collectedFibers.Clear();
-                mappingInProgress = true;
-            }, CancellationToken.None);
-        }
+        public Task StartMappingPolarityAsync(IEnumerable<CableInformation> cables) => Run(() => session.Start(cables), CancellationToken.None);
 
-        public Task EndMappingPolarityAsync()
-        {
-            return Run(() =>
-            {
-                collectedFibers.Clear();
-                mappingInProgress = false;
-            }, CancellationToken.None);
-        }
+        public Task EndMappingPolarityAsync() => Run(session.End, CancellationToken.None);
 
-        public bool GetMappingInProgress() => Read(() => mappingInProgress);
+        public bool GetMappingInProgress() => Read(() => session.InProgress);
 
         public Task CollectOutputMappingDataAsync(int cableIndex, int fiberNumber, CancellationToken cancellationToken)
         {
-            return Run(() =>
-            {
-                Require(fiberNumber >= 1 && fiberNumber <= GetCable(cableIndex).NumberOfFibers, $"Cable {cableIndex} has no fiber {fiberNumber}.");
-                collectedFibers.Add((cableIndex, fiberNumber));
-            }, cancellationToken);
+            return Run(() => session.Collect(Name, cableIndex, fiberNumber), cancellationToken);
         }
 
-        public bool GetOutputMappingDataCollected(int cableIndex, int fiberNumber) => Read(() => collectedFibers.Contains((cableIndex, fiberNumber)));
+        public bool GetOutputMappingDataCollected(int cableIndex, int fiberNumber) => Read(() => session.IsCollected(cableIndex, fiberNumber));
 
         /// <remarks>The simulated mapping does not look at the expected mapping.</remarks>
         public IReadOnlyList<int?> ProcessMappingData(int cableIndex, IEnumerable<int?> expectedMapping)
         {
-            return Read(() =>
-            {
-                int firstPosition = cables.Take(cableIndex - 1).Sum(cable => cable.NumberOfFibers);
-                return FiberMapping.Map(Name, firstPosition, GetCable(cableIndex).NumberOfFibers)
-                    .Select((detector, fiber) => collectedFibers.Contains((cableIndex, fiber + 1)) ? detector : null)
-                    .ToList();
-            });
+            return Read(() => session.Process(Name, cableIndex, FiberMapping));
         }
 
-        public void ClearOutputMappingData() => Update(collectedFibers.Clear);
+        public void ClearOutputMappingData() => Update(session.Clear);
 
         public Task<IReadOnlyList<int?>> MapPolarityAsync(int numberOfFibers, CancellationToken cancellationToken)
         {
@@ -107,14 +78,5 @@ namespace Cybevel.Hardware.Devices.Simulation
         public void Uninitialize(bool disposing) => Dispose();
 
         public void Dispose(bool disposing) => Dispose();
-
-        /// <summary>
-        /// A cable of the mapping session, by its index from 1.
-        /// </summary>
-        private CableInformation GetCable(int cableIndex)
-        {
-            Require(cableIndex >= 1 && cableIndex <= cables.Count, $"{Name} maps no cable {cableIndex}.");
-            return cables[cableIndex - 1];
-        }
     }
 }
