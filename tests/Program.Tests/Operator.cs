@@ -11,13 +11,18 @@ namespace Program.Tests;
 /// </summary>
 public sealed class Operator(ITestBlockRunnerActions runner, Func<ITestBlockStatus, ITestBlockAction?>? policy = null) : IProgress<ITestBlockStatus>
 {
+    /// <summary>
+    /// A policy's answer that leaves the status unanswered.
+    /// </summary>
+    public static readonly ITestBlockAction NoAnswer = new TestBlockAction(ETestBlockAction.Abort);
+
     public List<ITestBlockStatus> Statuses { get; } = [];
 
     public void Report(ITestBlockStatus value)
     {
         Statuses.Add(value);
         ITestBlockAction? action = policy?.Invoke(value) ?? Default(value);
-        if (action != null)
+        if (action != null && action != NoAnswer)
         {
             runner.ExecuteAction(action);
         }

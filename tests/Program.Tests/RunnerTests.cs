@@ -4,6 +4,7 @@ using Cybevel.Hardware.Devices.ReturnLoss;
 using Cybevel.Hardware.Devices.Simulation;
 using Cybevel.TestPlanAutomation.Factories;
 using Cybevel.TestPlanAutomation.Results;
+using Cybevel.TestPlanAutomation.Runners;
 using Cybevel.TestPlanAutomation.Servers;
 using Cybevel.TestPlanAutomation.TestPlans;
 using Cybevel.TestPlanAutomation.TestPlans.Results;
@@ -21,6 +22,8 @@ namespace Program.Tests;
 public class RunnerTests(XNSServerFixture server)
 {
     public const string SeparatePolarityPlanUUID = "5d0c6a3e-7b1f-4e2a-9c44-2f6e8a1b0c02";
+
+    public const string IntegratedPolarityPlanUUID = "5d0c6a3e-7b1f-4e2a-9c44-2f6e8a1b0c03";
 
     private static readonly CustomFieldValue[] Fields = [new CustomFieldValue("Operator") { Value = "Tester" }];
 
@@ -56,16 +59,24 @@ public class RunnerTests(XNSServerFixture server)
         Assert.DoesNotContain(@operator.Statuses, status => status.Status == EStatus.Error);
     }
 
+    /// <summary>
+    /// Runs the End B IL/RL block on the RLM of station A for a serial number, with the default operator.
+    /// </summary>
+    public static async Task<(Operator Operator, Collector<IReadingResult> Readings)> RunEndBAsync(XNSServerFixture server, string serialNumber)
+    {
+        var (rlm, _) = await new RunnerTests(server).StationDevicesAsync();
+        TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
+        var runner = new TestBlockRunnerFactory().CreateRLMTestBlockRunnerWithTracingSupport(server.XNS, null);
+        var @operator = new Operator(runner);
+        var readings = new Collector<IReadingResult>();
+        await runner.RunTestBlockAsync(rlm, serialNumber, plan, plan.TestBlocks[1], Fields, @operator, readings);
+        return (@operator, readings);
+    }
+
     [Fact]
     public async Task ILRLRunIsEvaluatedAndItsPostedResultsComeBack()
     {
-        var (rlm, _) = await StationDevicesAsync();
-        TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
-        var runner = factory.CreateRLMTestBlockRunnerWithTracingSupport(server.XNS, null);
-        var @operator = new Operator(runner);
-        var readings = new Collector<IReadingResult>();
-
-        await runner.RunTestBlockAsync(rlm, "ILRL-1", plan, plan.TestBlocks[1], Fields, @operator, readings);
+        var (@operator, readings) = await RunEndBAsync(server, "ILRL-1");
 
         Assert.True(Last<FinishedStatusWithCableResults>(@operator).Passed);
         Assert.Equal(16, readings.Values.Count);
@@ -75,5 +86,191 @@ public class RunnerTests(XNSServerFixture server)
         Assert.Contains(fiber1b.MeasurementsByWavelength.SelectMany(wavelength => wavelength.Measurements), measurement => measurement.Value == il1b.Reading.Value);
         Assert.True(results.ILRLResults.OverallPassed);
         Assert.Equal(EDUTTestState.Incomplete, await server.XNS.GetDUTTestStateAsync("ILRL-1"));
+    }
+
+    [Fact]
+    public async Task ReadingsOutOfTheLimitsFailTheCableAndTheAdvancedSpecification()
+    {
+        var (rlm, _) = await StationDevicesAsync();
+        rlm.ConfigureIL(0.8, 0.9);
+        TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
+        var runner = factory.CreateRLMTestBlockRunnerWithTracingSupport(server.XNS, null);
+        var @operator = new Operator(runner);
+
+        await runner.RunTestBlockAsync(rlm, "ILRL-2", plan, plan.TestBlocks[1], Fields, @operator, new Collector<IReadingResult>());
+
+        Assert.Contains(@operator.Statuses, status => status.Status == EStatus.CableFailed);
+        FinishedStatusWithCableResults finished = Last<FinishedStatusWithCableResults>(@operator);
+        Assert.False(finished.Passed);
+        Assert.False(finished.CableResults[0].AdvancedSpecificationsPassed);
+        CombinedDUTResults results = await server.XNS.GetLatestResultsForDUTAsync("ILRL-2");
+        Assert.False(results.ILRLResults.OverallPassed);
+        Assert.Contains(results.ILRLResults.PassFailResults, result => result.Key.StartsWith("({1b:1310:il}") && !result.Value);
+    }
+
+    [Fact]
+    public async Task PolarityRunOnThePTMPostsItsMapping()
+    {
+        var (_, ptm) = await StationDevicesAsync();
+        ptm.FiberMapping.Configure([2, 1, 3, 4]);
+        TestPlan plan = await server.XNS.GetTestPlanAsync(SeparatePolarityPlanUUID);
+        TestBlock polarity = plan.TestBlocks.Single(block => block.Type == ETestBlockType.Polarity);
+        var runner = factory.CreatePTMTestBlockRunnerWithTracingSupport(server.XNS, null);
+        var @operator = new Operator(runner);
+        var mappings = new Collector<IPolarityResult>();
+
+        await runner.RunTestBlockAsync(ptm, "POL-1", plan, polarity, Fields, @operator, mappings);
+
+        Assert.False(Last<FinishedStatusWithPolarityResults>(@operator).Passed);
+        Assert.False(Assert.Single(mappings.Values).Passed);
+        CombinedPolarityResults results = (await server.XNS.GetLatestResultsForDUTAsync("POL-1")).PolarityResults;
+        Assert.Equal([1, 2, 3, 4], results.ExpectedMapping);
+        Assert.Equal([2, 1, 3, 4], results.DetectedMapping);
+        Assert.False(results.OverallPassed);
+    }
+
+    [Fact]
+    public async Task CombinedBlockRunsOnTheRLMAndThePTM()
+    {
+        var (rlm, ptm) = await StationDevicesAsync();
+        TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
+        var runner = factory.CreateRLMAndPTMTestBlockRunnerWithTracingSupport(server.XNS, null);
+        var @operator = new Operator(runner);
+        var readings = new Collector<IReadingResult>();
+        var mappings = new Collector<IPolarityResult>();
+
+        await runner.RunTestBlockAsync(rlm, ptm, "COMB-1", plan, plan.TestBlocks[0], Fields, @operator, readings, mappings);
+
+        Assert.True(Last<FinishedStatusWithCableAndPolarityResults>(@operator).Passed);
+        Assert.Equal(16, readings.Values.Count);
+        Assert.True(Assert.Single(mappings.Values).Passed);
+        CombinedDUTResults results = await server.XNS.GetLatestResultsForDUTAsync("COMB-1");
+        Assert.Equal(4, results.ILRLResults.FiberMeasurements.Count);
+        Assert.True(results.PolarityResults.OverallPassed);
+    }
+
+    [Fact]
+    public async Task CombinedBlockWithIntegratedPolarityRunsOnAnRDSP()
+    {
+        var rdsp = new SimulatedRDSP("127.0.0.1", "55501234", [1310, 1550], 2, [2, 24, 24], new Cybevel.Version("01.00.00"), EFiberType.SM, ECoreSize.SingleMode, ERLMModel.RF460);
+        await rdsp.InitializeAsync();
+        // The polarity of each fiber is captured while its IL and RL are measured.
+        TestPlan plan = await server.XNS.GetTestPlanAsync(IntegratedPolarityPlanUUID);
+        Assert.True(plan.TestBlocks[0].TestPlanPolarityWithILRL);
+        var runner = factory.CreateRDSPTestBlockRunnerWithTracingSupport(server.XNS, null);
+        var @operator = new Operator(runner);
+        var readings = new Collector<IReadingResult>();
+        var mappings = new Collector<IPolarityResult>();
+
+        await runner.RunTestBlockAsync(rdsp, "RDSP-1", plan, plan.TestBlocks[0], Fields, @operator, readings, mappings);
+
+        Assert.DoesNotContain(@operator.Statuses, status => status.Status == EStatus.Error);
+        Assert.True(Last<FinishedStatusWithCableAndPolarityResults>(@operator).Passed);
+        Assert.Equal(16, readings.Values.Count);
+        Assert.Equal(2, mappings.Values.Count);
+        Assert.True((await server.XNS.GetLatestResultsForDUTAsync("RDSP-1")).PolarityResults.OverallPassed);
+    }
+
+    [Fact]
+    public async Task SecondRunLoadsOrRetestsTheExistingResults()
+    {
+        await RunEndBAsync(server, "AGAIN-1");
+        var (rlm, _) = await StationDevicesAsync();
+        TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
+        var runner = factory.CreateRLMTestBlockRunnerWithTracingSupport(server.XNS, null);
+
+        ITestBlockAction Answer(ITestBlockStatus status, ETestBlockAction action) => status.Status == EStatus.DUTResultsAlreadyExist ? new TestBlockAction(action) : null!;
+        var loading = new Operator(runner, status => Answer(status, ETestBlockAction.LoadExistingResults));
+        var loaded = new Collector<IReadingResult>();
+        await runner.RunTestBlockAsync(rlm, "AGAIN-1", plan, plan.TestBlocks[1], Fields, loading, loaded);
+
+        Assert.IsType<DUTResultsAlreadyExistStatus>(loading.Statuses.First(status => status.Status == EStatus.DUTResultsAlreadyExist));
+        Assert.DoesNotContain(loading.Statuses, status => status.Status == EStatus.TestingCable);
+        Assert.True(Last<FinishedStatusWithCableResults>(loading).Passed);
+
+        var retesting = new Operator(runner, status => Answer(status, ETestBlockAction.SkipLoadingExistingResults));
+        var retested = new Collector<IReadingResult>();
+        await runner.RunTestBlockAsync(rlm, "AGAIN-1", plan, plan.TestBlocks[1], Fields, retesting, retested);
+
+        Assert.Contains(retesting.Statuses, status => status.Status == EStatus.TestingCable);
+        Assert.Equal(16, retested.Values.Count);
+    }
+
+    [Fact]
+    public async Task OperatorRetriesACableAndAborts()
+    {
+        var (rlm, _) = await StationDevicesAsync();
+        TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
+        var runner = factory.CreateRLMTestBlockRunnerWithTracingSupport(server.XNS, null);
+        int finished = 0;
+        var retrying = new Operator(runner, status => status.Status == EStatus.Finished && finished++ == 0 ? new RetryCableAction(1) : null);
+        var readings = new Collector<IReadingResult>();
+
+        await runner.RunTestBlockAsync(rlm, "RETRY-1", plan, plan.TestBlocks[1], Fields, retrying, readings);
+
+        Assert.Equal(2, finished);
+        Assert.Equal(24, readings.Values.Count);
+        Assert.Equal(["3b", "4b"], readings.Values.Skip(16).Select(reading => reading.Fiber).Distinct());
+
+        var aborting = new Operator(runner, status => status.Status == EStatus.Paused ? new TestBlockAction(ETestBlockAction.Abort) : null);
+        await runner.RunTestBlockAsync(rlm, "ABORT-1", plan, plan.TestBlocks[1], Fields, aborting, new Collector<IReadingResult>());
+
+        Assert.Equal(EStatus.Aborted, aborting.Statuses.Last(status => status.Status != EStatus.None).Status);
+        Assert.Equal(EDUTTestState.NoResults, await server.XNS.GetDUTTestStateAsync("ABORT-1"));
+    }
+
+    [Fact]
+    public async Task RealTimeReadingsRunUntilTheOperatorEndsThem()
+    {
+        var (rlm, _) = await StationDevicesAsync();
+        TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
+        var runner = factory.CreateRLMTestBlockRunnerWithTracingSupport(server.XNS, null);
+        var @operator = new Operator(runner, status => Operator.NoAnswer);
+        var readings = new RealTimeReadings(runner, 20);
+
+        await runner.RunCableRealTimeAsync(rlm, plan, plan.TestBlocks[1], 0, @operator, readings);
+
+        Assert.Contains(@operator.Statuses, status => status.Status == EStatus.RealTime);
+        Assert.True(readings.Values.Count >= 20);
+        Assert.All(readings.Values, reading => Assert.IsType<RealTimeReadingResult>(reading));
+    }
+
+    [Fact]
+    public async Task TraceIsRecordedSavedLoadedAndPlayedBack()
+    {
+        var (rlm, _) = await StationDevicesAsync();
+        TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
+        var runner = factory.CreateRLMTestBlockRunnerWithTracingSupport(server.XNS, null);
+        string path = Path.Combine(Path.GetTempPath(), $"trace-{Guid.NewGuid():N}.json");
+        var @operator = new Operator(runner);
+        var readings = new Collector<IReadingResult>();
+
+        await runner.RunTestBlockAndRecordTraceAsync(rlm, "TRACE-1", plan, plan.TestBlocks[1], Fields, @operator, readings, path);
+        TestBlockTrace trace = await TestBlockTrace.LoadFromFileAsync(path);
+        var playedStatuses = new Collector<ITestBlockStatus>();
+        var played = new Collector<IReadingResult>();
+        await factory.CreateRLMTestBlockRunnerWithTracingSupport(server.XNS, null).RunTestBlockFromTraceAsync(trace, playedStatuses, played);
+        File.Delete(path);
+
+        Assert.Equal(@operator.Statuses.Select(status => status.Status), playedStatuses.Values.Select(status => status.Status));
+        Assert.Equal(readings.Values.Select(reading => reading.Reading.Value), played.Values.Select(reading => reading.Reading.Value));
+        Assert.Equal(0, trace.CallTrace.Count);
+    }
+}
+
+/// <summary>
+/// Keeps the real-time readings and ends real time after a given number of them, as the operator would.
+/// </summary>
+public sealed class RealTimeReadings(ITestBlockRunnerActions runner, int count) : IProgress<IReadingResult>
+{
+    public List<IReadingResult> Values { get; } = [];
+
+    public void Report(IReadingResult value)
+    {
+        Values.Add(value);
+        if (Values.Count == count)
+        {
+            runner.ExecuteAction(new TestBlockAction(ETestBlockAction.End));
+        }
     }
 }

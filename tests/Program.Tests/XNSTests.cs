@@ -1,7 +1,14 @@
+using Cybevel.Hardware.Devices.Polarity;
+using Cybevel.Hardware.Devices.ReturnLoss;
 using Cybevel.TestPlanAutomation.Exceptions;
+using Cybevel.TestPlanAutomation.Labels;
+using Cybevel.TestPlanAutomation.Peripherals;
+using Cybevel.TestPlanAutomation.Servers;
+using Cybevel.TestPlanAutomation.Stations;
 using Cybevel.TestPlanAutomation.TestPlans;
 using Cybevel.TestPlanAutomation.TestPlans.Results;
 using Cybevel.TestPlanAutomation.TestPlans.TestElements.Structured;
+using System.Net;
 
 namespace Program.Tests;
 
@@ -41,5 +48,42 @@ public class XNSTests(XNSServerFixture server)
     public async Task UnknownTestPlanIsNotFound()
     {
         await Assert.ThrowsAsync<TestPlanNotFoundException>(() => server.XNS.GetTestPlanAsync("00000000-0000-0000-0000-000000000000"));
+    }
+
+    [Fact]
+    public async Task ListedUserLogsInAndAWrongPasswordIsRefused()
+    {
+        XNSAuthenticationResponse accepted = await server.XNS.AuthenticateUserAsync(new NetworkCredential("operator", "fiber2024"));
+        XNSAuthenticationResponse refused = await server.XNS.AuthenticateUserAsync(new NetworkCredential("operator", "wrong"));
+
+        Assert.True(accepted.Authenticated);
+        Assert.False(string.IsNullOrEmpty(accepted.Token));
+        Assert.False(refused.Authenticated);
+    }
+
+    [Fact]
+    public async Task StationsComeWithTheirDevicesAndPeripherals()
+    {
+        List<Station> stations = await server.XNS.GetStationsAsync();
+
+        Station stationA = stations.Single(station => station.Name == "Station A");
+        Assert.Equal("12345678", Assert.Single(stationA.Devices.OfType<IRLM>()).SerialNumber);
+        Assert.Equal("87654321", Assert.Single(stationA.Devices.OfType<IPTM>()).SerialNumber);
+        Assert.Single(stationA.Peripherals.OfType<XNSPrinter>());
+        Assert.Single(stationA.Peripherals.OfType<XNSExporter>());
+    }
+
+    [Fact]
+    public async Task LabelsAreMadeForATestedSerialNumberAndNeedOne()
+    {
+        TestPlan testPlan = await server.XNS.GetTestPlanAsync(TestPlanUUID);
+        await RunnerTests.RunEndBAsync(server, "LABEL-1");
+
+        ResultsLabels labels = await server.XNS.GetResultsLabelsAsync("LABEL-1", testPlan);
+
+        Assert.EndsWith("LABEL-1.pdf", labels.PrintLabelURL);
+        Assert.NotEmpty(labels.PrintLabelData);
+        Assert.NotEmpty(labels.ExportLabelData);
+        await Assert.ThrowsAsync<ArgumentException>(() => server.XNS.GetResultsLabelsAsync(string.Empty, testPlan));
     }
 }

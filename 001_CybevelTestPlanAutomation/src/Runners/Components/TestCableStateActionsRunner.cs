@@ -612,7 +612,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
                         // The status reports the fiber's absolute polarity position, which is the
                         // cable Offset plus the 1-based index within the cable.
                         testBlockStatusProgress.Report(new TestingPolarityFibersStatus(polarityCable.Offset + polarityFiberIndex));
-                        await rdsp.CollectOutputMappingDataAsync(polarityCable.Index, polarityFiberIndex, cancellationToken);
+                        await rdsp.CollectOutputMappingDataAsync(polarityCable.Index, polarityFiberIndex, runnerComponentsProvider.CurrentRunnerCore.InternalCancellationToken);
                         retry = false;
                     }
                     catch (Exception ex)
