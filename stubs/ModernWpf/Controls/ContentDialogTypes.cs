@@ -1,4 +1,6 @@
 // Stand-in for the ContentDialog enums and event arguments of ModernWpf.Controls in the ModernWpfUI package (not served).
+using System.ComponentModel;
+
 namespace ModernWpf.Controls
 {
     /// <summary>
@@ -33,24 +35,20 @@ namespace ModernWpf.Controls
     /// <summary>
     /// Arguments of <see cref="ContentDialog.Closing"/>: Cancel keeps the dialog open.
     /// </summary>
-    public sealed class ContentDialogClosingEventArgs : EventArgs
+    public sealed class ContentDialogClosingEventArgs : CancelEventArgs
     {
         internal ContentDialogClosingEventArgs()
         {
         }
-
-        public bool Cancel { get; set; }
     }
 
     /// <summary>
     /// Arguments of the button click events: Cancel keeps the dialog open.
     /// </summary>
-    public sealed class ContentDialogButtonClickEventArgs : EventArgs
+    public sealed class ContentDialogButtonClickEventArgs : CancelEventArgs
     {
         internal ContentDialogButtonClickEventArgs()
         {
         }
-
-        public bool Cancel { get; set; }
     }
 }

@@ -22,7 +22,7 @@ namespace Cybevel.Hardware.Devices.Simulation
         /// </summary>
         private const int VisualFaultLocatorWavelength = 650;
 
-        private protected readonly PolarityMappingSession session = new PolarityMappingSession();
+        private protected PolarityMappingSession Session { get; } = new PolarityMappingSession();
 
         /// <param name="meter">The RLM or PTM that lights the fibers.</param>
         /// <param name="serialNumber">The camera's serial number.</param>
@@ -91,24 +91,24 @@ namespace Cybevel.Hardware.Devices.Simulation
 
         public Task SetLossCompensationAsync(double lossCompensation) => Run(() => { }, CancellationToken.None);
 
-        public Task StartMappingPolarityAsync(IEnumerable<CableInformation> cables) => Run(() => session.Start(cables), CancellationToken.None);
+        public Task StartMappingPolarityAsync(IEnumerable<CableInformation> cables) => Run(() => Session.Start(cables), CancellationToken.None);
 
-        public Task EndMappingPolarityAsync() => Run(session.End, CancellationToken.None);
+        public Task EndMappingPolarityAsync() => Run(Session.End, CancellationToken.None);
 
-        public bool GetMappingInProgress() => Read(() => session.InProgress);
+        public bool GetMappingInProgress() => Read(() => Session.InProgress);
 
         public Task CollectOutputMappingDataAsync(int cableIndex, int fiberNumber, CancellationToken cancellationToken)
         {
-            return Run(() => session.Collect(Name, cableIndex, fiberNumber), cancellationToken);
+            return Run(() => Session.Collect(Name, cableIndex, fiberNumber), cancellationToken);
         }
 
         /// <remarks>The simulated mapping does not look at the expected mapping.</remarks>
         public IReadOnlyList<int?> ProcessMappingData(int cableIndex, IEnumerable<int?> expectedMapping)
         {
-            return Read(() => session.Process(Name, cableIndex, FiberMapping));
+            return Read(() => Session.Process(Name, cableIndex, FiberMapping));
         }
 
-        public void ClearOutputMappingData() => Update(session.Clear);
+        public void ClearOutputMappingData() => Update(Session.Clear);
 
         public Task<IReadOnlyList<int?>> MapPolarityAsync(int numberOfFibers, CancellationToken cancellationToken)
         {
