@@ -146,7 +146,7 @@ namespace CableAssembly
             serviceCollection.AddSingleton<ITest, Test>();
             serviceCollection.AddSingleton<ReferenceTracker>();
             serviceCollection.AddSingleton<Server>();
-            serviceCollection.AddSingleton<MS12001Database>();
+            serviceCollection.AddSingleton<Models.Legacy.MS12001Database>();
             serviceCollection.AddSingleton<TestStation>();
             serviceCollection.AddSingleton<OperationsCoordinator>();
             serviceCollection.AddSingleton<LabelsProcessor>();

@@ -40,6 +40,7 @@ namespace Cybevel.TestPlanAutomation.Converters
                 ETestBlockAction.LoadExistingResults => catalogProvider.CurrentCatalog.GetString("Load Existing Results"),
                 ETestBlockAction.SkipLoadingExistingResults => catalogProvider.CurrentCatalog.GetString("Skip Loading Existing Results"),
                 ETestBlockAction.ReferenceILOnly => catalogProvider.CurrentCatalog.GetString("Reference IL Only"),
+                ETestBlockAction.Pause => catalogProvider.CurrentCatalog.GetString("Pause"),
                 _ => throw new NotImplementedException("Unimplemented test plan action."),
             };
         }

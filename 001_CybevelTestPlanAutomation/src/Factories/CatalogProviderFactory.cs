@@ -3,12 +3,30 @@ using Cybevel.Core.Localization;
 
 namespace Cybevel.TestPlanAutomation.Factories
 {
-    internal class CatalogProviderFactory
+    public class CatalogProviderFactory
     {
         /// <summary>
-        /// Localization domain shared by every catalog this factory creates.
+        /// Localization domain shared by every catalog this factory creates for the library.
         /// </summary>
         private readonly string domain = "Cybevel.TestPlanAutomation";
+
+        /// <summary>
+        /// Culture service the catalogs of a translation domain follow; null when none was supplied.
+        /// </summary>
+        private readonly ICultureService? applicationCultureService;
+
+        public CatalogProviderFactory()
+        {
+        }
+
+        /// <summary>
+        /// A dependency injection container picks this constructor, so the catalogs of a
+        /// translation domain follow the application's culture.
+        /// </summary>
+        public CatalogProviderFactory(ICultureService cultureService)
+        {
+            applicationCultureService = cultureService;
+        }
 
         /// <summary>
         /// Uses a new CultureService when the caller supplies none.
@@ -21,6 +39,15 @@ namespace Cybevel.TestPlanAutomation.Factories
         public CatalogProvider CreateCatalogProvider(ICultureService cultureService)
         {
             return new CatalogProvider(domain, cultureService);
+        }
+
+        /// <summary>
+        /// Catalog of the given translation domain (the application's own strings). It follows
+        /// the culture service the factory was created with, or a new CultureService.
+        /// </summary>
+        public ICatalogProvider CreateCatalogProvider(string translationDomain)
+        {
+            return new CatalogProvider(translationDomain, applicationCultureService ?? new CultureService());
         }
     }
 }

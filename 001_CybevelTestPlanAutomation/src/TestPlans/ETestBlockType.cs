@@ -13,6 +13,8 @@ namespace Cybevel.TestPlanAutomation.TestPlans
         ILRL,
         Polarity,
         PolarityAndILRL,
+        /// <summary>Inspection block; the library has no inspection runner and does not read this type from a test plan.</summary>
+        Inspection,
 
         #endregion
     }

@@ -19,7 +19,7 @@ internal class MeasurementTypeToColumnHeaderConverter
     {
         // This check runs before the switch, so with the flag set both RL A and RL B headers
         // become a plain "RL" with no subscript, while RL total keeps its subscript.
-        if (suppressRLSubscript && (value == EMeasurementType.ReturnLossA || value == EMeasurementType.ReturnLossB))
+        if (suppressRLSubscript && (value == EMeasurementType.RLa || value == EMeasurementType.RLb))
         {
             return new("RL", "", "(dB)");
         }
@@ -28,11 +28,11 @@ internal class MeasurementTypeToColumnHeaderConverter
         // case here or the call throws.
         return value switch
         {
-            EMeasurementType.InsertionLoss => new ColumnHeader("IL", "", "(dB)"),
+            EMeasurementType.IL => new ColumnHeader("IL", "", "(dB)"),
             EMeasurementType.Length => new ColumnHeader("Length", "", "(m)"),
-            EMeasurementType.ReturnLossA => new ColumnHeader("RL", "a", "(dB)"),
-            EMeasurementType.ReturnLossB => new ColumnHeader("RL", "b", "(dB)"),
-            EMeasurementType.ReturnLossTotal => new ColumnHeader("RL", "total", "(dB)"),
+            EMeasurementType.RLa => new ColumnHeader("RL", "a", "(dB)"),
+            EMeasurementType.RLb => new ColumnHeader("RL", "b", "(dB)"),
+            EMeasurementType.RLtotal => new ColumnHeader("RL", "total", "(dB)"),
             EMeasurementType.PolarityLength => new ColumnHeader("Length", "", "(m)"),
             _ => throw new NotImplementedException(),
         };

@@ -19,11 +19,11 @@ namespace CableAssembly.Converters
             // ArgumentException.
             return measurementType switch
             {
-                EMeasurementType.InsertionLoss => "IL",
+                EMeasurementType.IL => "IL",
                 EMeasurementType.Length => "RL",
-                EMeasurementType.ReturnLossA => "RLa",
-                EMeasurementType.ReturnLossB => "RLb",
-                EMeasurementType.ReturnLossTotal => "RLtotal",
+                EMeasurementType.RLa => "RLa",
+                EMeasurementType.RLb => "RLb",
+                EMeasurementType.RLtotal => "RLtotal",
                 EMeasurementType.PolarityLength => "Length",
                 _ => throw new ArgumentException("Unsupported measurement type."),
             };

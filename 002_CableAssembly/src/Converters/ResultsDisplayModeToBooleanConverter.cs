@@ -36,8 +36,8 @@ namespace CableAssembly.Converters
             // Adding a new display mode needs a case here or conversion throws.
             return mode switch
             {
-                EResultsDisplayMode.FullResults => FullResultsModeValue,
-                EResultsDisplayMode.PassFailResults => PassFailResultsModeValue,
+                EResultsDisplayMode.Full => FullResultsModeValue,
+                EResultsDisplayMode.PassFailOnly => PassFailResultsModeValue,
                 _ => throw new NotImplementedException(),
             };
         }

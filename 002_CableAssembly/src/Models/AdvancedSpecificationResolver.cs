@@ -94,20 +94,20 @@ namespace CableAssembly.Models
                     int wavelength = WavelengthHelper.GetWavelengthByIndex(testBlock, wavelengthIndex);
 
                     //This SharedSpecification is designating wavelength Index 0 (the shortest wavelength) to be the measured value in order to have multiple measurement types
-                    if (measurementType == EMeasurementType.DUTLength && wavelength != fiber.Wavelengths.First())
+                    if (measurementType == EMeasurementType.Length && wavelength != fiber.Wavelengths.First())
                     {
                         continue;
                     }
 
                     switch (measurementType)
                     {
-                        case EMeasurementType.EVOA:
-                            // EVOA readings fall in [0, 0.15).
+                        case EMeasurementType.IL:
+                            // IL readings fall in [0, 0.15).
                             returnValue.Add(new SimulatedReadingResult(fiber, measurementType, wavelength, this.randomNumberGenerator.NextDouble() * 0.15));
                             break;
-                        case EMeasurementType.UnifiedPDL:
-                        case EMeasurementType.WavelengthSweep:
-                        case EMeasurementType.Wlor:
+                        case EMeasurementType.RLa:
+                        case EMeasurementType.RLb:
+                        case EMeasurementType.RLtotal:
                             // These types get readings in [55, 75): for example, NextDouble 0.5
                             // gives 55 + 10 = 65.
                             returnValue.Add(new SimulatedReadingResult(fiber, measurementType, wavelength, 55 + (this.randomNumberGenerator.NextDouble() * 20.0)));
@@ -122,7 +122,7 @@ namespace CableAssembly.Models
             {
                 // A DUTLength reading is added when the procedure shows DUT length or the IL
                 // compensation uses a user-entered length. It uses the wavelength at index 0.
-                returnValue.Add(new SimulatedReadingResult(fiber, EMeasurementType.DUTLength, WavelengthHelper.GetWavelengthByIndex(testBlock, 0), 2.95 + (randomNumberGenerator.NextDouble() * 0.10))); // A simulated DUTLength that is between 2.95 and 3.05
+                returnValue.Add(new SimulatedReadingResult(fiber, EMeasurementType.Length, WavelengthHelper.GetWavelengthByIndex(testBlock, 0), 2.95 + (randomNumberGenerator.NextDouble() * 0.10))); // A simulated DUTLength that is between 2.95 and 3.05
             }
 
             return returnValue;

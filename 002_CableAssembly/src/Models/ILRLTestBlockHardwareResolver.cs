@@ -120,8 +120,8 @@ namespace CableAssembly.Models
             if(rlms.Count() == 0)
             {
                 string details1 = catalogProvider.CurrentCatalog.GetString("The station cannot run the test block.");
-                string details2 = catalogProvider.CurrentCatalog.GetString("The station does not have any IL/RL meters.");
-                return new CanStationRunTestBlockDetails(false, details1, new List<string>() { details2 }, new List<CanDeviceRunTestBlockDetails>());
+                string subDetail = catalogProvider.CurrentCatalog.GetString("The station does not have any IL/RL meters.");
+                return new CanStationRunTestBlockDetails(false, details1, new List<string>() { subDetail }, new List<CanDeviceRunTestBlockDetails>());
             }
 
             // This query is lazy; it is evaluated once by Any and again by ToList, so each meter

@@ -201,7 +201,7 @@ namespace CableAssembly.Models
         private bool RDPHasCorrectFiberType(IRDP rdp, TestBlock testBlock)
         {
             var rlm = rdp.Subdevices[0] as IRLM;
-            return rlm == null || ((testBlock.CableCoreSize == ECableCoreSize.OS2 && rlm.Fiber.FiberType == EFiberType.SingleModeFiber) ||
+            return rlm == null || ((testBlock.CableCoreSize == ECableCoreSize.SingleMode && rlm.Fiber.FiberType == EFiberType.SingleModeFiber) ||
                 rlm.Fiber.FiberType == EFiberType.SingleModeAPCFiber);
         }
 

@@ -14,8 +14,8 @@ namespace CableAssembly.Models
         public SimulatedReadingResult(Cybevel.TestPlanAutomation.TestPlans.TestElements.Structured.Fiber fiber, EMeasurementType measurementType, int wavelength, double value)
         {
             Fiber = fiber.Name;
-            // The mode is always EVOA, whatever the measurement type.
-            MeasurementMode = EMeasurementMode.EVOA;
+            // The mode is always Measurement, whatever the measurement type.
+            MeasurementMode = EMeasurementMode.Measurement;
             MeasurementType = measurementType;
             Wavelength = wavelength;
             Reading = ReadingValue.FromDouble(value);

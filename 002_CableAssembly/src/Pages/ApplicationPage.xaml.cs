@@ -6,8 +6,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using Cybevel.Core.Presentation;
 using Cybevel.Core.Security;
-using Cybevel.TestPlanAutomation.Database.Security;
-using Cybevel.TestPlanAutomation.UI.Dialogs;
 using CableAssembly.Passwords;
 
 namespace CableAssembly.Pages

@@ -1,7 +1,5 @@
 using Cybevel.Core.Presentation;
 using Cybevel.Core.WPF.Converters;
-using Cybevel.TestPlanAutomation.Database.Results;
-using Cybevel.TestPlanAutomation.Results.Controls;
 using System.Windows;
 using System.Windows.Controls;
 

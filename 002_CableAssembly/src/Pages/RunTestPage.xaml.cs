@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Cybevel.Core.Presentation;
-using Cybevel.TestPlanAutomation.Results.Controls;
 using System.Linq;
 using System.Windows.Data;
 using Cybevel.TestPlanAutomation.TestPlans.Results;
@@ -10,7 +9,6 @@ using System;
 using CableAssembly.Views;
 using CableAssembly.Results;
 using CableAssembly.ViewModels;
-using Cybevel.TestPlanAutomation.Database.Dispositions;
 
 namespace CableAssembly.Pages
 {

@@ -10,23 +10,15 @@ using Cybevel.Core.WPF.Controls;
 
 using Cybevel.TestPlanAutomation.TestPlans;
 using Cybevel.TestPlanAutomation.TestPlans.TestElements.Structured;
-using Cybevel.TestPlanAutomation.UI.TestPlans;
 
 using Microsoft.Extensions.DependencyInjection;
 
-using static Cybevel.TestPlanAutomation.Security.CommonAccessRoles;
-using Cybevel.TestPlanAutomation.Models;
-using Cable_Assembly.Models.WLS;
 using Cybevel.Hardware.Devices.Hardware;
 using Cybevel.Hardware.Services.Singletons;
 using Cybevel.Hardware.Devices.General;
 using Cybevel.TestPlanAutomation.TestPlans.Results;
 using Cybevel.Core.Presentation.Behaviors;
-using Cybevel.TestPlanAutomation.TestPlans.Schemes;
-using Cybevel.TestPlanAutomation.Security.AccountManagement.Services;
 using Cybevel.TestPlanAutomation.TestPlans.TestElements;
-using Cybevel.TestPlanAutomation.UI.TestPlans.Results;
-using CableAssembly.Hardware;
 
 namespace CableAssembly.Pages
 {

@@ -17,7 +17,7 @@ class PolarityResultsBuilder
         var entries = new List<PolarityResultEntry>();
 
         // Only the two block types that include a polarity step are accepted; any other throws.
-        if (testBlock.Type != ETestBlockType.Polarity && testBlock.Type != ETestBlockType.PreTestFiberWithPolarity)
+        if (testBlock.Type != ETestBlockType.Polarity && testBlock.Type != ETestBlockType.PolarityAndILRL)
         {
             throw new ArgumentException("Test block is not a polarity test block.");
         }

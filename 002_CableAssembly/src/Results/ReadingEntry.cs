@@ -133,9 +133,9 @@ class ReadingEntry : INotifyPropertyChanged
                 };
             // These types and Length always use one decimal whatever the resolution.
             case EMeasurementType.RL:
-            case EMeasurementType.AvgIL:
-            case EMeasurementType.MaxIL:
-            case EMeasurementType.PDL:
+            case EMeasurementType.RLa:
+            case EMeasurementType.RLb:
+            case EMeasurementType.RLtotal:
                 return "F1";
             case EMeasurementType.Length:
                 return "F1";

@@ -34,14 +34,14 @@ class RealTimeBuilder
                 mainTestProcedure.RealTimeDisplaySettings.Measurements.Select(
                     measurement => new RealTimeMeasurementEntry(measurement, ilResolution)))).ToList();
 
-        // Length is only added when a power-based measurement is shown, and then once per
+        // Length is only added when an RL-side measurement is shown, and then once per
         // wavelength.
         if (mainTestProcedure.ShowDUTLength)
         {
             bool containsPowerBasedMeasurement =
                 mainTestProcedure.RealTimeDisplaySettings.Measurements.Any(measurement =>
-                    measurement == EMeasurementType.AvgIL || measurement == EMeasurementType.MaxIL ||
-                    measurement == EMeasurementType.PDL);
+                    measurement == EMeasurementType.RLa || measurement == EMeasurementType.RLb ||
+                    measurement == EMeasurementType.RLtotal);
             if (containsPowerBasedMeasurement)
             {
                 foreach (RealTimeWavelengthEntry wavelengthEntry in realTimeEntries)
@@ -62,7 +62,7 @@ class RealTimeBuilder
     public List<FiberReadingsEntry> BuildPreTestFiberRealTimeEntry(TestBlock testBlock)
     {
         EResolution ilResolution = testBlock.ParentTestPlan.WizardData.Equipment.ILResolution;
-        if (testBlock.Type != ETestBlockType.PreTestFiber && testBlock.Type != ETestBlockType.PreTestFiberWithPolarity)
+        if (testBlock.Type != ETestBlockType.ILRL && testBlock.Type != ETestBlockType.PolarityAndILRL)
         {
             throw new System.ArgumentException("Test block is not a measurement test block.");
         }

@@ -20,7 +20,7 @@ class ResultsBuilder
     {
         EResolution ilResolution = testBlock.ParentTestPlan.WizardData.Equipment.ILResolution;
         
-        if (testBlock.Type != ETestBlockType.PreTestFiber && testBlock.Type != ETestBlockType.PreTestFiberWithPolarity)
+        if (testBlock.Type != ETestBlockType.ILRL && testBlock.Type != ETestBlockType.PolarityAndILRL)
         {
             throw new System.ArgumentException("Test block is not a measurement test block.");
         }

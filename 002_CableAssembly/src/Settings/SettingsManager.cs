@@ -444,8 +444,8 @@ namespace CableAssembly.Settings
                 return;
             }
 
-            // Any exporter other than Primary is saved as the second export location.
-            if (message.Exporter == EExporter.Primary)
+            // Any exporter other than the first is saved as the second export location.
+            if (message.Exporter == ViewModels.EExporter.First)
             {
                 if (message.NewExporter is null)
                 {

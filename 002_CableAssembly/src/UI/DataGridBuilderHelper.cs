@@ -54,12 +54,12 @@ namespace CableAssembly.UI
 
         private bool DetermineSuppressRLSubscripts(IEnumerable<EMeasurementType> measurementTypes)
         {
-            // For XMD, SRL measurement does not have any primary or secondary channel.
-            if (measurementTypes.Contains(EMeasurementType.SRL))
+            // A plain RL measurement does not have any A or B side.
+            if (measurementTypes.Contains(EMeasurementType.RL))
                 return false;
 
-            // If both primary and secondary are selected then the subscripts are kept.
-            if (measurementTypes.Contains(EMeasurementType.RLp) && measurementTypes.Contains(EMeasurementType.RLs))
+            // If both RLa and RLb are selected then the subscripts are kept.
+            if (measurementTypes.Contains(EMeasurementType.RLa) && measurementTypes.Contains(EMeasurementType.RLb))
                 return false;
 
             // For other cases, we don't need the subscripts in the header.

@@ -10,7 +10,7 @@ namespace CableAssembly.ViewModels
     /// Wraps one theme choice so a list can show its name in the current language; Text is
     /// re-raised whenever the catalog changes.
     /// </summary>
-    internal class ApplicationThemeViewModel : ViewModelBase, IObserver<NGettext.ICatalog>
+    internal class ApplicationThemeViewModel : ViewModelBase, Cybevel.Core.IObserver<NGettext.ICatalog>
     {
         private readonly ICatalogProvider catalogProvider;
         private EApplicationTheme applicationTheme;

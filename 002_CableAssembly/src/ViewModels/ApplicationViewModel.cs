@@ -18,7 +18,7 @@ namespace CableAssembly.ViewModels
     /// Shell view model that holds the main and footer menus, tracks the selected page and shows
     /// the login/logout text and hardware warnings.
     /// </summary>
-    internal class ApplicationViewModel : ViewModelBase, IObserver<NGettext.ICatalog>
+    internal class ApplicationViewModel : ViewModelBase, Cybevel.Core.IObserver<NGettext.ICatalog>
     {
         private readonly IDialogService dialogService;
         private readonly INavigationService navigationService;

@@ -9,7 +9,7 @@ namespace CableAssembly.ViewModels
     /// <summary>
     /// Wraps one database authentication mode so a list can show its translated label.
     /// </summary>
-    internal class AuthenticationModeViewModel : ViewModelBase, IObserver<NGettext.ICatalog>
+    internal class AuthenticationModeViewModel : ViewModelBase, Cybevel.Core.IObserver<NGettext.ICatalog>
     {
         private readonly ICatalogProvider catalogProvider;
         private EAuthenticationMode authenticationMode;

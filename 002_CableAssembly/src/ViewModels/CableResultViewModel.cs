@@ -11,7 +11,7 @@ namespace CableAssembly.ViewModels
     /// One per cable result; DisplayText holds the "Retry Cable" label and is rebuilt on each
     /// catalog change.
     /// </summary>
-    internal class CableResultViewModel : ViewModelBase, IObserver<NGettext.ICatalog>
+    internal class CableResultViewModel : ViewModelBase, Cybevel.Core.IObserver<NGettext.ICatalog>
     {
         private readonly CableResult result;
         private readonly CableNameFormatter cableNameFormatter;

@@ -14,7 +14,7 @@ namespace CableAssembly.ViewModels
     /// <summary>
     /// Exposes the selectable cultures and keeps the selection in step with the culture service.
     /// </summary>
-    internal class CulturesViewModel : ViewModelBase, IObserver<CultureInfo>
+    internal class CulturesViewModel : ViewModelBase, Cybevel.Core.IObserver<CultureInfo>
     {
         private readonly ICultureService cultureService;
         private IReadOnlyList<CultureInfo> cultures;

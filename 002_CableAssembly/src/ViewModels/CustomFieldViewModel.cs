@@ -96,8 +96,8 @@ namespace CableAssembly.ViewModels
 
         public void HandleMeasurementModeChangedMessage(MeasurementModeChangedMessage message)
         {
-            // Validation stays on only in Strict mode; every other mode clears the error.
-            validationRequired = message.NewMeasurementMode == EMeasurementMode.Strict;
+            // Validation stays on only in Measurement mode; every other mode clears the error.
+            validationRequired = message.NewMeasurementMode == EMeasurementMode.Measurement;
             ValidateValue();
         }
     }

@@ -18,7 +18,7 @@ namespace CableAssembly.ViewModels
     /// messages only set flags, and the finish message turns those flags into a single outcome and
     /// status text.
     /// </summary>
-    internal class LabelsViewModel : ViewModelBase, IObserver<NGettext.ICatalog>
+    internal class LabelsViewModel : ViewModelBase, Cybevel.Core.IObserver<NGettext.ICatalog>
     {
         private bool isProcessing;
         private bool hasPrintLabel;

@@ -10,7 +10,7 @@ namespace CableAssembly.ViewModels
     /// Base for menu pages whose visibility depends on access rights; the displayed Name is raised
     /// again whenever the catalog changes.
     /// </summary>
-    internal abstract class MenuViewModelBase : ViewModelBase, IObserver<NGettext.ICatalog>
+    internal abstract class MenuViewModelBase : ViewModelBase, Cybevel.Core.IObserver<NGettext.ICatalog>
     {
         private bool userHasAccess;
 

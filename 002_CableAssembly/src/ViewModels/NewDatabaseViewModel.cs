@@ -21,7 +21,7 @@ namespace CableAssembly.ViewModels
     /// </summary>
     internal class NewDatabaseViewModel : ViewModelBase
     {
-        private readonly MS12001Database database;
+        private readonly Models.Legacy.MS12001Database database;
         private string server;
         private string databaseName;
         private string userID;
@@ -36,7 +36,7 @@ namespace CableAssembly.ViewModels
         private readonly ILogger<NewDatabaseViewModel> logger;
         private readonly ILoggingService loggingService;
 
-        public NewDatabaseViewModel(MS12001Database database, PasswordSourceManager passwordSourceManager, DatabasePasswordTag databasePasswordTag, ICatalogProvider catalogProvider, IDialogService dialogService, ILoggingService loggingService, ILogger<NewDatabaseViewModel> logger)
+        public NewDatabaseViewModel(Models.Legacy.MS12001Database database, PasswordSourceManager passwordSourceManager, DatabasePasswordTag databasePasswordTag, ICatalogProvider catalogProvider, IDialogService dialogService, ILoggingService loggingService, ILogger<NewDatabaseViewModel> logger)
         {
             this.passwordSourceManager = passwordSourceManager;
             this.databasePasswordTag = databasePasswordTag;
@@ -50,8 +50,8 @@ namespace CableAssembly.ViewModels
             Server = string.Empty;
             AuthenticationModes = new List<AuthenticationModeViewModel>
             {
-                new(EAuthenticationMode.Windows, catalogProvider),
-                new(EAuthenticationMode.SQLServer, catalogProvider)
+                new(EAuthenticationMode.WindowsAuthentication, catalogProvider),
+                new(EAuthenticationMode.SQLServerAuthentication, catalogProvider)
             };
             // Windows authentication is the default choice.
             SelectedAuthenticationMode = AuthenticationModes[0];
@@ -97,7 +97,7 @@ namespace CableAssembly.ViewModels
 
         public bool IsSQLServerAuthentication
         {
-            get { return SelectedAuthenticationMode!.AuthenticationMode == EAuthenticationMode.SQLServer; }
+            get { return SelectedAuthenticationMode!.AuthenticationMode == EAuthenticationMode.SQLServerAuthentication; }
         }
 
 

@@ -75,9 +75,9 @@ internal class PreTestRealTimeViewModel : RealTimeViewModelBase, IActivateableTe
     }
     private void HandleNewRealTimeResultMessage(NewRealTimeResultMessage message)
     {
-        // Only the first fiber entry is updated. Polarity fiber readings match on type alone,
+        // Only the first fiber entry is updated. Length readings match on type alone,
         // other types also need the same wavelength; First throws when nothing matches.
-        var result = RealTimeData.First().Readings.First(readingEntry => (message.Result.MeasurementType == EMeasurementType.PolarityFiber || readingEntry.Wavelength == message.Result.Wavelength) && readingEntry.MeasurementType == message.Result.MeasurementType);
+        var result = RealTimeData.First().Readings.First(readingEntry => (message.Result.MeasurementType == EMeasurementType.Length || readingEntry.Wavelength == message.Result.Wavelength) && readingEntry.MeasurementType == message.Result.MeasurementType);
         result.SetReading(message.Result.Reading);
     }
 }

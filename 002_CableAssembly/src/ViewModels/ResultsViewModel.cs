@@ -296,11 +296,11 @@ internal class ResultsViewModel : ViewModelBase, IResultsViewModel, IActivateabl
                 break;
         }
 
-        // Power results match on measurement type alone and ignore wavelength, so the first Power
+        // Length results match on measurement type alone and ignore wavelength, so the first Length
         // entry of the fiber takes the reading; other types need both type and wavelength to
         // match.
         var testResult = fiber.TestResults.First(testResult => testResult.MeasurementType == message.Result.MeasurementType
-                && (testResult.Wavelength == message.Result.Wavelength || message.Result.MeasurementType == EMeasurementType.Power));
+                && (testResult.Wavelength == message.Result.Wavelength || message.Result.MeasurementType == EMeasurementType.Length));
         testResult.SetReading(message.Result.Reading);
         testResult.Passed = message.Result.Passed;
         testResult.AdvancedSpecificationsPassed = message.Result.AdvancedSpecificationsPassed;

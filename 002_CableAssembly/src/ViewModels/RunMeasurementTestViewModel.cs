@@ -24,7 +24,7 @@ using Cybevel.TestPlanAutomation.TestPlans.Wizard;
 
 namespace CableAssembly.ViewModels
 {
-    internal class RunMeasurementTestViewModel : ViewModelBase, IRunTestViewModel, IObserver<ICatalog>, IPolaritySummariesViewModel, IObserver<bool?>
+    internal class RunMeasurementTestViewModel : ViewModelBase, IRunTestViewModel, IActivateableTestViewModel, ITestStateViewModelWithRealTime, Cybevel.Core.IObserver<ICatalog>, IPolaritySummariesViewModel, Cybevel.Core.IObserver<bool?>
     {
         #region Fields
         private readonly ITest test;
@@ -92,7 +92,7 @@ namespace CableAssembly.ViewModels
             this.cableResultViewModelFactory = cableResultViewModelFactory;
             this.testStateDelegate = new TestStateDelegate(this);
             this.catalogProvider = catalogProvider;
-            ((IObservable<ICatalog>)this.catalogProvider).WeakSubscribe((IObserver<ICatalog>)this);
+            ((Cybevel.Core.IObservable<ICatalog>)this.catalogProvider).WeakSubscribe((Cybevel.Core.IObserver<ICatalog>)this);
             Update(this.catalogProvider.CurrentCatalog);
             this.dialogService = dialogService;
             this.promptingService = promptingService;
@@ -128,26 +128,26 @@ namespace CableAssembly.ViewModels
 
         /// <summary>
         /// Polarity is shown only for composite blocks whose assembly runs polarity either first or
-        /// after all IL/RL.
+        /// with the IL/RL.
         /// </summary>
-        public bool ShowPolarity => ((test.TestPlan.WizardData.Assembly.PolaritySequence == EPolaritySequence.PolarityAtStart) ||
-                                     (test.TestPlan.WizardData.Assembly.PolaritySequence == EPolaritySequence.PolarityAfterAllILRL))
+        public bool ShowPolarity => ((test.TestPlan.WizardData.Assembly.PolaritySequence == EPolaritySequence.BeforeILRL) ||
+                                     (test.TestPlan.WizardData.Assembly.PolaritySequence == EPolaritySequence.WithILRL))
                                      && test.TestBlock is CompositeTestBlock;
 
-        public bool ShowRetryPolarityOption => (test.TestPlan.WizardData.Assembly.PolaritySequence == EPolaritySequence.PolarityAtStart)
+        public bool ShowRetryPolarityOption => (test.TestPlan.WizardData.Assembly.PolaritySequence == EPolaritySequence.BeforeILRL)
                                                 && test.TestBlock is CompositeTestBlock;
 
-        public bool ShowPolaritySummary => (test.TestPlan.WizardData.Assembly.PolaritySequence == EPolaritySequence.PolarityAfterAllILRL)
+        public bool ShowPolaritySummary => (test.TestPlan.WizardData.Assembly.PolaritySequence == EPolaritySequence.WithILRL)
                                             && test.TestBlock is CompositeTestBlock;
 
         /// <summary>
         /// Pre-test real time applies to DUT blocks, or to composite blocks that run polarity with
-        /// IL/RL or use an IRDSP device, and never when the display mode is None.
+        /// IL/RL or use an IRDSP device, and never when the display mode is Disabled.
         /// </summary>
-        public bool ShowPreTestRealTime => (test.TestBlock.Type == ETestBlockType.Dut || 
-                                          (test.TestBlock.Type == ETestBlockType.Composite &&
+        public bool ShowPreTestRealTime => (test.TestBlock.Type == ETestBlockType.ILRL || 
+                                          (test.TestBlock.Type == ETestBlockType.PolarityAndILRL &&
                                           (test.TestBlock.TestPlanPolarityWithILRL || test.Device is IRDSP))) &&
-                                          test.TestBlock.RealTimeDisplayMode != ERealTimeDisplayMode.None;
+                                          test.TestBlock.RealTimeDisplayMode != ERealTimeDisplayMode.Disabled;
 
         public bool ShowRetryFailedOption
         {
@@ -296,7 +296,7 @@ namespace CableAssembly.ViewModels
                 string messageAllMeasurementsPassed;
                 string messageTestPlanPassed;
                 bool allResultsPassed;
-                if (test.TestBlock.Type == ETestBlockType.Dut)
+                if (test.TestBlock.Type == ETestBlockType.ILRL)
                 {
                     messageAllMeasurementsPassed = catalogProvider.CurrentCatalog.GetString("All measurement results for the current test block already passed. Are you sure you want to run the full test again?");
                     messageTestPlanPassed = catalogProvider.CurrentCatalog.GetString("Are you sure you want to run the full test again?");
@@ -350,7 +350,7 @@ namespace CableAssembly.ViewModels
 
                     string confirmationMessage;
                     string startMeasurementText;
-                    if (test.TestBlock.Type == ETestBlockType.Dut)
+                    if (test.TestBlock.Type == ETestBlockType.ILRL)
                     {
                         confirmationMessage = catalogProvider.CurrentCatalog.GetString("Are you sure you want to run all failed fibers again?");
                         startMeasurementText = catalogProvider.CurrentCatalog.GetString("Start IL/RL");
@@ -358,7 +358,7 @@ namespace CableAssembly.ViewModels
                     else
                     {
                         confirmationMessage = catalogProvider.CurrentCatalog.GetString("Are you sure you want to run any failed fibers and/or failed polarity again?");
-                        if (test.TestBlock.Type == ETestBlockType.Composite && test.TestBlock.TestPlanPolarityWithILRL)
+                        if (test.TestBlock.Type == ETestBlockType.PolarityAndILRL && test.TestBlock.TestPlanPolarityWithILRL)
                         {
                             startMeasurementText = catalogProvider.CurrentCatalog.GetString("Start");
                         }
@@ -473,7 +473,7 @@ namespace CableAssembly.ViewModels
             TestDisplayState = ETestDisplayState.Reference;
             await Results.ActivateAsync(testBlock);
             await PreTestRealTime.ActivateAsync(testBlock);
-            if (testBlock.Type == ETestBlockType.Composite)
+            if (testBlock.Type == ETestBlockType.PolarityAndILRL)
             {
                 // Polarity results exist only for composite blocks.
                 await PolarityResults.ActivateAsync(testBlock);
@@ -568,7 +568,7 @@ namespace CableAssembly.ViewModels
         {
             if (RealTimeIsActive)
             {
-                test.PerformAction(new TestBlockAction(ETestBlockAction.StopRealTime));
+                test.PerformAction(new TestBlockAction(ETestBlockAction.End));
                 while (RealTimeIsActive)
                 {
                     await Task.Delay(25);
@@ -653,8 +653,8 @@ namespace CableAssembly.ViewModels
                 StartText = catalogProvider.CurrentCatalog.GetString("Start");
                 return;
             }
-            if (test.TestPlan.WizardData.Assembly.PolaritySequence == EPolaritySequence.PolarityAtStart &&
-                test.TestBlock.Type == ETestBlockType.Composite &&
+            if (test.TestPlan.WizardData.Assembly.PolaritySequence == EPolaritySequence.BeforeILRL &&
+                test.TestBlock.Type == ETestBlockType.PolarityAndILRL &&
                 MeasurementMode == EMeasurementMode.Measurement)
             {
                 StartText = catalogProvider.CurrentCatalog.GetString("Start Polarity");
@@ -663,7 +663,7 @@ namespace CableAssembly.ViewModels
             {
                 StartText = catalogProvider.CurrentCatalog.GetString("Start Reference");
             }
-            else if (test.TestBlock.Type == ETestBlockType.Dut &&
+            else if (test.TestBlock.Type == ETestBlockType.ILRL &&
                      MeasurementMode == EMeasurementMode.Measurement)
             {
                 StartText = catalogProvider.CurrentCatalog.GetString("Start IL/RL");
@@ -685,7 +685,7 @@ namespace CableAssembly.ViewModels
             }
             else
             {
-                RequiresUserInputLength = test.TestPlan.WizardData.Equipment.MTJ1Mode == EMTJMode.DisplayCableLength;
+                RequiresUserInputLength = test.TestPlan.WizardData.Equipment.MTJ1Mode == EMTJMode.UserInput;
             }
         }
 
@@ -709,8 +709,8 @@ namespace CableAssembly.ViewModels
             // summaries are not shown.
             if (status is IFinishedStatusWithCableResults finishedStatusWithCableResults &&
                 (finishedStatusWithCableResults.CableResults.Count > 1 ||
-                 test.TestPlan.WizardData.Assembly.PolaritySequence == EPolaritySequence.PolarityAtStart &&
-                 test.TestBlock.Type == ETestBlockType.Composite))
+                 test.TestPlan.WizardData.Assembly.PolaritySequence == EPolaritySequence.BeforeILRL &&
+                 test.TestBlock.Type == ETestBlockType.PolarityAndILRL))
             {
                 CableSummaries = finishedStatusWithCableResults.CableResults.Select(cableResult =>
                     cableResultViewModelFactory.CreateCableResultViewModel(cableResult)).ToList();

@@ -6,7 +6,6 @@ using CableAssembly.Messages;
 using CableAssembly.Messages.Status;
 using CableAssembly.Models.Testing;
 using CableAssembly.Services;
-using CableAssembly.UserConfig;
 using CableAssembly.ViewModels.Factories;
 using CableAssembly.ViewModels.Test_State;
 using CommunityToolkit.Mvvm.Input;
@@ -138,7 +137,7 @@ namespace CableAssembly.ViewModels
         /// <summary>
         /// This mode is broadcast when the view model is activated.
         /// </summary>
-        public EMeasurementMode MeasurementMode => EMeasurementMode.IL;
+        public EMeasurementMode MeasurementMode => EMeasurementMode.Measurement;
 
         public bool TestIsFinishing
         {

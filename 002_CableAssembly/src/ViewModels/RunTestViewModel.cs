@@ -360,7 +360,7 @@ namespace CableAssembly.ViewModels
                             // HandleSavePartialResultsStatusMessage asks the operator instead of
                             // saving automatically; HandleTestAbortedStatusMessage clears it.
                             emergencyAbort = true;
-                            this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.PerformCleanup));
+                            this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.Abort));
                         },
                         () => { return true; });
                 }
@@ -386,7 +386,7 @@ namespace CableAssembly.ViewModels
                             this.GoingToNextDUT = true;
                             try
                             {
-                                this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.NextDUT));
+                                this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.End));
                                 this.NextDUT();
                             }
                             catch { } // Ignore any exceptions that occur
@@ -788,7 +788,7 @@ namespace CableAssembly.ViewModels
             // replaced while it is still finishing.
             if (this.IsRunningTestBlock)
             {
-                this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.NextDUT));
+                this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.End));
 
                 while (this.TestIsFinishing)
                 {
@@ -824,8 +824,8 @@ namespace CableAssembly.ViewModels
                 // listed here leaves the previous Test in place.
                 switch (message.NewTestBlock.Type)
                 {
-                    case ETestBlockType.Measurement:
-                    case ETestBlockType.Composite:
+                    case ETestBlockType.ILRL:
+                    case ETestBlockType.PolarityAndILRL:
                         await this.SetTestAsync(this.runMeasurementTestViewModel);
                         break;
                     case ETestBlockType.Polarity:
@@ -1094,7 +1094,7 @@ namespace CableAssembly.ViewModels
             // the operator.
             if (!this.referenceTracker.HasTrackedReference)
             {
-                this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.ConfigureReference));
+                this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.Continue));
                 return;
             }
 
@@ -1135,7 +1135,7 @@ namespace CableAssembly.ViewModels
                 // settled state when it is checked below.
                 if (this.TestIsFinishing)
                 {
-                    this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.NextDUT));
+                    this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.End));
                     this.NextDUT();
 
                     while (this.TestIsFinishing)
@@ -1352,7 +1352,7 @@ namespace CableAssembly.ViewModels
             // The warning applies only to a composite block that measures polarity with IL/RL and
             // has retry of failed channels on its first procedure; it is only a warning and does
             // not change the action.
-            if (message.Action.Action == ETestBlockAction.RetestFailedFibers && this.internalTest.TestBlock is CompositeTestBlock &&
+            if (message.Action.Action == ETestBlockAction.RetryFailed && this.internalTest.TestBlock is CompositeTestBlock &&
                 this.internalTest.TestBlock.TestPlanPolarityWithILRL && this.internalTest.TestBlock.Specification.Procedures[0].RetryFailedChannels)
             {
                 // Show a warning notification
@@ -1372,7 +1372,7 @@ namespace CableAssembly.ViewModels
             // chooses between saving and cleanup.
             if (!this.emergencyAbort)
             {
-                this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.SaveResults));
+                this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.SavePartialResults));
             }
             else
             {
@@ -1386,11 +1386,11 @@ namespace CableAssembly.ViewModels
                 // nothing is performed.
                 switch (message.Status.AvailableActions[selectedIndex])
                 {
-                    case ETestBlockAction.SaveResults:
-                        this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.SaveResults));
+                    case ETestBlockAction.SavePartialResults:
+                        this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.SavePartialResults));
                         break;
-                    case ETestBlockAction.PerformCleanup:
-                        this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.PerformCleanup));
+                    case ETestBlockAction.Abort:
+                        this.internalTest.PerformAction(new TestBlockAction(ETestBlockAction.Abort));
                         break;
                     default:
                         this.logger.LogError("Unexpected action {Action} in SavePartialResultsStatusMessage", message.Status.AvailableActions[selectedIndex]);

@@ -75,7 +75,7 @@ internal class StationSelectionViewModel
         {
             // SelectedStation must be set first; it is filled in only when a stations-updated
             // message arrives.
-            await testStation.SetStationAsync(SelectedStation.Station);
+            await testStation.SetStationAsync((ICableAssemblyStation)SelectedStation.Station);
             // Devices that fail to initialize only trigger a warning; the station stays selected.
             if (testStation.Station.Devices.Any(device => !device.IsInitialized))
             {

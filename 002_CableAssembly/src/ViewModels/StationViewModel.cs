@@ -1,7 +1,6 @@
 using CableAssembly.Messages;
 using CableAssembly.Models.Stations;
 using CableAssembly.ViewModels.Devices;
-using CableAssembly.ViewModels.Validations;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using Cybevel.Core.Localization;

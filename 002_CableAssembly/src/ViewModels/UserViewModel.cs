@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using System.Security;
 using System.Text;
-using CableAssembly.Configuration;
 using CableAssembly.Models.Servers;
 using CableAssembly.Passwords;
 using Cybevel.Core;

@@ -1,4 +1,3 @@
-using SDK_TestPlanAutomation;
 using System.Windows.Controls;
 
 namespace CableAssembly.Views

@@ -51,9 +51,9 @@ namespace CableAssembly.Views
             {
                 // Each web view is bound to a Labels URL property of the view model by its
                 // property path.
-                printLabelWebView = webViewHelper.CreateWebView(printLabelWebViewHost, webEnvironment, nameof(RunMeasurementTestViewModel.Labels) + "." + nameof(LabelViewModel.PrintLabelURL));
-                exportLabelWebView = webViewHelper.CreateWebView(exportLabelWebViewHost, webEnvironment, nameof(RunMeasurementTestViewModel.Labels) + "." + nameof(LabelViewModel.ExportLabelURL));
-                secondExportLabelWebView = webViewHelper.CreateWebView(secondExportLabelWebViewHost, webEnvironment, nameof(RunMeasurementTestViewModel.Labels) + "." + nameof(LabelViewModel.SecondExportLabelURL));
+                printLabelWebView = webViewHelper.CreateWebView(printLabelWebViewHost, webEnvironment, nameof(RunMeasurementTestViewModel.Labels) + "." + nameof(LabelsViewModel.PrintLabelURL));
+                exportLabelWebView = webViewHelper.CreateWebView(exportLabelWebViewHost, webEnvironment, nameof(RunMeasurementTestViewModel.Labels) + "." + nameof(LabelsViewModel.ExportLabelURL));
+                secondExportLabelWebView = webViewHelper.CreateWebView(secondExportLabelWebViewHost, webEnvironment, nameof(RunMeasurementTestViewModel.Labels) + "." + nameof(LabelsViewModel.SecondExportLabelURL));
             }
         }
 
@@ -113,15 +113,15 @@ namespace CableAssembly.Views
         }
 
         /// <summary>
-        /// Return-loss types get a single fixed-width text column. All other types get a star-sized
+        /// RL and Length (one reading per fiber) get a single fixed-width text column. All other types get a star-sized
         /// column with one cell per wavelength.
         /// </summary>
         private DataGridColumn CreateResultColumn(SecondaryDisplayModeDataGrid datagrid, EMeasurementType measurement, IFiberReadingsEntry fiberReadingsEntry)
         {
             switch(measurement)
             {
-                case EMeasurementType.OpticalReturnLoss:
-                case EMeasurementType.SingleReturnLoss:
+                case EMeasurementType.RL:
+                case EMeasurementType.Length:
                     return CreateSingleColumn(measurement, fiberReadingsEntry);
                 default:
                     return CreateMultiColumn(datagrid, measurement, fiberReadingsEntry);
@@ -149,11 +149,11 @@ namespace CableAssembly.Views
             // it goes through Readings.
             if (fiberReadingsEntry is FiberResultsEntry)
             {
-                readingBinding = new Binding(nameof(IFiberReadingsEntry.TestResults) + "[" + readingIndex + "]." + nameof(IFiberReadingsEntry.FormattedReading));
+                readingBinding = new Binding(nameof(FiberResultsEntry.TestResults) + "[" + readingIndex + "]." + nameof(ReadingEntry.FormattedReading));
             }
             else
             {
-                readingBinding = new Binding(nameof(IFiberReadingsEntry.Readings) + "[" + readingIndex + "]." + nameof(IFiberReadingsEntry.FormattedReading));
+                readingBinding = new Binding(nameof(IFiberReadingsEntry.Readings) + "[" + readingIndex + "]." + nameof(ReadingEntry.FormattedReading));
             }
 
             resultColumn.Binding = readingBinding;

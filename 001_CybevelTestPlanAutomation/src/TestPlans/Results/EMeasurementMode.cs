@@ -16,7 +16,9 @@ namespace Cybevel.TestPlanAutomation.TestPlans.Results
         /// <summary>
         /// The measurement result is from a reference.
         /// </summary>
-        Reference
+        Reference,
+        /// <summary>A polarity-only run; the runners only run in Measurement or Reference mode.</summary>
+        PolarityOnly
 
         #endregion
     }

@@ -36,7 +36,9 @@ namespace Cybevel.TestPlanAutomation.TestPlans.Results
         /// <summary>
         /// Measured cable length.
         /// </summary>
-        Length
+        Length,
+        /// <summary>Cable length from a polarity test; the library does not measure it.</summary>
+        PolarityLength
 
         #endregion
     }

@@ -24,7 +24,9 @@ namespace Cybevel.TestPlanAutomation.TestPlans.TestBlockActions
         Abort,
         LoadExistingResults,
         SkipLoadingExistingResults,
-        ReferenceILOnly
+        ReferenceILOnly,
+        /// <summary>Pause; no runner supports it, so it is refused like any unsupported action.</summary>
+        Pause
 
         #endregion
     }

@@ -16,7 +16,7 @@ class TestAbortedStatusMessage
     {
         // A general TestBlockStatus is accepted, so this check alone limits the message to
         // TestAborted.
-        if (status.Status != EStatus.TestAborted)
+        if (status.Status != EStatus.Aborted)
         {
             throw new ArgumentException("Status is not an aborted status.");
         }

@@ -16,7 +16,7 @@ class TestingPolarityFibersStatusMessage
     {
         // Only the TestingPolarityFibers kind is accepted; any other kind throws before the status
         // is stored.
-        if (status.Status != EStatus.TestingPolarityFibers)
+        if (status.Status != EStatus.TestingPolarityFiber)
         {
             throw new ArgumentException("Status is not a testing fiber status.");
         }

@@ -102,18 +102,18 @@ namespace CableAssembly.Models.Testing {
             // sent for other stations.
             if (station.Station is LocalStation s) {
 
-                // All three conditions must hold: the labels were fetched, the DUT is live, and
-                // the finish was reported by the test assembly software.
+                // All three conditions must hold: the labels were fetched, the DUT test is complete, and
+                // the finish was reported by the test itself, not by loading existing results.
                 var createLabels = 
                     resultsLabels != null
-                    && dutTestState == EDUTTestState.DUT_IS_LIVE
-                    && message.Status.StatusSource == EFinishedStatusSource.TEST_ASSEMBLY_SOFTWARE;
+                    && dutTestState == EDUTTestState.Complete
+                    && message.Status.StatusSource == EFinishedStatusSource.Test;
 
                 if (createLabels) {
 
-                    // When the export mode is ALWAYS, a failed test still reaches the exporters.
+                    // When the export mode is All, a failed test still reaches the exporters.
                     // Printing below also requires a pass.
-                    if(message.Status.Passed || test.TestPlan.WizardData.ExportResultsMode == EExportResultsMode.ALWAYS) {
+                    if(message.Status.Passed || test.TestPlan.WizardData.ExportResultsMode == EExportResultsMode.All) {
 
                         // Printing needs a printer, print data and a passed test. A print failure
                         // is reported and does not stop the exports.

@@ -29,7 +29,7 @@ namespace CableAssembly.Models.Testing {
         /// </summary>
         public void TrackReference(TestBlock testBlock) {
 
-            if (testBlock.Type == ETestBlockType.POLARITY_TEST) {
+            if (testBlock.Type == ETestBlockType.Polarity) {
                 throw new ArgumentException("Invalid test block. Cannot track reference for polarity test block.", nameof(testBlock));
             }
 
@@ -61,7 +61,7 @@ namespace CableAssembly.Models.Testing {
 
             // If either fiber map is null, or the new block is a polarity test, the reference
             // counts as compatible without comparing paths or wavelengths.
-            if (fiberMapA == null || fiberMapB == null || testBlock.Type == ETestBlockType.POLARITY_TEST) {
+            if (fiberMapA == null || fiberMapB == null || testBlock.Type == ETestBlockType.Polarity) {
                 return true;
             }
 

@@ -49,14 +49,14 @@ namespace CableAssembly.Models.Testing {
         }
 
         /// <summary>
-        /// COMBINED_TEST counts as both polarity and measurement. The runner fields stay unset
+        /// A PolarityAndILRL block counts as both polarity and measurement. The runner fields stay unset
         /// until a server or database message has arrived. Any other block type throws
         /// NotSupportedException.
         /// </summary>
         public ITestBlockRunnerActions GetRunner(TestBlock testBlock) {
 
-            bool isPolarity = testBlock.Type == ETestBlockType.POLARITY_TEST || testBlock.Type == ETestBlockType.COMBINED_TEST;
-            bool isMeasurement = testBlock.Type == ETestBlockType.MEASUREMENT_TEST || testBlock.Type == ETestBlockType.COMBINED_TEST;
+            bool isPolarity = testBlock.Type == ETestBlockType.Polarity || testBlock.Type == ETestBlockType.PolarityAndILRL;
+            bool isMeasurement = testBlock.Type == ETestBlockType.ILRL || testBlock.Type == ETestBlockType.PolarityAndILRL;
 
             if (isPolarity && isMeasurement) {
                 // A combined block uses the RDSP runner when its plan runs polarity with IL/RL,

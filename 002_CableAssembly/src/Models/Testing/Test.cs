@@ -555,9 +555,9 @@ namespace CableAssembly.Models.Testing
         /// <exception cref="ArgumentException"/>
         private void ThrowExceptionIfTestPlanCannotBeRun(TestPlan testPlan)
         {
-            // A plan is accepted if at least one of its blocks is RLM, RLM_RT or PTM. Other blocks
+            // A plan is accepted if at least one of its blocks is IL/RL, polarity or both. Other blocks
             // may still be present, and a plan with no blocks is refused.
-            if (!testPlan.TestBlocks.Any(testBlock => testBlock.Type == ETestBlockType.RLM || testBlock.Type == ETestBlockType.RLM_RT || testBlock.Type == ETestBlockType.PTM))
+            if (!testPlan.TestBlocks.Any(testBlock => testBlock.Type == ETestBlockType.ILRL || testBlock.Type == ETestBlockType.PolarityAndILRL || testBlock.Type == ETestBlockType.Polarity))
             {
                 this.logger.LogError("Test plan {testPlan} cannot be run by cable assembly. Test plan does not contain any RLM or PTM test blocks. Test Plan UUID: {UUID}", testPlan.Name, testPlan.UUID);
                 throw new ArgumentException(catalogProvider.CurrentCatalog.GetString("Test plan cannot be run by cable assembly. Test plan does not contain any RLM or PTM test blocks."));
@@ -571,7 +571,7 @@ namespace CableAssembly.Models.Testing
         /// <exception cref="ArgumentException"/>
         private void ThrowExceptionIfTestBlockCannotBeRun(TestBlock testBlock)
         {
-            if (testBlock.Type != ETestBlockType.RLM && testBlock.Type != ETestBlockType.RLM_RT && testBlock.Type != ETestBlockType.PTM)
+            if (testBlock.Type != ETestBlockType.ILRL && testBlock.Type != ETestBlockType.PolarityAndILRL && testBlock.Type != ETestBlockType.Polarity)
             {
                 this.logger.LogError("Test block {testBlock} cannot be run by cable assembly. Test block is not an RLM or PTM test block. Test Block UUID: {UUID}", testBlock.Name, testBlock.UUID);
                 throw new ArgumentException(catalogProvider.CurrentCatalog.GetString("Test block cannot be run by cable assembly. Test block is not an RLM or PTM test block."));
