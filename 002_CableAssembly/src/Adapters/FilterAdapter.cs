@@ -22,7 +22,7 @@ namespace CableAssembly.Adapters
         /// <summary>
         /// Gets the test plan being filtered.
         /// </summary>
-        public TestPlan TestPlan => (TestPlan)args.Item;
+        public TestPlanRecord TestPlan => (TestPlanRecord)args.Item;
 
         /// <summary>
         /// Sets whether the test plan is filtered out of the list.

@@ -1,6 +1,9 @@
 using System.Collections.Concurrent;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
+using CableAssembly.Adapters;
+using CableAssembly.ViewModels;
 using CableAssembly.Models;
 using CableAssembly.UI;
 using Cybevel.Core.Environment;
@@ -31,6 +34,22 @@ namespace CableAssembly.Pages
         }
 
         #endregion
+
+        /// <summary>
+        /// Hands each test plan of the list to the view model's filter.
+        /// </summary>
+        private void TestPlansViewSource_Filter(object sender, FilterEventArgs e)
+        {
+            ((SelectTestPlanViewModel)DataContext).FilterTestPlanCommand.Execute(new FilterAdapter(e));
+        }
+
+        /// <summary>
+        /// Filters the list again whenever the filter text changes.
+        /// </summary>
+        private void FilterTextBox_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            ((CollectionViewSource)Resources["TestPlansViewSource"]).View?.Refresh();
+        }
 
     }
 

@@ -152,6 +152,8 @@ namespace CableAssembly.ViewModels
             this.Messenger.Register<MeasurementModeChangedMessage>(this, (r, m) => ((RunTestViewModel)r).HandleMeasurementModeChangedMessage(m));
             this.Messenger.Register<ConfigureReferenceStatusMessage>(this, (r, m) => ((RunTestViewModel)r).HandleConfigureReferenceStatusMessage(m));
             this.Messenger.Register<SavePartialResultsStatusMessage>(this, (r, m) => ((RunTestViewModel)r).HandleSavePartialResultsStatusMessage(m));
+            this.Messenger.Register<RefreshStartedMessage>(this, (r, m) => ((RunTestViewModel)r).HandleRefreshStartedMessage(m));
+            this.Messenger.Register<RefreshFinishedMessage>(this, (r, m) => ((RunTestViewModel)r).HandleRefreshFinishedMessage(m));
 
             this.Messenger.Register<ExternalTestMessage>(this, (r, m) => m.Reply(((RunTestViewModel)r).HandleExternalTestMessage(m)));
             this.Messenger.Register<ExternalFieldsMessage>(this, (r, m) => m.Reply(((RunTestViewModel)r).HandleExternalFieldsMessage(m)));
@@ -1043,7 +1045,7 @@ namespace CableAssembly.ViewModels
         /// Handles the Refresh Finished Message.
         /// </summary>
         /// <param name="message">The message indicating a refresh has finished.</param>
-        private void HandleRefreshFinishedMessage(RefreshStartedMessage message)
+        private void HandleRefreshFinishedMessage(RefreshFinishedMessage message)
         {
             this.RefreshInProgress = false;
         }
