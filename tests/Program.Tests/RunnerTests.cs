@@ -197,7 +197,7 @@ public class RunnerTests(XNSServerFixture server)
     }
 
     [Fact]
-    public async Task OperatorRetriesACableAndAborts()
+    public async Task OperatorRetriesACableAndAbortsSavingPartialResults()
     {
         var (rlm, _) = await StationDevicesAsync();
         TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
@@ -212,11 +212,20 @@ public class RunnerTests(XNSServerFixture server)
         Assert.Equal(24, readings.Values.Count);
         Assert.Equal(["3b", "4b"], readings.Values.Skip(16).Select(reading => reading.Fiber).Distinct());
 
-        var aborting = new Operator(runner, status => status.Status == EStatus.Paused ? new TestBlockAction(ETestBlockAction.Abort) : null);
+        // Aborted while the second cable is measured, the run offers to save what it has.
+        int cables = 0;
+        var aborting = new Operator(runner, status => status.Status switch
+        {
+            EStatus.TestingCable when cables++ == 1 => new TestBlockAction(ETestBlockAction.Abort),
+            EStatus.SavePartialResults => new TestBlockAction(ETestBlockAction.SavePartialResults),
+            _ => null,
+        });
         await runner.RunTestBlockAsync(rlm, "ABORT-1", plan, plan.TestBlocks[1], Fields, aborting, new Collector<IReadingResult>());
 
-        Assert.Equal(EStatus.Aborted, aborting.Statuses.Last(status => status.Status != EStatus.None).Status);
-        Assert.Equal(EDUTTestState.NoResults, await server.XNS.GetDUTTestStateAsync("ABORT-1"));
+        Assert.Equal(EStatus.Aborted, aborting.Statuses.Last().Status);
+        CombinedDUTResults partial = await server.XNS.GetLatestResultsForDUTAsync("ABORT-1");
+        Assert.Equal(["1b", "2b"], partial.ILRLResults.FiberMeasurements.Select(fiber => fiber.Fiber));
+        Assert.Equal(EDUTTestState.Incomplete, await server.XNS.GetDUTTestStateAsync("ABORT-1"));
     }
 
     [Fact]

@@ -50,6 +50,9 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
             // answer.
             await runnerComponentsProvider.CurrentRunnerCore.RunOperationWithSuspendedCancellationAsync(async () =>
             {
+                // An Abort given while nothing waited for an action (during a measurement) is
+                // still buffered; it must not answer this prompt in the user's place.
+                runnerComponentsProvider.CurrentActionBuffer.Reset();
                 var message = runnerComponentsProvider.CurrentRunnerCore.CatalogProvider.CurrentCatalog.GetString("Save partial results?");
                 var actionToPerform = new List<ETestBlockAction>() { ETestBlockAction.SavePartialResults, ETestBlockAction.Abort };
                 savePartialResultStatus = new SavePartialResultStatus(message, actionToPerform);
