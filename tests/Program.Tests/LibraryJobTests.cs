@@ -1,5 +1,4 @@
 using Cybevel.Hardware.Devices.General;
-using Cybevel.Hardware.Devices.Polarity;
 using Cybevel.Hardware.Devices.ReturnLoss;
 using Cybevel.TestPlanAutomation.Analysis;
 using Cybevel.TestPlanAutomation.Factories;
@@ -22,11 +21,11 @@ public class LibraryJobTests(XNSServerFixture server)
     [Fact]
     public async Task ExistingResultsAreJudgedAgainstEachTestBlock()
     {
-        Station station = (await server.XNS.GetStationsAsync()).Single(station => station.Name == "Station A");
+        var (_, ptm) = await RunnerTests.StationDevicesAsync(server);
         TestPlan plan = await server.XNS.GetTestPlanAsync(RunnerTests.SeparatePolarityPlanUUID);
         TestPlan integratedPlan = await server.XNS.GetTestPlanAsync(RunnerTests.IntegratedPolarityPlanUUID);
         var runner = new TestBlockRunnerFactory().CreatePTMTestBlockRunnerWithTracingSupport(server.XNS, null);
-        await runner.RunTestBlockAsync(station.Devices.OfType<IPTM>().Single(), "ANALYZE-1", plan, plan.TestBlocks[1], [], new Operator(runner), new Collector<IPolarityResult>());
+        await runner.RunTestBlockAsync(ptm, "ANALYZE-1", plan, plan.TestBlocks[1], [], new Operator(runner), new Collector<IPolarityResult>());
         CombinedDUTResults results = await server.XNS.GetLatestResultsForDUTAsync("ANALYZE-1");
         var analyzer = new DUTResultsAnalyzer();
 
@@ -53,8 +52,7 @@ public class LibraryJobTests(XNSServerFixture server)
     [Fact]
     public async Task RunnersRefuseABlockOutsideThePlanAndADeviceThatCannotRunIt()
     {
-        Station station = (await server.XNS.GetStationsAsync()).Single(station => station.Name == "Station A");
-        IPTM ptm = station.Devices.OfType<IPTM>().Single();
+        var (_, ptm) = await RunnerTests.StationDevicesAsync(server);
         TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
         TestPlan otherPlan = await server.XNS.GetTestPlanAsync(RunnerTests.SeparatePolarityPlanUUID);
         var runner = new TestBlockRunnerFactory().CreatePTMTestBlockRunnerWithTracingSupport(server.XNS, null);

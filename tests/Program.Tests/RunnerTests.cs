@@ -29,7 +29,10 @@ public class RunnerTests(XNSServerFixture server)
 
     private readonly TestBlockRunnerFactory factory = new TestBlockRunnerFactory();
 
-    private async Task<(SimulatedRLM Rlm, SimulatedPTM Ptm)> StationDevicesAsync()
+    /// <summary>
+    /// The RLM and PTM of station A as the server lists them, initialized as the app's test station does.
+    /// </summary>
+    public static async Task<(SimulatedRLM Rlm, SimulatedPTM Ptm)> StationDevicesAsync(XNSServerFixture server)
     {
         var station = (await server.XNS.GetStationsAsync()).Single(station => station.Name == "Station A");
         foreach (CybevelDevice device in station.Devices.Cast<CybevelDevice>())
@@ -45,7 +48,7 @@ public class RunnerTests(XNSServerFixture server)
     [Fact]
     public async Task ReferenceRunMeasuresTheReferenceStructure()
     {
-        var (rlm, _) = await StationDevicesAsync();
+        var (rlm, _) = await StationDevicesAsync(server);
         TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
         var runner = factory.CreateRLMTestBlockRunnerWithTracingSupport(server.XNS, null);
         var @operator = new Operator(runner);
@@ -64,7 +67,7 @@ public class RunnerTests(XNSServerFixture server)
     /// </summary>
     public static async Task<(Operator Operator, Collector<IReadingResult> Readings)> RunEndBAsync(XNSServerFixture server, string serialNumber)
     {
-        var (rlm, _) = await new RunnerTests(server).StationDevicesAsync();
+        var (rlm, _) = await StationDevicesAsync(server);
         TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
         var runner = new TestBlockRunnerFactory().CreateRLMTestBlockRunnerWithTracingSupport(server.XNS, null);
         var @operator = new Operator(runner);
@@ -91,7 +94,7 @@ public class RunnerTests(XNSServerFixture server)
     [Fact]
     public async Task ReadingsOutOfTheLimitsFailTheCableAndTheAdvancedSpecification()
     {
-        var (rlm, _) = await StationDevicesAsync();
+        var (rlm, _) = await StationDevicesAsync(server);
         rlm.ConfigureIL(0.8, 0.9);
         TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
         var runner = factory.CreateRLMTestBlockRunnerWithTracingSupport(server.XNS, null);
@@ -111,7 +114,7 @@ public class RunnerTests(XNSServerFixture server)
     [Fact]
     public async Task PolarityRunOnThePTMPostsItsMapping()
     {
-        var (_, ptm) = await StationDevicesAsync();
+        var (_, ptm) = await StationDevicesAsync(server);
         ptm.FiberMapping.Configure([2, 1, 3, 4]);
         TestPlan plan = await server.XNS.GetTestPlanAsync(SeparatePolarityPlanUUID);
         TestBlock polarity = plan.TestBlocks.Single(block => block.Type == ETestBlockType.Polarity);
@@ -132,7 +135,7 @@ public class RunnerTests(XNSServerFixture server)
     [Fact]
     public async Task CombinedBlockRunsOnTheRLMAndThePTM()
     {
-        var (rlm, ptm) = await StationDevicesAsync();
+        var (rlm, ptm) = await StationDevicesAsync(server);
         TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
         var runner = factory.CreateRLMAndPTMTestBlockRunnerWithTracingSupport(server.XNS, null);
         var @operator = new Operator(runner);
@@ -152,7 +155,8 @@ public class RunnerTests(XNSServerFixture server)
     [Fact]
     public async Task CombinedBlockWithIntegratedPolarityRunsOnAnRDSP()
     {
-        var rdsp = new SimulatedRDSP("127.0.0.1", "55501234", [1310, 1550], 2, [2, 24, 24], new Cybevel.Version("01.00.00"), EFiberType.SM, ECoreSize.SingleMode, ERLMModel.RF460);
+        var (rlm, _) = await StationDevicesAsync(server);
+        var rdsp = new SimulatedCompositeRDSP(rlm, "55501234");
         await rdsp.InitializeAsync();
         // The polarity of each fiber is captured while its IL and RL are measured.
         TestPlan plan = await server.XNS.GetTestPlanAsync(IntegratedPolarityPlanUUID);
@@ -175,7 +179,7 @@ public class RunnerTests(XNSServerFixture server)
     public async Task SecondRunLoadsOrRetestsTheExistingResults()
     {
         await RunEndBAsync(server, "AGAIN-1");
-        var (rlm, _) = await StationDevicesAsync();
+        var (rlm, _) = await StationDevicesAsync(server);
         TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
         var runner = factory.CreateRLMTestBlockRunnerWithTracingSupport(server.XNS, null);
 
@@ -199,7 +203,7 @@ public class RunnerTests(XNSServerFixture server)
     [Fact]
     public async Task OperatorRetriesACableAndAbortsSavingPartialResults()
     {
-        var (rlm, _) = await StationDevicesAsync();
+        var (rlm, _) = await StationDevicesAsync(server);
         TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
         var runner = factory.CreateRLMTestBlockRunnerWithTracingSupport(server.XNS, null);
         int finished = 0;
@@ -231,7 +235,7 @@ public class RunnerTests(XNSServerFixture server)
     [Fact]
     public async Task RealTimeReadingsRunUntilTheOperatorEndsThem()
     {
-        var (rlm, _) = await StationDevicesAsync();
+        var (rlm, _) = await StationDevicesAsync(server);
         TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
         var runner = factory.CreateRLMTestBlockRunnerWithTracingSupport(server.XNS, null);
         var @operator = new Operator(runner, status => Operator.NoAnswer);
@@ -247,7 +251,7 @@ public class RunnerTests(XNSServerFixture server)
     [Fact]
     public async Task TraceIsRecordedSavedLoadedAndPlayedBack()
     {
-        var (rlm, _) = await StationDevicesAsync();
+        var (rlm, _) = await StationDevicesAsync(server);
         TestPlan plan = await server.XNS.GetTestPlanAsync(XNSTests.TestPlanUUID);
         var runner = factory.CreateRLMTestBlockRunnerWithTracingSupport(server.XNS, null);
         string path = Path.Combine(Path.GetTempPath(), $"trace-{Guid.NewGuid():N}.json");
