@@ -75,7 +75,7 @@ namespace CableAssembly.Models
             {
                 logger.LogError(ex, "Failed to connect to server: {serverIP}", address.ToString());
                 loggingService.Log(ELogLevel.Error,
-                    catalogProvider.CurrentCatalog.GetString("Failed to connect to server: {0}. Error: ", address.ToString(), ex.Message));
+                    catalogProvider.CurrentCatalog.GetString("Failed to connect to server: {0}. Error: {1}", address.ToString(), ex.Message));
                 throw new ServerConnectionFailedException(
                     catalogProvider.CurrentCatalog.GetString("Could not connect to server."));
             }
@@ -133,7 +133,7 @@ namespace CableAssembly.Models
             {
                 logger.LogError(ex, "Failed to connect to server: {serverIP}", address.ToString());
                 loggingService.Log(ELogLevel.Error,
-                    catalogProvider.CurrentCatalog.GetString("Failed to connect to server: {0}. Error: ", address.ToString(), ex.Message));
+                    catalogProvider.CurrentCatalog.GetString("Failed to connect to server: {0}. Error: {1}", address.ToString(), ex.Message));
 
                 throw new ServerConnectionFailedException(catalogProvider.CurrentCatalog.GetString("Could not connect to server."));
             }

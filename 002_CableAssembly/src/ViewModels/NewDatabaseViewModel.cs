@@ -46,8 +46,9 @@ namespace CableAssembly.ViewModels
             this.catalogProvider = catalogProvider;
             this.database = database;
 
-            // DatabaseName and UserID start as null, not empty.
+            // DatabaseName starts as null, not empty.
             Server = string.Empty;
+            UserID = string.Empty;
             AuthenticationModes = new List<AuthenticationModeViewModel>
             {
                 new(EAuthenticationMode.WindowsAuthentication, catalogProvider),

@@ -146,8 +146,8 @@ internal class RealTimeViewModel : RealTimeViewModelBase, IActivateableTestViewM
         Fiber = message.Status.Fiber;
         FiberFailed = false;
         // Pause is never offered as an operator action in this view, whatever the status lists as
-        // available.
-        Actions = message.Status.AvailableActions.Except(new List<ETestBlockAction>() { ETestBlockAction.Pause }).Select(action => new TestBlockActionViewModel(action, testBlockActionToStringConverter)).ToList();
+        // available; Change Fiber is offered through the fiber list, which names the fiber.
+        Actions = message.Status.AvailableActions.Except(new List<ETestBlockAction>() { ETestBlockAction.Pause, ETestBlockAction.ChangeFiber }).Select(action => new TestBlockActionViewModel(action, testBlockActionToStringConverter)).ToList();
         RealTimeEnabled = message.Status.RealTimeEnabled;
         // No fiber is marked failed here, so an empty list is passed.
         AvailableFibers = realTimeFiberViewModelsFactory.CreatRealTimeFiberViewModels(message.Status.AvailableFibers, message.Status.Fiber, new List<string>());
@@ -158,7 +158,7 @@ internal class RealTimeViewModel : RealTimeViewModelBase, IActivateableTestViewM
         Message = message.Status.Message;
         Fiber = message.Status.Fiber;
         FiberFailed = false;
-        Actions = message.Status.AvailableActions.Except(new List<ETestBlockAction>() { ETestBlockAction.Pause }).Select(action => new TestBlockActionViewModel(action, testBlockActionToStringConverter)).ToList();
+        Actions = message.Status.AvailableActions.Except(new List<ETestBlockAction>() { ETestBlockAction.Pause, ETestBlockAction.ChangeFiber }).Select(action => new TestBlockActionViewModel(action, testBlockActionToStringConverter)).ToList();
         RealTimeEnabled = message.Status.RealTimeEnabled;
         AvailableFibers = realTimeFiberViewModelsFactory.CreatRealTimeFiberViewModels(message.Status.AvailableFibers, message.Status.Fiber, new List<string>());
     }
@@ -168,7 +168,7 @@ internal class RealTimeViewModel : RealTimeViewModelBase, IActivateableTestViewM
         Message = message.Status.Message;
         Fiber = message.Status.Fiber;
         FiberFailed = false;
-        Actions = message.Status.AvailableActions.Except(new List<ETestBlockAction>() { ETestBlockAction.Pause }).Select(action => new TestBlockActionViewModel(action, testBlockActionToStringConverter)).ToList();
+        Actions = message.Status.AvailableActions.Except(new List<ETestBlockAction>() { ETestBlockAction.Pause, ETestBlockAction.ChangeFiber }).Select(action => new TestBlockActionViewModel(action, testBlockActionToStringConverter)).ToList();
         RealTimeEnabled = message.Status.RealTimeEnabled;
         AvailableFibers = realTimeFiberViewModelsFactory.CreatRealTimeFiberViewModels(message.Status.AvailableFibers, message.Status.Fiber, new List<string>());
     }
@@ -187,7 +187,7 @@ internal class RealTimeViewModel : RealTimeViewModelBase, IActivateableTestViewM
         // Only the current fiber's own result decides FiberFailed; other failed fibers appear in
         // the message and the fiber list.
         FiberFailed = message.Status.FailedFibers.Contains(Fiber);
-        Actions = message.Status.AvailableActions.Except(new List<ETestBlockAction>() { ETestBlockAction.Pause }).Select(action => new TestBlockActionViewModel(action, testBlockActionToStringConverter)).ToList();
+        Actions = message.Status.AvailableActions.Except(new List<ETestBlockAction>() { ETestBlockAction.Pause, ETestBlockAction.ChangeFiber }).Select(action => new TestBlockActionViewModel(action, testBlockActionToStringConverter)).ToList();
         RealTimeEnabled = message.Status.RealTimeEnabled;
         // Unlike the other status handlers, the failed fibers are passed on so the fiber list can
         // mark them.

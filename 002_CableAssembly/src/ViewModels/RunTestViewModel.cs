@@ -1189,9 +1189,7 @@ namespace CableAssembly.ViewModels
                     if (message.Test.LoadExistingResults is true)
                     {
                         CombinedDUTResults latestDUTResults = await this.server.GetLatestResultsForDUTAsync(message.Test.DUTSerialNumber);
-                        // The results are judged against internalTest.TestBlock, which at this
-                        // point is still the block loaded before this message.
-                        EDUTResultsStateForTestBlock dutResultsStateForTestBlock = this.dutResultsAnalyzer.DetermineDUTResultsStateForTestBlock(latestDUTResults, this.internalTest.TestBlock);
+                        EDUTResultsStateForTestBlock dutResultsStateForTestBlock = this.dutResultsAnalyzer.DetermineDUTResultsStateForTestBlock(latestDUTResults, externalTestValidationResult.TestBlock);
 
                         if (dutResultsStateForTestBlock == EDUTResultsStateForTestBlock.NoDUTResultsExistForTestBlock)
                         {

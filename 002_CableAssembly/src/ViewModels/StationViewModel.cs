@@ -191,10 +191,8 @@ namespace CableAssembly.ViewModels
                                     break;
                             }
 
-                            // The message carries the first exporter for both cases.
-                            // HandleExporterChangedMessage ignores the message contents and
-                            // re-reads both locations, so the display stays correct.
-                            Messenger.Send(new ExporterChangedMessage(((LocalStation)station).Exporter, exporter));
+                            // The message carries the exporter of the location that was cleared.
+                            Messenger.Send(new ExporterChangedMessage(exporter == ViewModels.EExporter.Second ? ((LocalStation)station).SecondExporter : ((LocalStation)station).Exporter, exporter));
                         },
                         exporter =>
                         {

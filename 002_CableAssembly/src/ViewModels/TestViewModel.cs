@@ -86,7 +86,7 @@ namespace CableAssembly.ViewModels
         /// </summary>
         private async Task<bool> CheckAndNotifyUserIfTestBlockHasInvalidAdvancedSpecifications(TestBlock testBlock)
         {
-            CanEvaluateTestBlockAdvancedSpecificationsDetails detail = advancedSpecificationResolver.DetailedCanEvaluateTestBlockAdvancedSpecifications(testBlock);
+            CanEvaluateTestBlockAdvancedSpecificationsDetails detail = await Task.Run(() => advancedSpecificationResolver.DetailedCanEvaluateTestBlockAdvancedSpecifications(testBlock));
 
             if (!detail.CanEvaluateTestBlockAdvancedSpecifications)
             {
