@@ -25,8 +25,7 @@ namespace CableAssembly.Pages
         #region Constructor
 
         /// <summary>
-        /// Page for choosing a test plan. The constructor only loads the XAML, so any state or
-        /// bindings come from outside this file.
+        /// Page for choosing a test plan. The constructor only loads the XAML.
         /// </summary>
         public SelectTestPlanPage()
         {
