@@ -6,7 +6,7 @@ namespace Cybevel.TestPlanAutomation.Factories
     public class CatalogProviderFactory
     {
         /// <summary>
-        /// Localization domain shared by every catalog this factory creates for the library.
+        /// Localization domain shared by every catalog this factory creates.
         /// </summary>
         private readonly string domain = "Cybevel.TestPlanAutomation";
 
@@ -15,6 +15,9 @@ namespace Cybevel.TestPlanAutomation.Factories
         /// </summary>
         private readonly ICultureService? applicationCultureService;
 
+        /// <summary>
+        /// The catalogs of a translation domain follow a new CultureService.
+        /// </summary>
         public CatalogProviderFactory()
         {
         }
