@@ -13,7 +13,10 @@ namespace Cybevel.TestPlanAutomation.TestPlans
         ILRL,
         Polarity,
         PolarityAndILRL,
-        /// <summary>Inspection block; the library has no inspection runner and does not read this type from a test plan.</summary>
+        /// <summary>
+        /// Inspection block; the library has no inspection runner and does not read this type
+        /// from a test plan.
+        /// </summary>
         Inspection,
 
         #endregion

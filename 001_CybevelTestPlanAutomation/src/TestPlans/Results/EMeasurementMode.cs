@@ -17,7 +17,9 @@ namespace Cybevel.TestPlanAutomation.TestPlans.Results
         /// The measurement result is from a reference.
         /// </summary>
         Reference,
-        /// <summary>A polarity-only run; the runners only run in Measurement or Reference mode.</summary>
+        /// <summary>
+        /// A polarity-only run; the runners only run in Measurement or Reference mode.
+        /// </summary>
         PolarityOnly
 
         #endregion

@@ -37,7 +37,9 @@ namespace Cybevel.TestPlanAutomation.TestPlans.Results
         /// Measured cable length.
         /// </summary>
         Length,
-        /// <summary>Cable length from a polarity test; the library does not measure it.</summary>
+        /// <summary>
+        /// Cable length from a polarity test; the library does not measure it.
+        /// </summary>
         PolarityLength
 
         #endregion

@@ -25,7 +25,9 @@ namespace Cybevel.TestPlanAutomation.TestPlans.TestBlockActions
         LoadExistingResults,
         SkipLoadingExistingResults,
         ReferenceILOnly,
-        /// <summary>Pause; no runner supports it, so it is refused like any unsupported action.</summary>
+        /// <summary>
+        /// Pause; no runner supports it, so it is refused like any unsupported action.
+        /// </summary>
         Pause
 
         #endregion
