@@ -8,7 +8,7 @@ namespace Cybevel.Hardware.Devices.General
     /// <param name="Value">The value read; NaN means no reading.</param>
     /// <param name="RangeStatus">Whether the true value lay above or below what the instrument
     /// can measure, in which case <paramref name="Value"/> is the range limit.</param>
-    public record ReadingValue(double Value, ERangeStatus RangeStatus) : IReadingValue
+    public record ReadingValue(double Value, ERangeStatus RangeStatus)
     {
         /// <summary>
         /// A reading within range.

@@ -28,7 +28,7 @@ namespace Cybevel.Hardware.Devices.Simulation
 
         private ValueRange rlaRange = new ValueRange(55.0, 65.0);
 
-        private ValueRange rlbRange = new ValueRange(55.0, 65.0);
+        private readonly ValueRange rlbRange = new ValueRange(55.0, 65.0);
 
         private ValueRange lengthRange = new ValueRange(2.0, 3.0);
 
@@ -74,8 +74,6 @@ namespace Cybevel.Hardware.Devices.Simulation
         public void ConfigureIL(double min, double max) => Update(() => ilRange = new ValueRange(min, max));
 
         public void ConfigureRLa(double min, double max) => Update(() => rlaRange = new ValueRange(min, max));
-
-        public void ConfigureRLb(double min, double max) => Update(() => rlbRange = new ValueRange(min, max));
 
         public void ConfigureLength(double min, double max) => Update(() => lengthRange = new ValueRange(min, max));
 
