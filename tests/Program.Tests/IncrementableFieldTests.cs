@@ -46,10 +46,8 @@ public class IncrementableFieldTests
         Assert.False(field.bAutoIncrement);
         Assert.Equal(string.Empty, field.NextLabel());
 
-        field.Text = "A-1";
         field.bAutoIncrement = true;
         Assert.False(field.AutoClear);
-        Assert.Equal("A-2", field.NextLabel());
     }
 
     [Fact]

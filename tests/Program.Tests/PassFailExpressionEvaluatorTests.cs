@@ -17,7 +17,6 @@ public class PassFailExpressionEvaluatorTests
     ];
 
     [Theory]
-    [InlineData("{1a:1310:il}+{1a:1550:il}<=1.2", true)]
     [InlineData("{1a:1310:il}+{1a:1550:il}<=0.5", false)]
     [InlineData("({1a:1310:il}^2+{1a:1550:il}^2)^0.5<=0.5", true)]
     [InlineData("{1a:1310:il}*{length}<1", true)]

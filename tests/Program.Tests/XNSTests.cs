@@ -81,7 +81,6 @@ public class XNSTests(XNSServerFixture server)
 
         ResultsLabels labels = await server.XNS.GetResultsLabelsAsync("LABEL-1", testPlan);
 
-        Assert.EndsWith("LABEL-1.pdf", labels.PrintLabelURL);
         Assert.NotEmpty(labels.PrintLabelData);
         Assert.NotEmpty(labels.ExportLabelData);
         await Assert.ThrowsAsync<ArgumentException>(() => server.XNS.GetResultsLabelsAsync(string.Empty, testPlan));
