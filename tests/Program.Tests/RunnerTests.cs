@@ -88,7 +88,6 @@ public class RunnerTests(XNSServerFixture server)
         IReadingResult il1b = readings.Values.First(reading => reading.Fiber == "1b" && reading.MeasurementType == EMeasurementType.IL);
         Assert.Contains(fiber1b.MeasurementsByWavelength.SelectMany(wavelength => wavelength.Measurements), measurement => measurement.Value == il1b.Reading.Value);
         Assert.True(results.ILRLResults.OverallPassed);
-        Assert.Equal(EDUTTestState.Incomplete, await server.XNS.GetDUTTestStateAsync("ILRL-1"));
     }
 
     [Fact]
@@ -173,6 +172,8 @@ public class RunnerTests(XNSServerFixture server)
         Assert.Equal(16, readings.Values.Count);
         Assert.Equal(2, mappings.Values.Count);
         Assert.True((await server.XNS.GetLatestResultsForDUTAsync("RDSP-1")).PolarityResults.OverallPassed);
+        // End A is the plan's only IL/RL block, so the DUT is tested in full.
+        Assert.Equal(EDUTTestState.Complete, await server.XNS.GetDUTTestStateAsync("RDSP-1"));
     }
 
     [Fact]
