@@ -11,6 +11,7 @@ using Cybevel.TestPlanAutomation.TestPlans.Results;
 using Cybevel.TestPlanAutomation.TestPlans.Status;
 using Cybevel.TestPlanAutomation.TestPlans.TestBlockActions;
 using Cybevel.TestPlanAutomation.Trace;
+using System.Collections.Concurrent;
 
 namespace Program.Tests;
 
@@ -242,7 +243,8 @@ public class RunnerTests(XNSServerFixture server)
         var @operator = new Operator(runner, status => Operator.NoAnswer);
         var readings = new RealTimeReadings(runner, 20);
 
-        await runner.RunCableRealTimeAsync(rlm, plan, plan.TestBlocks[1], 0, @operator, readings);
+        // Started on a UI thread, the run has to give the thread back for the End posted to it.
+        await SingleThreadContext.RunAsync(() => runner.RunCableRealTimeAsync(rlm, plan, plan.TestBlocks[1], 0, @operator, readings)).WaitAsync(TimeSpan.FromSeconds(30));
 
         Assert.Contains(@operator.Statuses, status => status.Status == EStatus.RealTime);
         Assert.True(readings.Values.Count >= 20);
@@ -273,7 +275,8 @@ public class RunnerTests(XNSServerFixture server)
 }
 
 /// <summary>
-/// Keeps the real-time readings and ends real time after a given number of them, as the operator would.
+/// Keeps the real-time readings and ends real time after a given number of them, as the operator would: the End is
+/// posted to the thread the readings come on, as a click is queued on a UI thread.
 /// </summary>
 public sealed class RealTimeReadings(ITestBlockRunnerActions runner, int count) : IProgress<IReadingResult>
 {
@@ -284,7 +287,39 @@ public sealed class RealTimeReadings(ITestBlockRunnerActions runner, int count) 
         Values.Add(value);
         if (Values.Count == count)
         {
-            runner.ExecuteAction(new TestBlockAction(ETestBlockAction.End));
+            SynchronizationContext.Current!.Post(_ => runner.ExecuteAction(new TestBlockAction(ETestBlockAction.End)), null);
         }
+    }
+}
+
+/// <summary>
+/// A thread of its own that runs what is posted to it one after another, as a UI thread does.
+/// </summary>
+public sealed class SingleThreadContext : SynchronizationContext
+{
+    private readonly BlockingCollection<(SendOrPostCallback Callback, object? State)> queue = [];
+
+    public override void Post(SendOrPostCallback d, object? state) => queue.Add((d, state));
+
+    /// <summary>
+    /// Starts a task on a new such thread, which runs what is posted to it until the task has ended.
+    /// </summary>
+    public static Task RunAsync(Func<Task> start)
+    {
+        var context = new SingleThreadContext();
+        var ended = new TaskCompletionSource<Task>();
+        new Thread(() =>
+        {
+            SetSynchronizationContext(context);
+            Task task = start();
+            task.ContinueWith(_ => context.queue.CompleteAdding(), TaskScheduler.Default);
+            foreach (var (callback, state) in context.queue.GetConsumingEnumerable())
+            {
+                callback(state);
+            }
+
+            ended.SetResult(task);
+        }) { IsBackground = true }.Start();
+        return ended.Task.Unwrap();
     }
 }

@@ -16,6 +16,11 @@ namespace Cybevel.Hardware.Devices.Simulation
         /// </summary>
         protected const string UndefinedHeaderReply = "-113,\"Undefined header\"";
 
+        /// <summary>
+        /// How long the instrument takes to answer a command.
+        /// </summary>
+        private static readonly TimeSpan answerTime = TimeSpan.FromMilliseconds(1);
+
         private readonly Lock gate = new Lock();
 
         private List<QueryResponsePair> queryResponses = [];
@@ -82,24 +87,14 @@ namespace Cybevel.Hardware.Devices.Simulation
         }
 
         /// <summary>
-        /// Runs a command under the lock as a task that is cancelled when the token is, and faults
-        /// when the command throws.
+        /// Runs a command under the lock after the instrument's answer time, as a task that is
+        /// cancelled when the token is, and faults when the command throws. Like an answer over
+        /// I/O it completes later, so a caller on a UI thread gives the thread back meanwhile.
         /// </summary>
-        protected Task<T> Answer<T>(Func<T> answer, CancellationToken cancellationToken)
+        protected async Task<T> Answer<T>(Func<T> answer, CancellationToken cancellationToken)
         {
-            if (cancellationToken.IsCancellationRequested)
-            {
-                return Task.FromCanceled<T>(cancellationToken);
-            }
-
-            try
-            {
-                return Task.FromResult(Read(answer));
-            }
-            catch (Exception exception)
-            {
-                return Task.FromException<T>(exception);
-            }
+            await Task.Delay(answerTime, cancellationToken).ConfigureAwait(false);
+            return Read(answer);
         }
 
         /// <inheritdoc cref="Answer{T}(Func{T}, CancellationToken)"/>
