@@ -8,8 +8,8 @@ namespace Cybevel.Hardware.Devices.General
 {
     /// <summary>
     /// Makes the instrument behind a network address. Instruments cannot be reached here, so it
-    /// makes simulated ones: an RF460 single-mode RLM (1310 and 1550 nm, 2 detectors, 2 outputs
-    /// and two 24-channel switches) and a 24-channel PTM.
+    /// makes simulated ones: an RF460 single-mode RLM (1310 and 1550 nm, 2 detectors, 4 outputs
+    /// and no switch behind them) and a 24-channel PTM.
     /// </summary>
     public class DeviceFactory
     {
@@ -17,7 +17,7 @@ namespace Cybevel.Hardware.Devices.General
 
         public IRLM CreateRLM(IPAddress address, string serialNumber)
         {
-            return new SimulatedRLM(address.ToString(), serialNumber, [1310, 1550], 2, [2, 24, 24], firmwareVersion, EFiberType.SM, ECoreSize.SingleMode, ERLMModel.RF460);
+            return new SimulatedRLM(address.ToString(), serialNumber, [1310, 1550], 2, [4], firmwareVersion, EFiberType.SM, ECoreSize.SingleMode, ERLMModel.RF460);
         }
 
         public IPTM CreatePTM(IPAddress address, string serialNumber)
