@@ -16,7 +16,6 @@ using Cybevel.Hardware.Devices.ReturnLoss;
 using Cybevel.TestPlanAutomation.Results;
 using Cybevel.TestPlanAutomation.TestPlans;
 using Cybevel.TestPlanAutomation.TestPlans.Results;
-using Cybevel.TestPlanAutomation.TestPlans.Status;
 using Program.Tests;
 using System.Net;
 using System.Net.Http.Json;
@@ -31,6 +30,43 @@ namespace CableAssembly.Tests;
 public class AppJobTests
 {
     private const string TwoCablesPlanUUID = "5d0c6a3e-7b1f-4e2a-9c44-2f6e8a1b0c01";
+
+    private const string SeparatePolarityPlanUUID = "5d0c6a3e-7b1f-4e2a-9c44-2f6e8a1b0c02";
+
+    private const string IntegratedPolarityPlanUUID = "5d0c6a3e-7b1f-4e2a-9c44-2f6e8a1b0c03";
+
+    /// <summary>
+    /// End A of the plan that steps its serial number and counts its DUTs.
+    /// </summary>
+    private const string CountedEndAUUID = "5d0c6a3e-0000-4000-8000-000000000014";
+
+    private static readonly CustomFieldValue[] Fields = [new CustomFieldValue("Operator") { Value = "Tester" }];
+
+    /// <summary>
+    /// Chooses a plan, and its block when it has more than one, through the test's change transaction, as the plan
+    /// and block pages do; waits until the run page has the block.
+    /// </summary>
+    private static async Task ChooseAsync(TestApp app, string planUUID, int block)
+    {
+        TestPlan plan = await app.Get<Server>().GetTestPlanAsync(planUUID);
+        app.Test.SetTestPlanForChangeTransaction(plan);
+        if (plan.TestBlocks.Count > 1)
+        {
+            app.Test.SetTestBlockForChangeTransaction(plan.TestBlocks[block]);
+        }
+
+        await TestApp.Until(() => app.Test.TestBlock == plan.TestBlocks[block] && app.Get<RunTestViewModel>().Test is not null);
+    }
+
+    /// <summary>
+    /// Starts a measurement of the chosen block and waits until the run has ended.
+    /// </summary>
+    private static async Task MeasureAsync(TestApp app, string serialNumber)
+    {
+        int runs = app.Received<NoTestStatusMessage>().Count;
+        app.Test.Start(EMeasurementMode.Measurement, serialNumber, Fields);
+        await TestApp.Until(() => app.Received<NoTestStatusMessage>().Count > runs);
+    }
 
     [Fact]
     public async Task AdminLogsInToTheServerAndAWrongPasswordChangesNothing()
@@ -67,6 +103,164 @@ public class AppJobTests
         Assert.True(station.Devices.OfType<IPTM>().Single().IsInitialized);
         Assert.Same(station, app.Received<StationChangedMessage>().Last().NewStation);
         Assert.NotEmpty(app.Received<DevicesChangedMessage>());
+    }
+
+    [Fact]
+    public async Task ChosenBlockIsCommittedToTheRunPageAndOneTheStationCannotRunIsRefused()
+    {
+        using var app = new TestApp();
+        await app.ConnectAndChooseStationAAsync();
+
+        // The integrated-polarity block needs an RD-SP, which station A lacks.
+        TestPlan integrated = await app.Get<Server>().GetTestPlanAsync(IntegratedPolarityPlanUUID);
+        app.Test.SetTestPlanForChangeTransaction(integrated);
+        await TestApp.Until(() => app.Dialogs.Shown.Count > 0);
+
+        Assert.Contains("requires an RD-SP", app.Dialogs.Shown.Single());
+        Assert.Null(app.Test.TestBlock);
+        await ChooseAsync(app, TwoCablesPlanUUID, 1);
+
+        Assert.Equal("Duplex SM, 2 cables End B", app.Get<RunTestViewModel>().TestDescription);
+        Assert.Equal(["1b", "2b", "3b", "4b"], app.Get<FiberMappingViewModel>().OpticalPaths.Select(path => path.Fiber));
+        Assert.Same(app.Get<RunMeasurementTestViewModel>(), app.Get<RunTestViewModel>().Test);
+        Assert.IsAssignableFrom<IRLM>(app.Test.Device);
+        Assert.Equal(ETestDisplayState.Reference, app.Get<RunMeasurementTestViewModel>().TestDisplayState);
+    }
+
+    [Fact]
+    public async Task ReferenceThenMeasurementReportTheirStatusesAndTheResultsReachTheServer()
+    {
+        using var app = new TestApp();
+        app.Listen<NoTestStatusMessage>();
+        await app.ConnectAndChooseStationAAsync();
+        await ChooseAsync(app, TwoCablesPlanUUID, 1);
+        app.Operate();
+
+        // The run page answers the reference configuration itself and shows the completion.
+        app.Test.Start(EMeasurementMode.Reference, string.Empty, Fields);
+        await TestApp.Until(() => app.Received<NoTestStatusMessage>().Count == 1);
+        await TestApp.Until(() => app.Get<RunMeasurementTestViewModel>().TestDisplayState == ETestDisplayState.Measurement);
+        Assert.True(app.Get<ReferenceTracker>().HasTrackedReference);
+        await MeasureAsync(app, "APP-ILRL-1");
+
+        Assert.Equal([EMeasurementMode.Reference, EMeasurementMode.Measurement], app.Received<NoTestStatusMessage>().Select(message => message.MeasurementMode));
+        Assert.True(app.Get<RunMeasurementTestViewModel>().TestPassed);
+        Assert.Equal(2, app.Get<RunMeasurementTestViewModel>().CableSummaries.Count);
+        CombinedDUTResults results = await app.Get<Server>().GetLatestResultsForDUTAsync("APP-ILRL-1");
+        Assert.Equal(["1b", "2b", "3b", "4b"], results.ILRLResults.FiberMeasurements.Select(fiber => fiber.Fiber));
+        Assert.True(results.ILRLResults.OverallPassed);
+    }
+
+    [Fact]
+    public async Task CombinedBlockRunsOnTheRLMAndThePTMOfTheStation()
+    {
+        using var app = new TestApp();
+        app.Listen<NoTestStatusMessage>();
+        await app.ConnectAndChooseStationAAsync();
+        await ChooseAsync(app, TwoCablesPlanUUID, 0);
+        app.Operate();
+
+        await MeasureAsync(app, "APP-COMB-1");
+
+        Assert.True(app.Get<RunMeasurementTestViewModel>().TestPassed);
+        Assert.NotEmpty(app.Get<RunMeasurementTestViewModel>().PolarityCableSummaries);
+        CombinedDUTResults results = await app.Get<Server>().GetLatestResultsForDUTAsync("APP-COMB-1");
+        Assert.Equal(4, results.ILRLResults.FiberMeasurements.Count);
+        Assert.True(results.PolarityResults.OverallPassed);
+    }
+
+    [Fact]
+    public async Task SecondRunOfADUTLoadsItsResultsWithoutAskingWhenThatWasPreset()
+    {
+        using var app = new TestApp();
+        app.Listen<NoTestStatusMessage>();
+        app.Listen<TestingCableStatusMessage>();
+        app.Listen<DUTResultsAlreadyExistStatusMessage>();
+        await app.ConnectAndChooseStationAAsync();
+        await ChooseAsync(app, TwoCablesPlanUUID, 1);
+        app.Operate();
+        await MeasureAsync(app, "APP-AGAIN-1");
+
+        app.Test.SetLoadExistingResults(true);
+        await MeasureAsync(app, "APP-AGAIN-1");
+
+        Assert.Empty(app.Received<DUTResultsAlreadyExistStatusMessage>());
+        Assert.Equal(2, app.Received<TestingCableStatusMessage>().Count);
+        Assert.True(app.Get<RunMeasurementTestViewModel>().TestPassed);
+    }
+
+    [Fact]
+    public async Task LabelsOfAFinishedTestAreMadeAndExportedAtTheLocalStation()
+    {
+        using var app = new TestApp();
+        app.Listen<NoTestStatusMessage>();
+        app.Listen<LabelsGeneratedMessage>();
+        app.Listen<LabelsProcessingFinishedMessage>();
+        await app.Get<OperationsCoordinator>().SetServerAsync(IPAddress.Loopback, false);
+        // The local station finds station A's instruments on this computer.
+        app.Detection.ConfigureDevices(app.Get<Server>().Stations.Single(station => station.Name == "Station A").Devices.ToList());
+        await app.Get<TestStation>().SetStationAsync(app.Get<StationsManager>().Stations[0]);
+        string folder = Directory.CreateTempSubdirectory().FullName;
+        ((LocalStation)app.Get<TestStation>().Station).SetExporter(folder);
+        await ChooseAsync(app, SeparatePolarityPlanUUID, 0);
+        app.Operate();
+
+        await MeasureAsync(app, "APP-LABEL-1");
+        await TestApp.Until(() => app.Received<LabelsProcessingFinishedMessage>().Count == 1);
+
+        var labels = app.Received<LabelsGeneratedMessage>().Single().Labels;
+        Assert.NotEmpty(labels.PrintLabelData);
+        Assert.Equal(labels.ExportLabelData, File.ReadAllBytes(Assert.Single(Directory.GetFiles(folder, "APP-LABEL-1.*"))));
+        Directory.Delete(folder, true);
+    }
+
+    [Fact]
+    public async Task NextDUTStepsTheSerialNumberAndCountsTheDUT()
+    {
+        using var app = new TestApp();
+        app.Listen<NoTestStatusMessage>();
+        app.Listen<FinishedStatusMessage>();
+        await app.ConnectAndChooseStationAAsync();
+        await ChooseAsync(app, SeparatePolarityPlanUUID, 0);
+        var runTest = app.Get<RunTestViewModel>();
+        runTest.SerialNumber = "DUT-0001";
+        CustomFieldViewModel box = runTest.CustomFields.Single(field => field.Name == "Box");
+        box.Value = "BOX-07";
+
+        // The operator ends the finished test with Next DUT.
+        app.Operate(endFinishedTests: false);
+        app.Test.Start(EMeasurementMode.Measurement, runTest.SerialNumber, Fields);
+        await TestApp.Until(() => app.Received<FinishedStatusMessage>().Count == 1);
+        runTest.NextDUTCommand.Execute(null);
+
+        Assert.Equal("DUT-0002", runTest.SerialNumber);
+        Assert.Equal("BOX-08", box.Value);
+        Assert.Equal(2, runTest.DUTCount.Count);
+        await TestApp.Until(() => app.Received<NoTestStatusMessage>().Count == 1);
+    }
+
+    [Fact]
+    public async Task APITakesFieldsAndATestPlanAndTellsTheDUTCount()
+    {
+        using var app = new TestApp();
+        await app.ConnectAndChooseStationAAsync();
+        app.Get<APIServer>();
+        using var client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:26000") };
+        object Push(string plan) => new { testPlan = new { uuid = plan }, testBlocksToRun = new[] { new { uuid = CountedEndAUUID } }, dutSerialNum = "API-1", retryMode = "default" };
+
+        var pushed = await client.PostAsJsonAsync("/api/pushTestPlan", Push(SeparatePolarityPlanUUID));
+        var unknown = await client.PostAsJsonAsync("/api/pushTestPlan", Push("00000000-0000-0000-0000-000000000000"));
+        var fields = await client.PostAsJsonAsync("/api/pushFields", new { dutSerialNum = "API-2", fields = new Dictionary<string, string> { ["Operator"] = "Kim" } });
+        var count = await client.GetAsync("/api/dut/count");
+
+        Assert.Equal(HttpStatusCode.OK, pushed.StatusCode);
+        Assert.Equal(CountedEndAUUID, app.Test.TestBlock.UUID);
+        Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
+        Assert.Equal(HttpStatusCode.OK, fields.StatusCode);
+        Assert.Equal("API-2", app.Get<RunTestViewModel>().SerialNumber);
+        Assert.Equal("Kim", app.Get<RunTestViewModel>().CustomFields.Single(field => field.Name == "Operator").Value);
+        Assert.Equal(HttpStatusCode.OK, count.StatusCode);
+        Assert.Equal(1, (await count.Content.ReadFromJsonAsync<System.Text.Json.JsonElement>()).GetProperty("dutCount").GetInt32());
     }
 
     [Fact]
