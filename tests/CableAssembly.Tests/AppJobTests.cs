@@ -16,7 +16,6 @@ using Cybevel.Hardware.Devices.ReturnLoss;
 using Cybevel.TestPlanAutomation.Results;
 using Cybevel.TestPlanAutomation.TestPlans;
 using Cybevel.TestPlanAutomation.TestPlans.Results;
-using Program.Tests;
 using System.Net;
 using System.Net.Http.Json;
 
@@ -246,13 +245,16 @@ public class AppJobTests
         await app.ConnectAndChooseStationAAsync();
         app.Get<APIServer>();
         using var client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:26000") };
-        object Push(string plan) => new { testPlan = new { uuid = plan }, testBlocksToRun = new[] { new { uuid = CountedEndAUUID } }, dutSerialNum = "API-1", retryMode = "default" };
+        object Push(string plan, string retryMode) => new { testPlan = new { uuid = plan }, testBlocksToRun = new[] { new { uuid = CountedEndAUUID } }, dutSerialNum = "API-1", retryMode };
 
-        var pushed = await client.PostAsJsonAsync("/api/pushTestPlan", Push(SeparatePolarityPlanUUID));
-        var unknown = await client.PostAsJsonAsync("/api/pushTestPlan", Push("00000000-0000-0000-0000-000000000000"));
+        // Asked to load a DUT's existing results, the app judges them against the pushed block: API-1 has none.
+        var withoutResults = await client.PostAsJsonAsync("/api/pushTestPlan", Push(SeparatePolarityPlanUUID, "yes"));
+        var pushed = await client.PostAsJsonAsync("/api/pushTestPlan", Push(SeparatePolarityPlanUUID, "default"));
+        var unknown = await client.PostAsJsonAsync("/api/pushTestPlan", Push("00000000-0000-0000-0000-000000000000", "default"));
         var fields = await client.PostAsJsonAsync("/api/pushFields", new { dutSerialNum = "API-2", fields = new Dictionary<string, string> { ["Operator"] = "Kim" } });
         var count = await client.GetAsync("/api/dut/count");
 
+        Assert.Equal(HttpStatusCode.NotFound, withoutResults.StatusCode);
         Assert.Equal(HttpStatusCode.OK, pushed.StatusCode);
         Assert.Equal(CountedEndAUUID, app.Test.TestBlock.UUID);
         Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);

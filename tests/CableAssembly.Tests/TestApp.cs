@@ -1,4 +1,5 @@
 using CableAssembly.Converters;
+using CableAssembly.Messages.Labels;
 using CableAssembly.Messages.Status;
 using CableAssembly.Models;
 using CableAssembly.Models.API;
@@ -15,7 +16,6 @@ using CableAssembly.ViewModels.Devices;
 using CableAssembly.ViewModels.Factories;
 using CommunityToolkit.Mvvm.Messaging;
 using Cybevel.Core.Globalization;
-using Cybevel.Core.Localization;
 using Cybevel.Core.Logging;
 using Cybevel.Core.Navigation;
 using Cybevel.Core.Presentation;
@@ -46,6 +46,10 @@ internal sealed class TestApp : IDisposable
     private readonly ServiceProvider provider;
 
     private readonly object @operator = new();
+
+    private readonly object labels = new();
+
+    private int labelsInProgress;
 
     public TestApp()
     {
@@ -124,6 +128,9 @@ internal sealed class TestApp : IDisposable
         // StationsManager.SetupLocalStation resolves the printer through System.Printing, which Linux lacks: the
         // local station is set up without one.
         LocalStationOf(Get<StationsManager>()) = Get<StationFactory>().CreateLocalStation();
+        // The labels of a finished test are made on their own: disposing waits for them, so they reach no later test.
+        WeakReferenceMessenger.Default.Register<LabelsProcessingStartedMessage>(labels, (_, _) => Interlocked.Increment(ref labelsInProgress));
+        WeakReferenceMessenger.Default.Register<LabelsProcessingFinishedMessage>(labels, (_, _) => Interlocked.Decrement(ref labelsInProgress));
         // As SetupNavigationMap and InstantiateModel (the API server only where it is tested).
         Get<TestViewModel>();
         Get<RunTestViewModel>();
@@ -209,6 +216,7 @@ internal sealed class TestApp : IDisposable
 
     public void Dispose()
     {
+        SpinWait.SpinUntil(() => Volatile.Read(ref labelsInProgress) == 0, 30000);
         provider.Dispose();
         WeakReferenceMessenger.Default.Reset();
     }
