@@ -165,6 +165,14 @@ namespace CableAssembly
             serviceCollection.AddSingleton<ICatalogProvider>(serviceProvider => Ioc.Default.GetService<CatalogProviderFactory>().CreateCatalogProvider(translationDomain));
             serviceCollection.AddSingleton<IHardwareDetectionService, HardwareDetectionService>();
             serviceCollection.AddSingleton<IRDPFactory, RDPFactory>();
+            // Started with /simulate, the simulated detection and RD-P factory are registered last,
+            // so they are the ones resolved, and SetupSimulatedHardware configures them.
+            bool simulate = e.Args.Contains("/simulate");
+            if (simulate)
+            {
+                serviceCollection.AddSingleton<IHardwareDetectionService, SimulatedHardwareDetectionService>();
+                serviceCollection.AddSingleton<IRDPFactory, SimulatedRDPFactory>();
+            }
             serviceCollection.AddSingleton<RDSPCameraValidator>();
             serviceCollection.AddSingleton<ISaveService>(new SaveService(translationDomain));
             // This captures the application's resources. Notifications are shown in the
@@ -217,6 +225,10 @@ namespace CableAssembly
             // From here on, registrations added to serviceCollection have no effect. Later code
             // only resolves through Ioc.Default.
             Ioc.Default.ConfigureServices(serviceCollection.BuildServiceProvider());
+            if (simulate)
+            {
+                SetupSimulatedHardware();
+            }
 
             // Markup translations resolve through this catalog, so it must be configured before
             // any page is shown.

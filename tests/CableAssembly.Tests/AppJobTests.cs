@@ -11,8 +11,12 @@ using CableAssembly.ViewModels;
 using CableAssembly.ViewModels.Devices;
 using Cybevel.Core.Localization;
 using Cybevel.Core.Utility;
+using Cybevel.Hardware.Devices.General;
 using Cybevel.Hardware.Devices.Polarity;
 using Cybevel.Hardware.Devices.ReturnLoss;
+using Cybevel.Hardware.Devices.Simulation;
+using Cybevel.Hardware.Factories;
+using Cybevel.Hardware.Services;
 using Cybevel.TestPlanAutomation.Results;
 using Cybevel.TestPlanAutomation.TestPlans;
 using Cybevel.TestPlanAutomation.TestPlans.Results;
@@ -33,6 +37,8 @@ public class AppJobTests
     private const string SeparatePolarityPlanUUID = "5d0c6a3e-7b1f-4e2a-9c44-2f6e8a1b0c02";
 
     private const string IntegratedPolarityPlanUUID = "5d0c6a3e-7b1f-4e2a-9c44-2f6e8a1b0c03";
+
+    private const string OneCablePlanUUID = "5d0c6a3e-7b1f-4e2a-9c44-2f6e8a1b0c04";
 
     /// <summary>
     /// End A of the plan that steps its serial number and counts its DUTs.
@@ -83,7 +89,7 @@ public class AppJobTests
 
         Assert.True(accepted.Authenticated);
         Assert.False(string.IsNullOrEmpty(accepted.Token));
-        Assert.Equal(3, app.Get<Server>().TestPlans.Count);
+        Assert.Equal(4, app.Get<Server>().TestPlans.Count);
         Assert.Equal(["Local Devices Only", "Station A", "Station B"], coordinator.StationsManager.Stations.Select(station => station.Name));
     }
 
@@ -166,6 +172,70 @@ public class AppJobTests
         CombinedDUTResults results = await app.Get<Server>().GetLatestResultsForDUTAsync("APP-COMB-1");
         Assert.Equal(4, results.ILRLResults.FiberMeasurements.Count);
         Assert.True(results.PolarityResults.OverallPassed);
+    }
+
+    [Fact]
+    public async Task PolarityBlockOfTheSeparatePlanRunsOnThePTM()
+    {
+        using var app = new TestApp();
+        app.Listen<NoTestStatusMessage>();
+        await app.ConnectAndChooseStationAAsync();
+        await ChooseAsync(app, SeparatePolarityPlanUUID, 1);
+        app.Operate();
+
+        await MeasureAsync(app, "APP-POL-1");
+
+        Assert.IsAssignableFrom<IPTM>(app.Test.Device);
+        CombinedDUTResults results = await app.Get<Server>().GetLatestResultsForDUTAsync("APP-POL-1");
+        Assert.True(results.PolarityResults.OverallPassed);
+    }
+
+    [Fact]
+    public async Task IntegratedPolarityBlockRunsOnTheRDSPOfTheSimulatedRDPFactory()
+    {
+        // As App.SetupSimulatedHardware configures it, but no mapping fails: a failed one shows detector images
+        // through WPF.
+        var rdpFactory = new SimulatedRDPFactory();
+        rdpFactory.ConfigureRDSPCreation(true);
+        rdpFactory.ConfigureFailureChance(0);
+        rdpFactory.ConfigureMappings([Enumerable.Range(1, 24).Select(fiber => (int?)fiber), Enumerable.Range(1, 24).Select(fiber => (int?)fiber)]);
+        using var app = new TestApp(rdpFactory);
+        app.Listen<NoTestStatusMessage>();
+        await app.ConnectAndChooseStationAAsync();
+        await ChooseAsync(app, IntegratedPolarityPlanUUID, 0);
+        app.Operate();
+
+        await MeasureAsync(app, "APP-RDSP-1");
+
+        Assert.IsAssignableFrom<IRDSP>(app.Test.Device);
+        CombinedDUTResults results = await app.Get<Server>().GetLatestResultsForDUTAsync("APP-RDSP-1");
+        Assert.Equal(4, results.ILRLResults.FiberMeasurements.Count);
+        Assert.True(results.PolarityResults.OverallPassed);
+    }
+
+    [Fact]
+    public async Task SimulatedLocalRLMRunsTheOneCablePlanReferenceThenMeasurement()
+    {
+        using var app = new TestApp();
+        app.Listen<NoTestStatusMessage>();
+        await app.Get<OperationsCoordinator>().SetServerAsync(IPAddress.Loopback, false);
+        // The RLM of App.SetupSimulatedHardware, found by the local station.
+        SimulatedRLM rlm = new SimulatedDeviceFactory().CreateSimulatedRLM("12345678", [1310, 1490, 1550, 1625], 2, [2, 24, 24], new Cybevel.Version("02.03.00"), EFiberType.TbareSM, ECoreSize.Size_9, ERLMModel.RF460);
+        rlm.ConfigureLength(3.0, 3.15);
+        rlm.ConfigureRLa(80, 90);
+        app.Detection.ConfigureDevices([rlm]);
+        await app.Get<TestStation>().SetStationAsync(app.Get<StationsManager>().Stations[0]);
+        await ChooseAsync(app, OneCablePlanUUID, 0);
+        app.Operate();
+
+        app.Test.Start(EMeasurementMode.Reference, string.Empty, Fields);
+        await TestApp.Until(() => app.Received<NoTestStatusMessage>().Count == 1);
+        await MeasureAsync(app, "APP-LOCAL-1");
+
+        Assert.Equal([EMeasurementMode.Reference, EMeasurementMode.Measurement], app.Received<NoTestStatusMessage>().Select(message => message.MeasurementMode));
+        CombinedDUTResults results = await app.Get<Server>().GetLatestResultsForDUTAsync("APP-LOCAL-1");
+        Assert.Equal(["1a", "2a"], results.ILRLResults.FiberMeasurements.Select(fiber => fiber.Fiber));
+        Assert.True(results.ILRLResults.OverallPassed);
     }
 
     [Fact]

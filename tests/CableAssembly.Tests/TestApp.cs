@@ -51,7 +51,8 @@ internal sealed class TestApp : IDisposable
 
     private int labelsInProgress;
 
-    public TestApp()
+    /// <param name="rdpFactory">The RD-P factory, by default the app's, which finds no camera.</param>
+    public TestApp(IRDPFactory? rdpFactory = null)
     {
         var services = new ServiceCollection();
         services.AddLogging();
@@ -93,7 +94,7 @@ internal sealed class TestApp : IDisposable
         services.AddSingleton(provider => provider.GetRequiredService<CatalogProviderFactory>().CreateCatalogProvider("Cable Assembly"));
         // The simulated detection of App.SetupSimulatedHardware: it finds what a test gives it, by default nothing.
         services.AddSingleton<IHardwareDetectionService>(Detection);
-        services.AddSingleton<IRDPFactory, RDPFactory>();
+        services.AddSingleton(rdpFactory ?? new RDPFactory());
         services.AddSingleton<RDSPCameraValidator>();
         services.AddSingleton<ILoggingService, LoggingService>();
         services.AddSingleton<IPromptingService, PromptingService>();
