@@ -129,9 +129,9 @@ namespace Cybevel.TestPlanAutomation.Analysis
             
             var testBlocks = GetTestBlocks(testBlock);
             
-            var foundTestBlock = testBlocks.FirstOrDefault(testBlockToCheck => testBlockToCheck.Type == ETestBlockType.ILRL);
+            var foundTestBlock = testBlocks.FirstOrDefault(testBlockToCheck => testBlockToCheck.Type == ETestBlockType.ILRL || testBlockToCheck.Type == ETestBlockType.PolarityAndILRL);
             // Only the first procedure's structure is used; this stays null when no child block is
-            // of type ILRL.
+            // of type ILRL or PolarityAndILRL.
             var ilrlCables = foundTestBlock?.Specification.Procedures[0].TestStructure;
             
             if (!HasResultsForTestBlock(dutResults?.ILRLResults?.TestInformation, testBlocks))
