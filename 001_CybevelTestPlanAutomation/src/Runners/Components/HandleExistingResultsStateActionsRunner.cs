@@ -140,6 +140,11 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
                         return ETestState.Cleanup;
                     }
 
+                    if (testAction.Action == ETestBlockAction.Abort)
+                    {
+                        return ETestState.Cleanup;
+                    }
+
                     if (testAction.Action == ETestBlockAction.Continue || testAction.Action == ETestBlockAction.SkipLoadingExistingResults)
                     {
                         return GetNextState(testStateInformation, testBlockStatusProgress);
