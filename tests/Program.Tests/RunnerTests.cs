@@ -12,6 +12,7 @@ using Cybevel.TestPlanAutomation.TestPlans.Status;
 using Cybevel.TestPlanAutomation.TestPlans.TestBlockActions;
 using Cybevel.TestPlanAutomation.Trace;
 using System.Collections.Concurrent;
+using System.Net.Http.Json;
 
 namespace Program.Tests;
 
@@ -200,6 +201,19 @@ public class RunnerTests(XNSServerFixture server)
 
         Assert.Contains(retesting.Statuses, status => status.Status == EStatus.TestingCable);
         Assert.Equal(16, retested.Values.Count);
+
+        // Results for the last cable only: the load resumes after it, where no cable is left to test.
+        var reading = new { il = 0.2, rlb = 55.0 };
+        var lastCable = new { testDut = "AGAIN-2", testPlan = XNSTests.TestPlanUUID, testBlockId = 13, procedureId = 23, results = new Dictionary<string, object>
+        {
+            ["3b"] = new Dictionary<string, object> { ["1310"] = reading, ["1550"] = reading },
+            ["4b"] = new Dictionary<string, object> { ["1310"] = reading, ["1550"] = reading },
+        } };
+        (await new HttpClient().PostAsJsonAsync("http://127.0.0.1:8083/device/results", lastCable)).EnsureSuccessStatusCode();
+        var resuming = new Operator(runner, status => Answer(status, ETestBlockAction.LoadExistingResults));
+        await runner.RunTestBlockAsync(rlm, "AGAIN-2", plan, plan.TestBlocks[1], Fields, resuming, new Collector<IReadingResult>());
+
+        Assert.Contains(resuming.Statuses, status => status.Status == EStatus.Finished);
     }
 
     [Fact]

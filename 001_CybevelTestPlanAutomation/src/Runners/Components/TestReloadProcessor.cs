@@ -92,7 +92,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
                     // whatever its IL/RL state.
                     if (polarityResults.PassFailState != EPassFailState.Pass)  //if resume test from last polarity results, polarity result may be not pass.
                     {
-                        (testStateInformation.CableIndex, testStateInformation.CablesTestQueue) = GenerateCableParameters(lastIrlResultsIndex, testStateInformation.PolarityStructure.Count, ECableToTest.LastCableWithResults);
+                        (testStateInformation.CableIndex, testStateInformation.CablesTestQueue) = GenerateCableParameters(lastIrlResultsIndex, testStateInformation.TestStructure.Count, ECableToTest.LastCableWithResults);
                         // With no polarity result yet and passing partial IL/RL, the cable is
                         // measured again through TestCable. Otherwise CableFinished re-evaluates
                         // the stored results.
@@ -114,6 +114,13 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
                     {
                         // Retest last cable only (partial cable results)
                         (testStateInformation.CableIndex, testStateInformation.CablesTestQueue) = GenerateCableParameters(lastIrlResultsIndex, testStateInformation.TestStructure.Count, ECableToTest.LastCableWithResults);
+                    }
+                    else if (lastIrlResultsIndex == testStateInformation.TestStructure.Count - 1)
+                    {
+                        // No cable follows the last one, so its stored results are judged in
+                        // CableFinished, which goes on to the report with the queue empty.
+                        (testStateInformation.CableIndex, testStateInformation.CablesTestQueue) = GenerateCableParameters(lastIrlResultsIndex, testStateInformation.TestStructure.Count, ECableToTest.LastCableWithResults);
+                        return ETestState.CableFinished;
                     }
                     else
                     {
@@ -224,10 +231,9 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
         /// <returns>Test queue</returns>
         private Queue<int> GenerateTestQueue(int startIndex, int endIndex)
         {
-            // An inverted range, for example 4 to 3, gives an empty queue, but only when the
-            // capacity works out to zero; a start two or more above the end gives a negative
-            // capacity and throws.
-            var testQueue = new Queue<int>(endIndex - startIndex + 1);
+            // An inverted range, for example 4 to 3 or 5 to 3, gives an empty queue; the
+            // capacity is never negative.
+            var testQueue = new Queue<int>(Math.Max(0, endIndex - startIndex + 1));
 
             for (var i = startIndex; i <= endIndex; i++)
             {
