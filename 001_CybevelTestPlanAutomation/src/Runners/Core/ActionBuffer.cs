@@ -14,6 +14,12 @@ namespace Cybevel.TestPlanAutomation.Runners.Core
         /// </summary>
         private readonly BufferBlock<ITestBlockAction> actionBufferDelegate;
         private readonly IResettableCancellationTokenSourceProvider internalCancellationTokenSourceProvider;
+        /// <summary>
+        /// Keeps a send and its cancellation together, so a token reset by a receiver cannot fall between them.
+        /// A lock rather than a semaphore, because a waiter woken by the cancellation may take the action on
+        /// the sending thread.
+        /// </summary>
+        private readonly object tokenGate = new();
         
         public ActionBuffer(IResettableCancellationTokenSourceProvider internalCancellationTokenSourceProvider)
         {
@@ -40,7 +46,10 @@ namespace Cybevel.TestPlanAutomation.Runners.Core
             // after the action is not cancelled; an Abort leaves it cancelled.
             if (action.Action != ETestBlockAction.Abort)
             {
-                internalCancellationTokenSourceProvider.CurrentCancellationTokenSource.Reset();
+                lock (tokenGate)
+                {
+                    internalCancellationTokenSourceProvider.CurrentCancellationTokenSource.Reset();
+                }
             }
             return action;
         }
@@ -50,12 +59,17 @@ namespace Cybevel.TestPlanAutomation.Runners.Core
         /// </summary>
         /// <param name="action">The action to be executed.</param>
         /// <returns>The task object representing the asynchronous operation.</returns>
-        public async Task EnqueueAsync(ITestBlockAction action)
+        public Task EnqueueAsync(ITestBlockAction action)
         {
-            await actionBufferDelegate.SendAsync(action);
-            // Cancelled after the send so a waiter woken by the cancellation already finds the
-            // action in the buffer.
-            internalCancellationTokenSourceProvider.CurrentCancellationTokenSource.Cancel();
+            lock (tokenGate)
+            {
+                // The buffer is unbounded, so Post takes the action at once, as SendAsync would.
+                actionBufferDelegate.Post(action);
+                // Cancelled after the send so a waiter woken by the cancellation already finds the
+                // action in the buffer.
+                internalCancellationTokenSourceProvider.CurrentCancellationTokenSource.Cancel();
+            }
+            return Task.CompletedTask;
         }
         
         /// <summary>
@@ -67,7 +81,10 @@ namespace Cybevel.TestPlanAutomation.Runners.Core
             var action = actionBufferDelegate.Receive();
             if (action.Action != ETestBlockAction.Abort)
             {
-                internalCancellationTokenSourceProvider.CurrentCancellationTokenSource.Reset();
+                lock (tokenGate)
+                {
+                    internalCancellationTokenSourceProvider.CurrentCancellationTokenSource.Reset();
+                }
             }
             return action;
         }
@@ -84,7 +101,10 @@ namespace Cybevel.TestPlanAutomation.Runners.Core
             // value.
             if (hasReceivedAction && action.Action != ETestBlockAction.Abort)
             {
-                internalCancellationTokenSourceProvider.CurrentCancellationTokenSource.Reset();
+                lock (tokenGate)
+                {
+                    internalCancellationTokenSourceProvider.CurrentCancellationTokenSource.Reset();
+                }
             }
             return hasReceivedAction;
         }
