@@ -94,9 +94,19 @@ namespace CableAssembly.Models.API
 
             // Get the request message.
             string reqMessage;
-            using (var body = new StreamReader(context.Request.InputStream))
+            try
             {
-                reqMessage = body.ReadToEnd();
+                using (var body = new StreamReader(context.Request.InputStream))
+                {
+                    reqMessage = body.ReadToEnd();
+                }
+            }
+            catch (Exception)
+            {
+                // The request body could not be read, so drop this request and keep listening.
+                context.Response.Abort();
+                apiListener.BeginGetContext(new AsyncCallback(APICallback), null);
+                return;
             }
 
             // Depending on which api was called... do different things.
