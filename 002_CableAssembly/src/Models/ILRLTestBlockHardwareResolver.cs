@@ -169,9 +169,9 @@ namespace CableAssembly.Models
 
         private bool RLMSupportsILResolution(IRLM rlm, TestBlock testBlock)
         {
-            // Three-digit IL resolution is the only setting that passes without the meter's
-            // IL-resolution support; any other setting also requires rlm.SupportsILResolution.
-            return testBlock.ParentTestPlan.WizardData.Equipment.ILResolution == EResolution.ThreeDigit || rlm.SupportsILResolution;
+            // Only three-digit IL resolution requires rlm.SupportsILResolution; any other setting
+            // passes without the meter's IL-resolution support.
+            return testBlock.ParentTestPlan.WizardData.Equipment.ILResolution != EResolution.ThreeDigit || rlm.SupportsILResolution;
         }
 
         private bool RLMSupportsRLMode(IRLM rlm, TestBlock testBlock) => rlm.SupportedRLModes.Contains(testBlock.Specification.Procedures.First().RLMode);
