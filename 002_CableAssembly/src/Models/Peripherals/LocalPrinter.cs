@@ -18,6 +18,9 @@ namespace CableAssembly.Models.Peripherals
         private readonly PrintQueue printer;
         private readonly string printApplicationPath;
 
+        // Temp files of print calls still running; CleanTempFiles leaves these in place.
+        private static readonly HashSet<string> activeFilePaths = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
         public LocalPrinter(PrintQueue printer, string printApplicationPath)
         {
             this.printer = printer;
@@ -33,6 +36,7 @@ namespace CableAssembly.Models.Peripherals
             Process printProcess;
             PrintSystemJobInfo? printLabelJob = null;
             Stopwatch printMonitorStopWatch;
+            string? activeFilePath = null;
 
             try
             {
@@ -45,6 +49,11 @@ namespace CableAssembly.Models.Peripherals
                 // together.
                 string filePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cybevel-ca." + Path.GetRandomFileName());
                 string fileName = Path.GetFileName(filePath);
+                lock (activeFilePaths)
+                {
+                    activeFilePaths.Add(filePath);
+                }
+                activeFilePath = filePath;
                 
                 FileStream fileStream = new FileStream(filePath, FileMode.Create);
                 await fileStream.WriteAsync(dataBytes, 0, dataBytes.Length);
@@ -109,12 +118,19 @@ namespace CableAssembly.Models.Peripherals
             finally
             {
                 //Clean the temp file directory.
+                if (activeFilePath != null)
+                {
+                    lock (activeFilePaths)
+                    {
+                        activeFilePaths.Remove(activeFilePath);
+                    }
+                }
                 CleanTempFiles();
             }
         }
 
         /// <summary>
-        /// Deletes every matching temp file, including those from other print calls still running.
+        /// Deletes every matching temp file, except those of print calls in this process still running.
         /// Files still in use are skipped silently.
         /// </summary>
         private void CleanTempFiles()
@@ -125,6 +141,14 @@ namespace CableAssembly.Models.Peripherals
 
             foreach (string filePath in filePaths)
             {
+                lock (activeFilePaths)
+                {
+                    if (activeFilePaths.Contains(filePath))
+                    {
+                        continue;
+                    }
+                }
+
                 try
                 {
                     File.Delete(filePath);
