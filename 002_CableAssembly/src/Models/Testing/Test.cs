@@ -364,9 +364,9 @@ namespace CableAssembly.Models.Testing
             this.DUTSerialNumber = string.Empty;
             IRLM rlm;
 
-            // Only Device is checked here, unlike DeviceSupportsRealTime, which also counts an RLM
-            // in SecondDevice. An RLM placed second therefore starts nothing and throws nothing.
-            if (this.Device is IRLM device)
+            // Like DeviceSupportsRealTime, an RLM in either position is used, with Device taking
+            // precedence over SecondDevice.
+            if (((this.Device as IRLM) ?? (this.SecondDevice as IRLM)) is IRLM device)
             {
                 this.runnerActions = this.runnerStore.GetRunner(this.TestBlock);
                 rlm = device;
