@@ -246,7 +246,7 @@ namespace CableAssembly.Settings
             if (useLocalStationOverride)
             {
                 // When using the local station override mode, load the first available station from the server.
-                station = stationsManager.Stations.First();
+                station = stationsManager.Stations.FirstOrDefault();
             }
             else
             {
