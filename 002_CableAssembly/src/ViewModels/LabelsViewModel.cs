@@ -296,6 +296,11 @@ namespace CableAssembly.ViewModels
         public void Update(NGettext.ICatalog value)
         {
             // Before any run has started, unlocalizedProcessingMessage is still null.
+            if (unlocalizedProcessingMessage == null)
+            {
+                return;
+            }
+
             ProcessingMessage = catalogProvider.CurrentCatalog.GetString(unlocalizedProcessingMessage);
         }
     }
