@@ -157,9 +157,9 @@ internal class PolarityResultsViewModel : ViewModelBase, IResultsViewModel, IAct
 
     private void UpdateOverallPassed()
     {
-        // Any None entry means the run is incomplete, so the overall result stays undecided rather
-        // than failed.
-        if(Results.Any(result => result.Status == EPolarityResultStatus.None))
+        // Any None or ActiveTesting entry means the run is incomplete, so the overall result stays
+        // undecided rather than failed.
+        if(Results.Any(result => result.Status == EPolarityResultStatus.None || result.Status == EPolarityResultStatus.ActiveTesting))
         {
             OverallPassed = null;
             return;
