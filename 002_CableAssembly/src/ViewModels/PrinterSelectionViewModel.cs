@@ -67,8 +67,8 @@ internal class PrinterSelectionViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
-            // SelectedPrinter.Name throws here if no printer is selected.
-            logger.LogError(ex, "Could not set station printer. Printer: {printer}", SelectedPrinter.Name);
+            // SelectedPrinter is null here if no printer is selected.
+            logger.LogError(ex, "Could not set station printer. Printer: {printer}", SelectedPrinter?.Name);
             loggingService.Log(ELogLevel.Error, catalogProvider.CurrentCatalog.GetString("Could not set station printer. Error: {0}.", ex.Message));
             await dialogService.ShowErrorAsync(catalogProvider.CurrentCatalog.GetString("Could not set station printer."));
         }
