@@ -130,6 +130,7 @@ internal class ResultsViewModel : ViewModelBase, IResultsViewModel, IActivateabl
     }
 
     private Cable currentCable;
+    private Cable testingCable;
     private readonly ReferenceTracker referenceTracker;
 
     public ResultsViewModel(ReferenceTracker referenceTracker, ResultsBuilder resultsBuilder)
@@ -280,10 +281,11 @@ internal class ResultsViewModel : ViewModelBase, IResultsViewModel, IActivateabl
                 results = ReferenceResults;
                 break;
         }
-        // Looks up the fiber by name alone, so the first entry with this name wins even if other
-        // cables have a fiber of the same name; the result is thrown if no entry matches or the
+        // Looks up the fiber on the cable under test first; if none matches there, the first entry
+        // with this name wins; the result is thrown if no entry matches or the
         // mode was neither Measurement nor Reference.
-        var fiber = results.First(fiberResults => fiberResults.Name == message.Result.Fiber);
+        var fiber = results.FirstOrDefault(fiberResults => fiberResults.Cable == testingCable && fiberResults.Name == message.Result.Fiber)
+            ?? results.First(fiberResults => fiberResults.Name == message.Result.Fiber);
         results.Last(fiberResults => fiberResults.Cable == fiber.Cable);
 
         switch (message.Result.MeasurementMode)
@@ -343,6 +345,7 @@ internal class ResultsViewModel : ViewModelBase, IResultsViewModel, IActivateabl
         // Keys are copied first because writing to the map while enumerating its Keys would throw.
         var cables = CableToShowAllFiberResultsMap.Keys.ToList();
         currentCable = null;
+        testingCable = null;
         foreach (var cable in cables)
         {
             CableToShowAllFiberResultsMap[cable] = true;
@@ -384,6 +387,7 @@ internal class ResultsViewModel : ViewModelBase, IResultsViewModel, IActivateabl
 
     private void HandleTestingCableStatusMessage(TestingCableStatusMessage message)
     {
+        testingCable = message.Status.Cable;
         // We don't get a new testing DUT status message when switching between reference and measurement, so clean this up the first time we get a TestingCableStatus.
         if (message.Status.MeasurementMode == EMeasurementMode.Reference)
         {
