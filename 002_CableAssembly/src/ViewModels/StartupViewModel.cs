@@ -108,11 +108,12 @@ internal class StartupViewModel
                 catch (StationNotFoundException ex)
                 {
                     int result = await dialogService.ShowErrorAsync(ex, [catalogProvider.CurrentCatalog.GetString("Use local devices"), catalogProvider.CurrentCatalog.GetString("Quit")]);
-                    // "Use local devices" only sets the override; retryLoad stays true, so the
-                    // local settings load runs again.
+                    // "Use local devices" sets the override and ends this loop; the full settings
+                    // load below then uses the local station.
                     if (result == 0)
                     {
                         useLocalStationOverride = true;
+                        retryLoad = false;
                     }
                     else if (result == 1)
                     {
