@@ -217,7 +217,7 @@ namespace Cybevel.Field
                     int iDigits = strTemp.Length;
                     // checked makes a count of int.MinValue throw OverflowException instead of
                     // wrapping.
-                    int iTemp2 = checked(iTemp - 1);
+                    int iTemp2 = iTemp > 0 ? checked(iTemp - 1) : iTemp;
                     strTemp = iTemp2.ToString("D" + iDigits.ToString());
                 }
 

@@ -20,6 +20,10 @@ public class IncrementableFieldTests
 
         field.Text = "A1-07";
         Assert.Equal("A1-08", field.NextLabel());
+
+        // Stepping back stops at zero.
+        field.Text = "A-000";
+        Assert.Equal("A-000", field.PreviousLabel());
     }
 
     [Fact]
