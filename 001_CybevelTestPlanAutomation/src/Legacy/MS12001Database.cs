@@ -280,7 +280,7 @@ Cybevel.TestPlanAutomation.TestPlans.Results.ServerRLMResults serverResults)
 
             // 2000 characters matches the varchar(2000) width that OpenConnectionAsync sets on the
             // connector list columns.
-            if((string.Join(",", aConnectors.ToArray()).Length > 2000) || (string.Join(",", aConnectors.ToArray()).Length > 2000))
+            if((string.Join(",", aConnectors.ToArray()).Length > 2000) || (string.Join(",", bConnectors.ToArray()).Length > 2000))
                 return false;
 
             return true;
@@ -1219,10 +1219,10 @@ Cybevel.TestPlanAutomation.TestPlans.Results.ServerRLMResults serverResults)
 
         /// <summary>Add test results to the generated list of fiber results.</summary>
         /// <param name="fiberResults">The list of existing fiber results.</param>
-        /// <param name="ServerRLMResults">The <see cref="Cybevel.TestPlanAutomation.TestPlans.Results.InternalRunnerServerRLMResults"/> to draw results from.</param>
-        private void AddTestResultsToFiberResults(System.Collections.Generic.List<FiberResult> fiberResults, Cybevel.TestPlanAutomation.TestPlans.Results.InternalRunnerServerRLMResults ServerRLMResults)
+        /// <param name="internalResults">The <see cref="Cybevel.TestPlanAutomation.TestPlans.Results.InternalRunnerServerRLMResults"/> to draw results from.</param>
+        private void AddTestResultsToFiberResults(System.Collections.Generic.List<FiberResult> fiberResults, Cybevel.TestPlanAutomation.TestPlans.Results.InternalRunnerServerRLMResults internalResults)
         {
-            foreach (var result in ServerRLMResults.Results)
+            foreach (var result in internalResults.Results)
             {
                 var parsedFiberName = Cybevel.TestPlanAutomation.TestPlans.TestElements.Structured.Parsing.FiberNameParser.Parse(result.Fiber);
                 // First throws InvalidOperationException when no row matches the parsed fiber
