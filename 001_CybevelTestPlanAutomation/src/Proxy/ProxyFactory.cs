@@ -192,13 +192,13 @@ namespace Cybevel.TestPlanAutomation.Proxy
         {
             // Suppression needs no id or trace. It works only from the list of call names given.
             var playbackInterceptor = new PlaybackInterceptor(id, callTrace, targetCalls);
-            var validationInterceptor = new SuppressionInterceptor(targetSuppressionCalls);
+            var suppressionInterceptor = new SuppressionInterceptor(targetSuppressionCalls);
             // Playback is listed before suppression. The names in targetCalls and
             // targetSuppressionCalls are handed to separate interceptors.
             var routingInterceptor = new RoutingInterceptor(new List<ITargetedInterceptor>
             {
                 playbackInterceptor,
-                validationInterceptor
+                suppressionInterceptor
             });
             return CreateAsyncProxy(target, routingInterceptor);
         }

@@ -21,7 +21,7 @@ namespace Cybevel.TestPlanAutomation.Runners
 
         #endregion Public Constructors
 
-        #region IImageRunnerCore Methods
+        #region IRDPCore Methods
 
         public async Task InitializeImageCollectionAsync(IRDP rdp, CancellationToken cancellationToken)
         {
@@ -53,6 +53,6 @@ namespace Cybevel.TestPlanAutomation.Runners
             return rdp.Subdevices.FirstOrDefault() as IPTM;
         }
 
-        #endregion IImageRunnerCore Methods
+        #endregion IRDPCore Methods
     }
 }

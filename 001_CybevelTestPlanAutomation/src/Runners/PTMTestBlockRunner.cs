@@ -49,11 +49,11 @@ namespace Cybevel.TestPlanAutomation.Runners
             PolarityCore polarityCore = new PolarityCore(runnerComponentsProvider);
             // The real-time actions runner is built with a return-loss core even though this
             // runner tests polarity.
-            RLMCore rtsCore = new RLMCore();
-            IServerResultsBuilder<IPTM, ServerPolarityResults, IPolarityResult> legacyResultsBuilder = new ServerPolarityResultsBuilder();
+            RLMCore rlmCore = new RLMCore();
+            IServerResultsBuilder<IPTM, ServerPolarityResults, IPolarityResult> polarityServerResultsBuilder = new ServerPolarityResultsBuilder();
 
             // Runners
-            var realTimeActionsRunner = new RealTimeActionsRunner(runnerComponentsProvider, rtsCore);
+            var realTimeActionsRunner = new RealTimeActionsRunner(runnerComponentsProvider, rlmCore);
             var hardwareInitializationRunner = new HardwareInitializationRunner(runnerComponentsProvider);
             var resultsProcessor = new PolarityResultsProcessor();
 
@@ -65,9 +65,9 @@ namespace Cybevel.TestPlanAutomation.Runners
             {
                 { ETestState.InitializeHardware, new InitializeHardwareStateActionsRunner(runnerComponentsProvider, polarityCore, hardwareInitializationRunner) },
                 { ETestState.HandleExistingResults, new HandleExistingResultsStateActionsRunner(runnerComponentsProvider, realTimeActionsRunner, dutResultsAnalyzer, testReloadProcessor, serverResultsToRunnerResultsConverter) },
-                { ETestState.TestPolarity, new TestPolarityStateActionsRunner(runnerComponentsProvider, polarityCore, realTimeActionsRunner, legacyResultsBuilder, resultsProcessor) },
+                { ETestState.TestPolarity, new TestPolarityStateActionsRunner(runnerComponentsProvider, polarityCore, realTimeActionsRunner, polarityServerResultsBuilder, resultsProcessor) },
                 { ETestState.PolarityCableFinished, new PolarityCableFinishedStateActionsRunner(runnerComponentsProvider, resultsProcessor) },
-                { ETestState.ReportPolarity, new ReportPolarityStateActionsRunner(runnerComponentsProvider, legacyResultsBuilder) },
+                { ETestState.ReportPolarity, new ReportPolarityStateActionsRunner(runnerComponentsProvider, polarityServerResultsBuilder) },
                 { ETestState.TestSummary, new TestSummaryStateActionsRunner(runnerComponentsProvider, null, resultsProcessor) },
                 { ETestState.HandleAbort, new HandleAbortStateActionRunner(runnerComponentsProvider) },
                 { ETestState.Cleanup, new CleanupStateActionsRunner(runnerComponentsProvider, polarityCore)},

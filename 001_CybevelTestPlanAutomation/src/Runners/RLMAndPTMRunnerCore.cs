@@ -48,7 +48,7 @@ namespace Cybevel.TestPlanAutomation.Runners
 			TestReloadProcessor testReloadProcessor = new TestReloadProcessor();
 
 			IServerResultsBuilder<IRLM, ServerRLMResults, InternalRunnerServerRLMResults> serverResultsBuilder = new RLMServerResultsBuilder(false);
-			IServerResultsBuilder<IRLM, ServerRLMResults, InternalRunnerServerRLMResults> serverResultsBuilderForILRLStateReference = new RLMServerResultsBuilder(true);
+			IServerResultsBuilder<IRLM, ServerRLMResults, InternalRunnerServerRLMResults> legacyResultsBuilder = new RLMServerResultsBuilder(true);
 			IServerResultsBuilder<IPTM, ServerPolarityResults, IPolarityResult> polarityServerResultsBuilder = new ServerPolarityResultsBuilder();
 
 			realTimeActionsRunner = new RealTimeActionsRunner(runnerComponentsProvider, rlmCore);
@@ -71,7 +71,7 @@ namespace Cybevel.TestPlanAutomation.Runners
 				{ETestState.ReportPolarity, new ReportPolarityStateActionsRunner(runnerComponentsProvider, polarityServerResultsBuilder)},
 				{ETestState.TestCable, new TestCableStateActionsRunner(runnerComponentsProvider, rlmCore, realTimeActionsRunner, passFailSpecificationEvaluator,new PassFailExpressionEvaluator(), cableTestProcessor, polarityResultsProcessor)},
 				{ETestState.CableFinished, new CableFinishedStateActionsRunner(runnerComponentsProvider, realTimeActionsRunner, cableTestProcessor, polarityResultsProcessor)},
-				{ETestState.ReportILRL, new ReportILRLStateActionsRunner(runnerComponentsProvider, serverResultsBuilder, serverResultsBuilderForILRLStateReference) },
+				{ETestState.ReportILRL, new ReportILRLStateActionsRunner(runnerComponentsProvider, serverResultsBuilder, legacyResultsBuilder) },
 				{ETestState.TestSummary, new TestSummaryStateActionsRunner(runnerComponentsProvider, cableTestProcessor, polarityResultsProcessor)},
 				{ETestState.SavePersistentILReference, new SavePersistentILReferenceStateActionsRunner(runnerComponentsProvider) },
 				{ETestState.HandleAbort, new HandleAbortStateActionRunner(runnerComponentsProvider)},

@@ -32,10 +32,10 @@ namespace Cybevel.TestPlanAutomation.Runners
             var resettableCancellationTokenSourceProvider = new ResettableCancellationTokenSourceProvider(new ResettableCancellationTokenSource());
             var actionBufferProvider = new ActionBufferProvider(new ActionBuffer(resettableCancellationTokenSourceProvider));
 
-            var rdpTestBlockRunnerCore = new RunnerCoreWithLegacySupport(legacyDatabase, resettableCancellationTokenSourceProvider, actionBufferProvider, catalogProvider);
+            var runnerCore = new RunnerCoreWithLegacySupport(legacyDatabase, resettableCancellationTokenSourceProvider, actionBufferProvider, catalogProvider);
             // The server is cast to IInternalXNS, so passing an IXNS that does not implement it
             // throws InvalidCastException here.
-            runnerComponentsProvider = new RunnerComponentsWithLegacySupportProvider(rdpTestBlockRunnerCore, (IInternalXNS)server, actionBufferProvider);
+            runnerComponentsProvider = new RunnerComponentsWithLegacySupportProvider(runnerCore, (IInternalXNS)server, actionBufferProvider);
 
             rlmAndPTMRunnerCore = new RLMAndPTMRunnerCore(runnerComponentsProvider);
         }

@@ -31,10 +31,10 @@ namespace Cybevel.TestPlanAutomation.Runners
             var resettableCancellationTokenSourceProvider = new ResettableCancellationTokenSourceProvider(new ResettableCancellationTokenSource());
             var actionBufferProvider = new ActionBufferProvider(new ActionBuffer(resettableCancellationTokenSourceProvider));
 
-            var rdpTestBlockRunnerCore = new RunnerCoreWithLegacySupport(legacyDatabase, resettableCancellationTokenSourceProvider, actionBufferProvider, catalogProvider);
+            var runnerCore = new RunnerCoreWithLegacySupport(legacyDatabase, resettableCancellationTokenSourceProvider, actionBufferProvider, catalogProvider);
             // The server must also implement IInternalXNS, or the cast throws
             // InvalidCastException.
-            runnerComponentsProvider = new RunnerComponentsWithLegacySupportProvider(rdpTestBlockRunnerCore, (IInternalXNS)server, actionBufferProvider);
+            runnerComponentsProvider = new RunnerComponentsWithLegacySupportProvider(runnerCore, (IInternalXNS)server, actionBufferProvider);
 
             rlmAndPTMRunnerCore = new RLMAndPTMRunnerCore(runnerComponentsProvider);
         }

@@ -223,7 +223,7 @@ namespace Cybevel.TestPlanAutomation.Servers
             heartBeat.FirmwareVersion = device.FirmwareVersion.ToString();
             heartBeat.IPAddress = ipAddress;
             heartBeat.Port = 80; //set it to 80 for now but will become obsolete
-            heartBeat.ServerAddress = Address + ":8083";
+            heartBeat.ServerAddress = Address + ":" + PORT;
             heartBeat.Status = "Cable Assembly App";
             heartBeat.Uptime = 49; //set it to 49 minutes for now but will become obsolete
             await client.PostAsJsonAsync(URL + "device/heartbeat", heartBeat);
@@ -252,8 +252,8 @@ namespace Cybevel.TestPlanAutomation.Servers
 
         async Task IInternalXNS.SendServerRLMResults(ServerRLMResults serverRLMResults)
         {
-            HttpResponseMessage test = await client.PostAsJsonAsync(URL + "device/results", serverRLMResults, options);
-            await test.Content.ReadAsStringAsync();
+            HttpResponseMessage response = await client.PostAsJsonAsync(URL + "device/results", serverRLMResults, options);
+            await response.Content.ReadAsStringAsync();
         }
 
         async Task IInternalXNS.SendServerPolarityResults(ServerPolarityResults serverPolarityResults)

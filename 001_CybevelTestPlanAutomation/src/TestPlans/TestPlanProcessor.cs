@@ -35,7 +35,7 @@ namespace Cybevel.TestPlanAutomation.TestPlans
             TestBlock polarityTestBlock = testPlan.TestBlocks.FirstOrDefault(testBlock => testBlock.Type == ETestBlockType.Polarity);
             TestBlock sideATestBlock = testPlan.TestBlocks.FirstOrDefault(testBlock => testBlock.Type == ETestBlockType.ILRL && testBlock.Name.Contains("End A"));
 
-            TestBlock sideIL_TestBlock = null;
+            TestBlock compositeTestBlock = null;
 
             if (polarityTestBlock != null && sideATestBlock != null)
             {
@@ -48,12 +48,12 @@ namespace Cybevel.TestPlanAutomation.TestPlans
                 // is dropped, not merged.
                 if (testPlan.WizardData.Assembly.InsertionLossSideA || testPlan.WizardData.Assembly.InsertionLossSideB || testPlan.WizardData.Assembly.InsertionLossTotal || testPlan.WizardData.Assembly.ReturnLossSideA || testPlan.WizardData.Assembly.ReturnLossSideB || testPlan.WizardData.Assembly.ReturnLossTotal)
                 {
-                    // Any other sequence value leaves both blocks in place and sideIL_TestBlock
+                    // Any other sequence value leaves both blocks in place and compositeTestBlock
                     // null.
                     switch (testPlan.WizardData.Assembly.PolaritySequence)
                     {
                         case EPolaritySequence.BeforeILRL:
-                            sideIL_TestBlock = new CompositeTestBlock(
+                            compositeTestBlock = new CompositeTestBlock(
                                 new List<TestBlock>() { polarityTestBlock, sideATestBlock },
                                 "Polarity then " + sideATestBlock.Name
                             );
@@ -61,10 +61,10 @@ namespace Cybevel.TestPlanAutomation.TestPlans
                             testPlan.TestBlocks.Remove(sideATestBlock);
                             // The merged block always goes first in the plan, whatever position
                             // the two parts held.
-                            testPlan.TestBlocks.Insert(0, sideIL_TestBlock);
+                            testPlan.TestBlocks.Insert(0, compositeTestBlock);
                             break;
                         case EPolaritySequence.WithILRL:
-                            sideIL_TestBlock = new CompositeTestBlock(
+                            compositeTestBlock = new CompositeTestBlock(
                                 new List<TestBlock>() { polarityTestBlock, sideATestBlock },
                                 "Polarity and " + sideATestBlock.Name
                             );
@@ -72,10 +72,10 @@ namespace Cybevel.TestPlanAutomation.TestPlans
                             // them reports the combined mode.
                             polarityTestBlock.TestPlanPolarityWithILRL = true;
                             sideATestBlock.TestPlanPolarityWithILRL = true;
-                            sideIL_TestBlock.TestPlanPolarityWithILRL = true;
+                            compositeTestBlock.TestPlanPolarityWithILRL = true;
                             testPlan.TestBlocks.Remove(polarityTestBlock);
                             testPlan.TestBlocks.Remove(sideATestBlock);
-                            testPlan.TestBlocks.Insert(0, sideIL_TestBlock);
+                            testPlan.TestBlocks.Insert(0, compositeTestBlock);
                             break;
                     }
                 }
@@ -92,9 +92,9 @@ namespace Cybevel.TestPlanAutomation.TestPlans
             // AddPolarityStructures reads WizardData through ParentTestPlan and needs this first.
             AddTestBlockParents(testPlan);
 
-            if (sideIL_TestBlock != null)
+            if (compositeTestBlock != null)
             {
-                AddPolarityStructures(sideIL_TestBlock);
+                AddPolarityStructures(compositeTestBlock);
             }
 
             // This also runs when the polarity block is already inside the composite, so it gets
@@ -104,9 +104,9 @@ namespace Cybevel.TestPlanAutomation.TestPlans
                 AddPolarityStructures(polarityTestBlock);
             }
 
-            if (sideIL_TestBlock != null)
+            if (compositeTestBlock != null)
             {
-                AddDarkFibers(sideIL_TestBlock);
+                AddDarkFibers(compositeTestBlock);
             }
             else if (sideATestBlock != null)
             {

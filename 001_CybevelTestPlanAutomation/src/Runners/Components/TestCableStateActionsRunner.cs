@@ -142,15 +142,15 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
 
             IEnumerable<Fiber> fibersToRun = cableTestProcessor.DetermineCableFibersToTest(cable, previousResults, previousPolarityResult, measurementMode, testFailedOnly, capturePolarityData, ILOnly, rdsp);
 
-            var firstFiberToRunOnCable = fibersToRun.Any();
+            var hasFibersToRun = fibersToRun.Any();
             // Skipping the prompt is only honoured when testing starts at the cable's first fiber.
             // If a retest starts mid-cable, the prompt is shown so the operator connects the right
             // fiber.
-            if (firstFiberToRunOnCable && fibersToRun.First() != cable.Fibers.First() && promptMode == EPromptMode.SkipPrompt)
+            if (hasFibersToRun && fibersToRun.First() != cable.Fibers.First() && promptMode == EPromptMode.SkipPrompt)
             {
                 promptMode = EPromptMode.Normal;
             }
-            else if (!firstFiberToRunOnCable && promptMode == EPromptMode.ForcePrompt)
+            else if (!hasFibersToRun && promptMode == EPromptMode.ForcePrompt)
             {
                 promptMode = EPromptMode.Normal;
             }

@@ -13,11 +13,11 @@ namespace Cybevel.TestPlanAutomation.TestPlans.Results
         /// <summary>
         /// Builds the server results.
         /// </summary>
-        /// <param name="rlmDevice">Device that ran the test block.</param>
+        /// <param name="device">Device that ran the test block.</param>
         /// <param name="dutSerialNumber">Device Under Test (DUT) serial number.</param>
         /// <param name="testBlock">Test block.</param>
         /// <param name="customFields">Custom fields.</param>
         /// <param name="testResults">Output from the test procedure.</param>
-        public T2 BuildResults(T1 rlmDevice, string dutSerialNumber, TestBlock testBlock, IEnumerable<CustomFieldValue> customFields, T3 testResults);
+        public T2 BuildResults(T1 device, string dutSerialNumber, TestBlock testBlock, IEnumerable<CustomFieldValue> customFields, T3 testResults);
     }
 }

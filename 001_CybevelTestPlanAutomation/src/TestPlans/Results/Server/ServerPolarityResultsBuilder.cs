@@ -30,14 +30,14 @@ namespace Cybevel.TestPlanAutomation.TestPlans.Results.Server
             serverPolarityResults.PolarityFibers = completedPolarityResults.Select(mappingResult => mappingResult.Channel).ToList();
 
             // A null overall verdict means the run did not finish.
-            var overallPassedResult = testResults.Passed != null;
+            var runFinished = testResults.Passed != null;
             // A single failed channel gives Fail even when the run is unfinished.
             if (completedPolarityResults.Any(completedPolarityResult => completedPolarityResult.Passed == false))
             {
                 serverPolarityResults.OverallPassed = false;
                 serverPolarityResults.TestStatus = ETestStatus.Fail;
             }
-            else if (!overallPassedResult)
+            else if (!runFinished)
             {
                 serverPolarityResults.OverallPassed = false;
                 serverPolarityResults.TestStatus = ETestStatus.Incomplete;
