@@ -239,8 +239,7 @@ namespace Cybevel.TestPlanAutomation.Analysis
 
             // PolarityFibers holds 1-based fiber numbers, so a cable at offset 4 is looked for as
             // fiber 5; if the list is null the expected offset is used as is.
-            var detectedOffsetIndex = dutResults.PolarityResults.PolarityFibers?.IndexOf(polarityCable.Offset + 1) ?? offset;
-            detectedOffset = detectedOffsetIndex;
+            detectedOffset = dutResults.PolarityResults.PolarityFibers?.IndexOf(polarityCable.Offset + 1) ?? offset;
 
             // IndexOf returns -1 when the cable's first fibre is missing from the detection, and
             // this is reported as NoResults.

@@ -22,8 +22,7 @@ namespace Cybevel.TestPlanAutomation.Converters
             // Expects a string token. A non-string token makes GetString throw, and any token not
             // in the mapping throws ArgumentException.
             string json = reader.GetString()!;
-            ECableCoreSize deserializedCableCoreSize = cableCoreSizeToStringConverter.ConvertBack(json);
-            return deserializedCableCoreSize;
+            return cableCoreSizeToStringConverter.ConvertBack(json);
         }
 
         public override void Write(Utf8JsonWriter writer, ECableCoreSize value, JsonSerializerOptions options)

@@ -16,8 +16,7 @@ namespace Cybevel.TestPlanAutomation.Converters
                 case JsonTokenType.String:
                     return reader.GetString()!;
                 case JsonTokenType.Number:
-                    int intValue = reader.GetInt32();
-                    return intValue.ToString();
+                    return reader.GetInt32().ToString();
             }
             throw new System.NotImplementedException();
         }

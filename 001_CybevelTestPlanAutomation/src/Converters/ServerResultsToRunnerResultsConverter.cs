@@ -154,8 +154,6 @@ class ServerResultsToRunnerResultsConverter
 
         if (measurements == null) return null;
 
-        Measurement serverMeasurement = measurements.Measurements.FirstOrDefault(measurement => measurement.Type == targetResultMeasurementType);
-
-        return serverMeasurement;
+        return measurements.Measurements.FirstOrDefault(measurement => measurement.Type == targetResultMeasurementType);
     }
 }

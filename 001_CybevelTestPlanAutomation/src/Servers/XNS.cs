@@ -202,8 +202,7 @@ namespace Cybevel.TestPlanAutomation.Servers
                 return CreateEmptyCombinedResults(serialNumber);
             }
             response.EnsureSuccessStatusCode();
-            CombinedDUTResults combinedResults = await client.GetFromJsonAsync<CombinedDUTResults>(URL + "integration/results/combined-measurements?dutSn=" + serialNumber, options);
-            return combinedResults;
+            return await client.GetFromJsonAsync<CombinedDUTResults>(URL + "integration/results/combined-measurements?dutSn=" + serialNumber, options);
         }
         public async Task AddDeviceResultsReportingPrivileges(IDevice device)
         {
@@ -235,8 +234,7 @@ namespace Cybevel.TestPlanAutomation.Servers
             try
             {
                 HttpResponseMessage response = await authenticationClient.PostAsync(URL + "api/auth/login", content);
-                XNSAuthenticationResponse xnsAuthenticationResponse = await response.Content.ReadFromJsonAsync<XNSAuthenticationResponse>(options);
-                return xnsAuthenticationResponse;
+                return await response.Content.ReadFromJsonAsync<XNSAuthenticationResponse>(options);
             }
             catch (Exception)
             {

@@ -55,7 +55,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
             var testProcedure = testStateInformation.TestBlock.Specification.Procedures[0];
             // A mapping entry of 0 becomes null, so a zero means there is no expected detector for
             // that input. For example, a mapping of [3, 0, 5] becomes [3, null, 5].
-            var expectedMapping = testProcedure.PolarityMapping?.Select(expectedInput => (int?)expectedInput == 0 ? null : (int?)expectedInput).ToList();
+            var expectedMapping = testProcedure.PolarityMapping?.Select(expectedInput => expectedInput == 0 ? null : (int?)expectedInput).ToList();
 
             var cable = testStateInformation.TestStructure[testStateInformation.CableIndex];
 
@@ -221,8 +221,8 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
             // Each fiber is split into an IL-only copy and an RL-only copy, so one pass can
             // reference one measurement type at a time. These queries are deferred and run again
             // on each enumeration.
-            var ilFibers = fibersToRun.Where((fiber) => MeasurementHelper.MeasurementsContainIL(fiber.Measurements)).Select((fiber) => new Fiber(fiber.Name, new List<EMeasurementType>() { EMeasurementType.IL }, fiber.Wavelengths, (Dictionary<EMeasurementType, double>)fiber.Evaluations, fiber.Prompt));
-            var rlFibers = fibersToRun.Where((fiber) => MeasurementHelper.MeasurementsContainRL(fiber.Measurements)).Select((fiber) => new Fiber(fiber.Name, new List<EMeasurementType>() { EMeasurementType.RL }, fiber.Wavelengths, (Dictionary<EMeasurementType, double>)fiber.Evaluations, fiber.Prompt));
+            var ilFibers = fibersToRun.Where((fiber) => MeasurementHelper.MeasurementsContainIL(fiber.Measurements)).Select((fiber) => new Fiber(fiber.Name, new List<EMeasurementType>() { EMeasurementType.IL }, fiber.Wavelengths, fiber.Evaluations, fiber.Prompt));
+            var rlFibers = fibersToRun.Where((fiber) => MeasurementHelper.MeasurementsContainRL(fiber.Measurements)).Select((fiber) => new Fiber(fiber.Name, new List<EMeasurementType>() { EMeasurementType.RL }, fiber.Wavelengths, fiber.Evaluations, fiber.Prompt));
             var hasIL = ilFibers.Any();
             var hasRL = rlFibers.Any();
 
@@ -536,9 +536,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
                 passed = insertionLoss <= fiber.Evaluations[EMeasurementType.IL];
             }
 
-            TestReadingResult result = new TestReadingResult(fiber.Name, EMeasurementMode.Reference, EMeasurementType.IL, wavelength, ReadingValue.FromDouble(insertionLoss), passed, true);
-
-            return result;
+            return new TestReadingResult(fiber.Name, EMeasurementMode.Reference, EMeasurementType.IL, wavelength, ReadingValue.FromDouble(insertionLoss), passed, true);
         }
 
         private async Task<TestReadingResult> ReferenceRL(IRLM rlm, Fiber fiber, CancellationToken cancellationToken)
@@ -555,9 +553,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
             }
 
             // RL readings do not depend on wavelength, so -1 is stored in the wavelength slot.
-            TestReadingResult result = new TestReadingResult(fiber.Name, EMeasurementMode.Reference, EMeasurementType.RL, -1, ReadingValue.FromDouble(returnLoss), true, true);
-
-            return result;
+            return new TestReadingResult(fiber.Name, EMeasurementMode.Reference, EMeasurementType.RL, -1, ReadingValue.FromDouble(returnLoss), true, true);
         }
 
         private async Task ReferenceMultimodePeakHeightAndSetReferenceLengthAsync(IRLM rlm, double length, CancellationToken cancellationToken)
@@ -573,7 +569,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
         {
             // The MTJ1 length is found by the fiber's position in the equipment fiber list. This
             // throws if the fiber is missing or if no length is set for it.
-            var value = (double)equipment.MTJ1Lengths[equipment.Fibers.IndexOf(fiber.Name)] .Value;
+            var value = equipment.MTJ1Lengths[equipment.Fibers.IndexOf(fiber.Name)] .Value;
             return new TestReadingResult(fiber.Name, EMeasurementMode.Reference, EMeasurementType.RL, -1, ReadingValue.FromDouble(value), true, true);
         }
 
@@ -745,9 +741,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
 
             bool passed = passFailSpecificationEvaluator.Evaluate(fiber, EMeasurementType.IL, insertionLoss);
 
-            TestReadingResult result = new TestReadingResult(fiber.Name, EMeasurementMode.Measurement, EMeasurementType.IL, wavelength, ReadingValue.FromDouble(insertionLoss), passed, true);
-
-            return result;
+            return new TestReadingResult(fiber.Name, EMeasurementMode.Measurement, EMeasurementType.IL, wavelength, ReadingValue.FromDouble(insertionLoss), passed, true);
         }
 
         private async Task<List<TestReadingResult>> MeasureRL(IRLM rlm, TestProcedure testProcedure, Fiber fiber, FiberOpticalPath fiberOpticalPath, double queriedMTJ1Length, int wavelength, CancellationToken cancellationToken)
@@ -761,15 +755,15 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
                 // TJ2 (using the queried MTJ1 length), or none.
                 if (fiberOpticalPath.TJ1Length.HasValue && fiberOpticalPath.TJ2Length.HasValue)
                 {
-                    rl = await rlm.ReadRLAsync(wavelength, (double)fiberOpticalPath.TJ1Length.Value, (double)fiberOpticalPath.TJ2Length.Value, runnerComponentsProvider.CurrentRunnerCore.InternalCancellationToken);
+                    rl = await rlm.ReadRLAsync(wavelength, fiberOpticalPath.TJ1Length.Value, fiberOpticalPath.TJ2Length.Value, runnerComponentsProvider.CurrentRunnerCore.InternalCancellationToken);
                 }
                 else if (fiberOpticalPath.TJ1Length.HasValue)
                 {
-                    rl = await rlm.ReadRLAsync(wavelength, (double)fiberOpticalPath.TJ1Length.Value, runnerComponentsProvider.CurrentRunnerCore.InternalCancellationToken);
+                    rl = await rlm.ReadRLAsync(wavelength, fiberOpticalPath.TJ1Length.Value, runnerComponentsProvider.CurrentRunnerCore.InternalCancellationToken);
                 }
                 else if (!fiberOpticalPath.TJ1Length.HasValue && fiberOpticalPath.TJ2Length.HasValue)
                 {
-                    rl = await rlm.ReadRLAsync(wavelength, queriedMTJ1Length, (double)fiberOpticalPath.TJ2Length.Value, runnerComponentsProvider.CurrentRunnerCore.InternalCancellationToken);
+                    rl = await rlm.ReadRLAsync(wavelength, queriedMTJ1Length, fiberOpticalPath.TJ2Length.Value, runnerComponentsProvider.CurrentRunnerCore.InternalCancellationToken);
                 }
                 else
                 {
@@ -790,9 +784,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
 
                 bool passed = passFailSpecificationEvaluator.Evaluate(fiber, measurement, readingValue.Value);
 
-                TestReadingResult result = new TestReadingResult(fiber.Name, EMeasurementMode.Measurement, measurement, wavelength, readingValue, passed, true);
-
-                return result;
+                return new TestReadingResult(fiber.Name, EMeasurementMode.Measurement, measurement, wavelength, readingValue, passed, true);
             })
                 .ToList();
 

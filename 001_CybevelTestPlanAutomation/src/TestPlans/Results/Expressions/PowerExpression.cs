@@ -32,8 +32,7 @@ namespace Cybevel.TestPlanAutomation.TestPlans.Results.Expressions
         {
             // Both sides become doubles, so 2^0.5 gives about 1.414; non-numeric operands throw
             // from Convert.
-            var result = Math.Pow(Convert.ToDouble(lhsResult), Convert.ToDouble(rightHandSide.Evaluate(variables)));
-            return result;
+            return Math.Pow(Convert.ToDouble(lhsResult), Convert.ToDouble(rightHandSide.Evaluate(variables)));
         }
     }
 }
