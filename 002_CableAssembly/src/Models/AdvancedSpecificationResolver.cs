@@ -39,7 +39,7 @@ namespace CableAssembly.Models
             }
 
             //All Advanced Specifications that cannot be passed to the Evaluator
-            var advancesSpecificationsThatCannotBeEvaluated = testBlock.Specification.Procedures[0].TestStructure
+            var advancedSpecificationsThatCannotBeEvaluated = testBlock.Specification.Procedures[0].TestStructure
                 .SelectMany(cable => cable.Fibers)
                 .AsParallel()
                 .SelectMany(fiber =>
@@ -71,8 +71,8 @@ namespace CableAssembly.Models
 
             // The block is evaluable only when no expression failed.
             return new CanEvaluateTestBlockAdvancedSpecificationsDetails(
-                !advancesSpecificationsThatCannotBeEvaluated.Any(),
-                advancesSpecificationsThatCannotBeEvaluated
+                !advancedSpecificationsThatCannotBeEvaluated.Any(),
+                advancedSpecificationsThatCannotBeEvaluated
             );
         }
 

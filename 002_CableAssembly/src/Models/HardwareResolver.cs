@@ -91,7 +91,7 @@ namespace CableAssembly.Models
             return singleDetails;
         }
 
-        public (IDevice TestStationDevice, IDevice PowerMeterDevice) GetTestBlockCapableDevices(TestStation testStation, TestBlock testBlock)
+        public (IDevice TestStationDevice, IDevice SecondDevice) GetTestBlockCapableDevices(TestStation testStation, TestBlock testBlock)
         {
             if(testBlock is CompositeTestBlock compositeTestBlock)
             {

@@ -32,7 +32,7 @@ namespace CableAssembly.Models
         /// <param name="testStation">The test station.</param>
         /// <param name="testBlock">The test block.</param>
         /// <returns>The device and, for a test that needs two devices, the second device; null where none qualifies.</returns>
-        (IDevice TestStationDevice, IDevice PowerMeterDevice) GetTestBlockCapableDevices(TestStation testStation, TestBlock testBlock);
+        (IDevice TestStationDevice, IDevice SecondDevice) GetTestBlockCapableDevices(TestStation testStation, TestBlock testBlock);
 
         /// <summary>
         /// Determines whether the devices, in order, can run the test block.

@@ -3,8 +3,8 @@ namespace CableAssembly.Passwords
     /// <summary>
     /// Holds the tag under which the database password is requested.
     /// </summary>
-    public class DatabasePasswordTag(string loginPasswordTag)
+    public class DatabasePasswordTag(string databasePasswordTag)
     {
-        public string Tag { get; private set; } = loginPasswordTag;
+        public string Tag { get; private set; } = databasePasswordTag;
     }
 }

@@ -69,8 +69,8 @@ class ResultsBuilder
                 if (testBlockContainsRL)
                 {
                     entries =
-                        entries.Concat(rlMeasurements.SelectMany(rlMeasurmenet =>
-                            wavelengths.Select(wavelength => new TestResultEntry(rlMeasurmenet, ilResolution,
+                        entries.Concat(rlMeasurements.SelectMany(rlMeasurement =>
+                            wavelengths.Select(wavelength => new TestResultEntry(rlMeasurement, ilResolution,
                                 wavelength))));
                     // Length rows appear only next to RL-side results and carry no wavelength.
                     if (testBlock.Specification.Procedures[0].ShowDUTLength)

@@ -29,7 +29,7 @@ namespace CableAssembly.UI
         public TextBlock CreateMeasurementHeader(EMeasurementType measurement,
             IEnumerable<EMeasurementType> allMeasurementTypes)
         {
-            var tb = new TextBlock
+            var headerTextBlock = new TextBlock
             {
                 HorizontalAlignment = HorizontalAlignment.Center,
                 FontSize = (double)Application.Current.Resources["tableFontSize"],
@@ -38,18 +38,18 @@ namespace CableAssembly.UI
 
             // Subscript suppression depends on every measurement shown, so all columns use the
             // same choice.
-            var convertedMeasurment = measurementTypeToColumnHeaderConverter.Convert(measurement, DetermineSuppressRLSubscripts(allMeasurementTypes));
-            tb.Inlines.Add(new Run(convertedMeasurment.Header));
+            var columnHeader = measurementTypeToColumnHeaderConverter.Convert(measurement, DetermineSuppressRLSubscripts(allMeasurementTypes));
+            headerTextBlock.Inlines.Add(new Run(columnHeader.Header));
 
-            var sub = new Run(convertedMeasurment.Subscript)
+            var sub = new Run(columnHeader.Subscript)
             {
                 BaselineAlignment = System.Windows.BaselineAlignment.Subscript
             };
-            tb.Inlines.Add(sub);
+            headerTextBlock.Inlines.Add(sub);
             // The space is always added, even when the suffix is empty.
-            tb.Inlines.Add(new Run(" " + convertedMeasurment.Suffix));
+            headerTextBlock.Inlines.Add(new Run(" " + columnHeader.Suffix));
 
-            return tb;
+            return headerTextBlock;
         }
 
         private bool DetermineSuppressRLSubscripts(IEnumerable<EMeasurementType> measurementTypes)

@@ -33,7 +33,7 @@ namespace CableAssembly.ViewModels
             Enabled = false;
 
             Messenger.Register<DUTCountRequestMessage>(this, (r, m) => m.Reply((r as DUTCountViewModel).HandleDUTCountRequestMessage()));
-            Messenger.Register<TestPlanChangedMessage>(this, (r, m) => (r as DUTCountViewModel).HandleTestPlanChangingMessage(m));
+            Messenger.Register<TestPlanChangedMessage>(this, (r, m) => (r as DUTCountViewModel).HandleTestPlanChangedMessage(m));
             Messenger.Register<NextDUTMessage>(this, (r, m) => (r as DUTCountViewModel).Increment());
         }
 
@@ -47,7 +47,7 @@ namespace CableAssembly.ViewModels
             return Count;
         }
 
-        private void HandleTestPlanChangingMessage(TestPlanChangedMessage message)
+        private void HandleTestPlanChangedMessage(TestPlanChangedMessage message)
         {
             // A null plan turns counting off without resetting the count.
             if (message.TestPlan is null)

@@ -84,7 +84,7 @@ namespace CableAssembly.ViewModels
             // has no procedures.
             if (message.NewTestBlock != null && message.NewTestBlock.Specification.Procedures[0].FiberToOpticalPathReferenceMap != null)
             {
-                OpticalPaths = opticalPathViewModelsFactory.CreatOpticalPathViewModels(message.NewTestBlock.Specification.Procedures[0].FiberToOpticalPathReferenceMap);
+                OpticalPaths = opticalPathViewModelsFactory.CreateOpticalPathViewModels(message.NewTestBlock.Specification.Procedures[0].FiberToOpticalPathReferenceMap);
                 // A column is shown when at least one path has a channel on that switch.
                 ShowSwitch1Channels = OpticalPaths.Any(opticalPath => opticalPath.Switch1Channel.HasValue);
                 ShowSwitch2Channels = OpticalPaths.Any(opticalPath => opticalPath.Switch2Channel.HasValue);

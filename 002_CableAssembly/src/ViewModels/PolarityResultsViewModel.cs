@@ -133,10 +133,10 @@ internal class PolarityResultsViewModel : ViewModelBase, IResultsViewModel, IAct
     {
         // Offset and NumberOfFibers select a contiguous range of entries, for example offset 12
         // with 12 fibers clears entries 12 to 23.
-        var cables = Results.Skip(message.Status.PolarityCable.Offset).Take(message.Status.PolarityCable.NumberOfFibers);
-        foreach (var cable in cables)
+        var cableEntries = Results.Skip(message.Status.PolarityCable.Offset).Take(message.Status.PolarityCable.NumberOfFibers);
+        foreach (var entry in cableEntries)
         {
-            cable.ClearEntry();
+            entry.ClearEntry();
         }
 
         OverallPassed = null;
@@ -145,10 +145,10 @@ internal class PolarityResultsViewModel : ViewModelBase, IResultsViewModel, IAct
     {
         foreach (var cableTest in message.Status.PolarityCableTestInformation)
         {
-            var cables = Results.Skip(cableTest.Offset).Take(cableTest.NumberOfFibers);
-            foreach (var cable in cables)
+            var cableEntries = Results.Skip(cableTest.Offset).Take(cableTest.NumberOfFibers);
+            foreach (var entry in cableEntries)
             {
-                cable.ClearEntry();
+                entry.ClearEntry();
             }
         }
 

@@ -71,7 +71,7 @@ internal class PreTestRealTimeViewModel : RealTimeViewModelBase, IActivateableTe
         Fiber = message.Status.Fiber;
         FiberFailed = false;
         // An empty list is passed, so this refresh marks no fiber as failed.
-        AvailableFibers = realTimeFiberViewModelsFactory.CreatRealTimeFiberViewModels(message.Status.AvailableFibers, message.Status.Fiber, new List<string>());
+        AvailableFibers = realTimeFiberViewModelsFactory.CreateRealTimeFiberViewModels(message.Status.AvailableFibers, message.Status.Fiber, new List<string>());
     }
     private void HandleNewRealTimeResultMessage(NewRealTimeResultMessage message)
     {

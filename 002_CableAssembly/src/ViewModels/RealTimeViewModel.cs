@@ -150,7 +150,7 @@ internal class RealTimeViewModel : RealTimeViewModelBase, IActivateableTestViewM
         Actions = message.Status.AvailableActions.Except(new List<ETestBlockAction>() { ETestBlockAction.Pause, ETestBlockAction.ChangeFiber }).Select(action => new TestBlockActionViewModel(action, testBlockActionToStringConverter)).ToList();
         RealTimeEnabled = message.Status.RealTimeEnabled;
         // No fiber is marked failed here, so an empty list is passed.
-        AvailableFibers = realTimeFiberViewModelsFactory.CreatRealTimeFiberViewModels(message.Status.AvailableFibers, message.Status.Fiber, new List<string>());
+        AvailableFibers = realTimeFiberViewModelsFactory.CreateRealTimeFiberViewModels(message.Status.AvailableFibers, message.Status.Fiber, new List<string>());
     }
 
     public void HandlePausedStatusMessage(PausedStatusMessage message)
@@ -160,7 +160,7 @@ internal class RealTimeViewModel : RealTimeViewModelBase, IActivateableTestViewM
         FiberFailed = false;
         Actions = message.Status.AvailableActions.Except(new List<ETestBlockAction>() { ETestBlockAction.Pause, ETestBlockAction.ChangeFiber }).Select(action => new TestBlockActionViewModel(action, testBlockActionToStringConverter)).ToList();
         RealTimeEnabled = message.Status.RealTimeEnabled;
-        AvailableFibers = realTimeFiberViewModelsFactory.CreatRealTimeFiberViewModels(message.Status.AvailableFibers, message.Status.Fiber, new List<string>());
+        AvailableFibers = realTimeFiberViewModelsFactory.CreateRealTimeFiberViewModels(message.Status.AvailableFibers, message.Status.Fiber, new List<string>());
     }
 
     public void HandleDUTResultsAlreadyExistStatusMessage(DUTResultsAlreadyExistStatusMessage message)
@@ -170,7 +170,7 @@ internal class RealTimeViewModel : RealTimeViewModelBase, IActivateableTestViewM
         FiberFailed = false;
         Actions = message.Status.AvailableActions.Except(new List<ETestBlockAction>() { ETestBlockAction.Pause, ETestBlockAction.ChangeFiber }).Select(action => new TestBlockActionViewModel(action, testBlockActionToStringConverter)).ToList();
         RealTimeEnabled = message.Status.RealTimeEnabled;
-        AvailableFibers = realTimeFiberViewModelsFactory.CreatRealTimeFiberViewModels(message.Status.AvailableFibers, message.Status.Fiber, new List<string>());
+        AvailableFibers = realTimeFiberViewModelsFactory.CreateRealTimeFiberViewModels(message.Status.AvailableFibers, message.Status.Fiber, new List<string>());
     }
 
     /// <summary>
@@ -191,7 +191,7 @@ internal class RealTimeViewModel : RealTimeViewModelBase, IActivateableTestViewM
         RealTimeEnabled = message.Status.RealTimeEnabled;
         // Unlike the other status handlers, the failed fibers are passed on so the fiber list can
         // mark them.
-        AvailableFibers = realTimeFiberViewModelsFactory.CreatRealTimeFiberViewModels(message.Status.AvailableFibers, message.Status.Fiber, message.Status.FailedFibers);
+        AvailableFibers = realTimeFiberViewModelsFactory.CreateRealTimeFiberViewModels(message.Status.AvailableFibers, message.Status.Fiber, message.Status.FailedFibers);
     }
 
     private readonly RealTimeBuilder realTimeBuilder;

@@ -294,18 +294,18 @@ namespace CableAssembly.ViewModels
                 AvoidLabelTestDisplayStates();
 
                 string messageAllMeasurementsPassed;
-                string messageTestPlanPassed;
+                string confirmFullRetryMessage;
                 bool allResultsPassed;
                 if (test.TestBlock.Type == ETestBlockType.ILRL)
                 {
                     messageAllMeasurementsPassed = catalogProvider.CurrentCatalog.GetString("All measurement results for the current test block already passed. Are you sure you want to run the full test again?");
-                    messageTestPlanPassed = catalogProvider.CurrentCatalog.GetString("Are you sure you want to run the full test again?");
+                    confirmFullRetryMessage = catalogProvider.CurrentCatalog.GetString("Are you sure you want to run the full test again?");
                     allResultsPassed = resultsViewModel.OverallPassed;
                 }
                 else
                 {
                     messageAllMeasurementsPassed = catalogProvider.CurrentCatalog.GetString("Polarity and all measurement results for the current test block already passed. Are you sure you want to run the full test again?");
-                    messageTestPlanPassed = catalogProvider.CurrentCatalog.GetString("Are you sure you want to run the full test again?");
+                    confirmFullRetryMessage = catalogProvider.CurrentCatalog.GetString("Are you sure you want to run the full test again?");
                     // Polarity must have a result (HasValue) and have passed, and the measurement
                     // results must also pass, before the block counts as fully passed; a null
                     // polarity result counts as not passed.
@@ -326,14 +326,14 @@ namespace CableAssembly.ViewModels
                 }
                 else
                 {
-                    var retryFailedResult = await dialogService.ShowMessageAsync(
-                        messageTestPlanPassed,
+                    var fullRetryResult = await dialogService.ShowMessageAsync(
+                        confirmFullRetryMessage,
                         new List<string>
                         {
                                 StartText,
                                 catalogProvider.CurrentCatalog.GetString("Cancel")
                         });
-                    if (retryFailedResult == 1) return;
+                    if (fullRetryResult == 1) return;
                 }
                 // The mapping is shown again before the retry starts, since a later true from the
                 // polarity observer hides it.
@@ -485,7 +485,7 @@ namespace CableAssembly.ViewModels
             // registrations hold no closure over the instance.
             Messenger.Register<TestPlanChangedMessage>(this, (r, m) => ((RunMeasurementTestViewModel)r).HandleTestPlanChangedMessage(m));
             Messenger.Register<NoTestStatusMessage>(this, (r, m) => ((RunMeasurementTestViewModel)r).HandleNoTestStatusMessage(m));
-            Messenger.Register<TestAbortedStatusMessage>(this, (r, m) => ((RunMeasurementTestViewModel)r).HandleTestAbortedtStatusMessage(m));
+            Messenger.Register<TestAbortedStatusMessage>(this, (r, m) => ((RunMeasurementTestViewModel)r).HandleTestAbortedStatusMessage(m));
             Messenger.Register<FinishedStatusMessage>(this, (r, m) => ((RunMeasurementTestViewModel)r).HandleFinishedStatusMessage(m));
             Messenger.Register<RealTimeStatusMessage>(this, (r, m) => ((RunMeasurementTestViewModel)r).HandleRealTimeStatusMessage(m));
             Messenger.Register<TestStartedMessage>(this, (r, m) => ((RunMeasurementTestViewModel)r).HandleTestStartedMessage(m));
@@ -754,9 +754,9 @@ namespace CableAssembly.ViewModels
             }
         }
 
-        private void HandleTestAbortedtStatusMessage(TestAbortedStatusMessage message)
+        private void HandleTestAbortedStatusMessage(TestAbortedStatusMessage message)
         {
-            testStateDelegate.HandleTestAbortedtStatusMessage(message);
+            testStateDelegate.HandleTestAbortedStatusMessage(message);
             UpdateTestDisplayState();
         }
 

@@ -260,7 +260,7 @@ namespace CableAssembly.ViewModels
             Messenger.Register<FinishedStatusMessage>(this, (r, m) => ((RunPolarityTestViewModel)r).HandleFinishedStatusMessage(m));
             Messenger.Register<TestStartedMessage>(this, (r, m) => ((RunPolarityTestViewModel)r).HandleTestStartedMessage(m));
             Messenger.Register<NoTestStatusMessage>(this, (r, m) => ((RunPolarityTestViewModel)r).HandleNoTestStatusMessage(m));
-            Messenger.Register<TestAbortedStatusMessage>(this, (r, m) => ((RunPolarityTestViewModel)r).HandleTestAbortedtStatusMessage(m));
+            Messenger.Register<TestAbortedStatusMessage>(this, (r, m) => ((RunPolarityTestViewModel)r).HandleTestAbortedStatusMessage(m));
             Messenger.Register<CableFailedStatusMessage>(this, (r, m) => ((RunPolarityTestViewModel)r).HandleCableFailedStatusMessage(m));
             Messenger.Register<PolarityFailedStatusMessage>(this, (r, m) => ((RunPolarityTestViewModel)r).HandlePolarityFailedStatusMessage(m));
             Messenger.Register<PausedStatusMessage>(this, (r, m) => ((RunPolarityTestViewModel)r).HandlePausedStatusMessage(m));
@@ -331,7 +331,7 @@ namespace CableAssembly.ViewModels
         }
         private void HandleTestStartedMessage(TestStartedMessage message) => testStateDelegate.HandleTestStartedMessage(message);
         private void HandleNoTestStatusMessage(NoTestStatusMessage message) => testStateDelegate.HandleNoTestStatusMessage(message);
-        private void HandleTestAbortedtStatusMessage(TestAbortedStatusMessage message) => testStateDelegate.HandleTestAbortedtStatusMessage(message);
+        private void HandleTestAbortedStatusMessage(TestAbortedStatusMessage message) => testStateDelegate.HandleTestAbortedStatusMessage(message);
         private void HandleCableFailedStatusMessage(CableFailedStatusMessage message) => testStateDelegate.HandleCableFailedStatusMessage(message);
         private void HandlePolarityFailedStatusMessage(PolarityFailedStatusMessage message) => testStateDelegate.HandlePolarityFailedStatusMessage(message);
         private void HandlePausedStatusMessage(PausedStatusMessage message) => testStateDelegate.HandlePausedStatusMessage(message);

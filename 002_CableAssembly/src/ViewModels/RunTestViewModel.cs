@@ -90,7 +90,7 @@ namespace CableAssembly.ViewModels
         private DUTCountViewModel dutCountViewModel;
 
         private readonly TestStateDelegate testStateDelegate;
-        private readonly TestBlockActionToStringConverter testPlanActionToStringConverter;
+        private readonly TestBlockActionToStringConverter testBlockActionToStringConverter;
 
         private AsyncRelayCommand startCommand;
         private RelayCommand nextDUTCommand;
@@ -125,7 +125,7 @@ namespace CableAssembly.ViewModels
             this.customFieldViewModelFactory = customFieldViewModelFactory;
             this.testStation = testStation;
             this.testStateDelegate = new TestStateDelegate(this);
-            this.testPlanActionToStringConverter = testBlockActionToStringConverter;
+            this.testBlockActionToStringConverter = testBlockActionToStringConverter;
             this.testLoaded = new ManualResetEvent(false);
             this.CustomFields = new List<CustomFieldViewModel>();
             this.PreparingTest = false;
@@ -922,7 +922,7 @@ namespace CableAssembly.ViewModels
 
             // The dialog returns an index into this list, which is built in the same order as
             // AvailableActions, so the index selects the matching action.
-            List<string> actions = message.Status.AvailableActions.Select(action => this.testPlanActionToStringConverter.Convert(action)).ToList();
+            List<string> actions = message.Status.AvailableActions.Select(action => this.testBlockActionToStringConverter.Convert(action)).ToList();
 
             int selectedIndex;
             // Polarity mapping and ambient light failures attach detector images, which are
@@ -963,7 +963,7 @@ namespace CableAssembly.ViewModels
         {
             this.testStateDelegate.HandlePolarityFailedStatusMessage(message);
 
-            List<string> actions = message.Status.AvailableActions.Select(action => this.testPlanActionToStringConverter.Convert(action)).ToList();
+            List<string> actions = message.Status.AvailableActions.Select(action => this.testBlockActionToStringConverter.Convert(action)).ToList();
 
             int selectedIndex = await this.dialogService.ShowMessageAsync(
                 this.catalogProvider.CurrentCatalog.GetString("Polarity failed."),
@@ -1001,7 +1001,7 @@ namespace CableAssembly.ViewModels
             // Cleared first, so a later save-partial-results status is saved automatically unless
             // another abort is requested.
             this.emergencyAbort = false;
-            this.testStateDelegate.HandleTestAbortedtStatusMessage(message);
+            this.testStateDelegate.HandleTestAbortedStatusMessage(message);
             if (!this.PreparingTest)
             {
                 this.IsRunningTestBlock = false;
@@ -1100,7 +1100,7 @@ namespace CableAssembly.ViewModels
                 return;
             }
 
-            List<string> actions = message.Status.AvailableActions.Select(action => this.testPlanActionToStringConverter.Convert(action)).ToList();
+            List<string> actions = message.Status.AvailableActions.Select(action => this.testBlockActionToStringConverter.Convert(action)).ToList();
 
             int selectedIndex = await this.dialogService.ShowMessageAsync(
                 message.Status.Message,
@@ -1376,7 +1376,7 @@ namespace CableAssembly.ViewModels
             }
             else
             {
-                List<string> actions = message.Status.AvailableActions.Select(action => this.testPlanActionToStringConverter.Convert(action)).ToList();
+                List<string> actions = message.Status.AvailableActions.Select(action => this.testBlockActionToStringConverter.Convert(action)).ToList();
 
                 int selectedIndex = await this.dialogService.ShowMessageAsync(
                     message.Status.Message,

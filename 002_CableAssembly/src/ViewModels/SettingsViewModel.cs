@@ -73,7 +73,7 @@ namespace CableAssembly.ViewModels
         private string databaseConnectionDescription;
         private bool databaseConnected;
 
-        public SettingsViewModel(Server server, OperationsCoordinator operationsCoordinator, StationsManager stationsManager, MS12001Database ms12001Database, Version cableAssemblyVersion, UserViewModel user, NewServerViewModel newServer, NewDatabaseViewModel newDatabase, StationSelectionViewModel stationSelection, CulturesViewModel cultures, StationViewModelFactory stationFactory, DeviceViewModelFactory deviceViewModelFactory, ICatalogProvider catalogProvider, INavigationService navigationService, IPasswordService passwordService, IDialogService dialogService, IThemeService themeService, ILoggingService loggingService, ILogger<SettingsViewModel> logger, List<EApplicationTheme> themes, string printApplicationPath)
+        public SettingsViewModel(Server server, OperationsCoordinator operationsCoordinator, StationsManager stationsManager, MS12001Database ms12001Database, Version cableAssemblyVersion, UserViewModel user, NewServerViewModel newServer, NewDatabaseViewModel newDatabase, StationSelectionViewModel stationSelection, CulturesViewModel cultures, StationViewModelFactory stationViewModelFactory, DeviceViewModelFactory deviceViewModelFactory, ICatalogProvider catalogProvider, INavigationService navigationService, IPasswordService passwordService, IDialogService dialogService, IThemeService themeService, ILoggingService loggingService, ILogger<SettingsViewModel> logger, List<EApplicationTheme> themes, string printApplicationPath)
             : base(catalogProvider)
         {
             this.server = server;
@@ -89,7 +89,7 @@ namespace CableAssembly.ViewModels
             this.themeService = themeService;
             this.printApplicationPath = printApplicationPath;
 
-            this.stationViewModelFactory = stationFactory;
+            this.stationViewModelFactory = stationViewModelFactory;
 
             Version = cableAssemblyVersion.ToString();
             NewServer = newServer;

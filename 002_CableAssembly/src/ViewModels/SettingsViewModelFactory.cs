@@ -30,9 +30,9 @@ namespace CableAssembly.ViewModels
         private readonly NewServerViewModel newServerViewModel;
         private readonly NewDatabaseViewModel newDatabaseViewModel;
         private readonly StationSelectionViewModel stationSelectionViewModel;
-        private readonly StationViewModelFactory stationFactory;
+        private readonly StationViewModelFactory stationViewModelFactory;
         private readonly CulturesViewModel culturesViewModel;
-        private readonly DeviceViewModelFactory deviceFactory;
+        private readonly DeviceViewModelFactory deviceViewModelFactory;
         private readonly ICatalogProvider catalogProvider;
         private readonly INavigationService navigationService;
         private readonly IPasswordService passwordService;
@@ -41,7 +41,7 @@ namespace CableAssembly.ViewModels
         private readonly ILoggingService loggingService;
         private readonly ILogger<SettingsViewModel> logger;
 
-        public SettingsViewModelFactory(Server server, OperationsCoordinator operationsCoordinator, StationsManager stationsManager, MS12001Database ms12001Database, UserViewModel userViewModel, NewServerViewModel newServerViewModel, NewDatabaseViewModel newDatabaseViewModel, StationSelectionViewModel stationSelectionViewModel, CulturesViewModel culturesViewModel, StationViewModelFactory stationFactory, DeviceViewModelFactory deviceFactory, ICatalogProvider catalogProvider, INavigationService navigationService, IPasswordService passwordService, IDialogService dialogService, IThemeService themeService, ILoggingService loggingService, ILogger<SettingsViewModel> logger)
+        public SettingsViewModelFactory(Server server, OperationsCoordinator operationsCoordinator, StationsManager stationsManager, MS12001Database ms12001Database, UserViewModel userViewModel, NewServerViewModel newServerViewModel, NewDatabaseViewModel newDatabaseViewModel, StationSelectionViewModel stationSelectionViewModel, CulturesViewModel culturesViewModel, StationViewModelFactory stationViewModelFactory, DeviceViewModelFactory deviceViewModelFactory, ICatalogProvider catalogProvider, INavigationService navigationService, IPasswordService passwordService, IDialogService dialogService, IThemeService themeService, ILoggingService loggingService, ILogger<SettingsViewModel> logger)
         {
             this.server = server;
             this.operationsCoordinator = operationsCoordinator;
@@ -52,8 +52,8 @@ namespace CableAssembly.ViewModels
             this.newDatabaseViewModel = newDatabaseViewModel;
             this.stationSelectionViewModel = stationSelectionViewModel;
             this.culturesViewModel = culturesViewModel;
-            this.stationFactory = stationFactory;
-            this.deviceFactory = deviceFactory;
+            this.stationViewModelFactory = stationViewModelFactory;
+            this.deviceViewModelFactory = deviceViewModelFactory;
             this.catalogProvider = catalogProvider;
             this.navigationService = navigationService;
             this.passwordService = passwordService;
@@ -70,7 +70,7 @@ namespace CableAssembly.ViewModels
         /// </summary>
         public SettingsViewModel CreateSettingsViewModel(List<EApplicationTheme> themes, string printApplicationPath, Version cableAssemblyVersion)
         {
-            return new SettingsViewModel(server, operationsCoordinator, stationsManager, ms12001Database, cableAssemblyVersion, userViewModel, newServerViewModel, newDatabaseViewModel, stationSelectionViewModel, culturesViewModel, stationFactory, deviceFactory, catalogProvider, navigationService, passwordService, dialogService, themeService, loggingService, logger, themes, printApplicationPath);
+            return new SettingsViewModel(server, operationsCoordinator, stationsManager, ms12001Database, cableAssemblyVersion, userViewModel, newServerViewModel, newDatabaseViewModel, stationSelectionViewModel, culturesViewModel, stationViewModelFactory, deviceViewModelFactory, catalogProvider, navigationService, passwordService, dialogService, themeService, loggingService, logger, themes, printApplicationPath);
         }
     }
 }

@@ -204,14 +204,14 @@ namespace CableAssembly.Views
 
             // The wavelength labels are added in the same order and with the same layout settings
             // as the cell template, so each label sits above its value.
-            foreach (var entry in fiberReadingsEntry.Readings.Where(entry => entry.MeasurementType == measurement).Select(entry => new TextBlock
+            foreach (var wavelengthLabel in fiberReadingsEntry.Readings.Where(entry => entry.MeasurementType == measurement).Select(entry => new TextBlock
             {
                 TextAlignment = TextAlignment.Center,
                 FontSize = (double)Application.Current.Resources["tableFontSize"],
                 Text = entry.Wavelength.ToString(),
             }))
             {
-                layoutPanel.Children.Add(entry);
+                layoutPanel.Children.Add(wavelengthLabel);
             }
 
             headerPanel.Children.Add(layoutPanel);
@@ -285,7 +285,7 @@ namespace CableAssembly.Views
             // line up with the Readings[i] and TestResults[i] bindings. For example, with readings
             // [IL 1310, IL 1550, RL 1310], the RL cell binds index 2.
             var readings = fiberReadingsEntry.Readings.ToList();
-            foreach (var stringEntries in fiberReadingsEntry.Readings.Where(entry => entry.MeasurementType == measurement).Select(entry => { 
+            foreach (var cellXaml in fiberReadingsEntry.Readings.Where(entry => entry.MeasurementType == measurement).Select(entry => { 
             
                 // A reading is matched by both wavelength and measurement type. If that pair
                 // appears twice, the first index wins, so both cells show the same reading.
@@ -335,7 +335,7 @@ namespace CableAssembly.Views
                 + "</Grid>";
             }))
             {
-                stringTemplate += stringEntries;
+                stringTemplate += cellXaml;
             }
 
             stringTemplate += @"</ui:LayoutPanel>

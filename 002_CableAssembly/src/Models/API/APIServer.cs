@@ -193,15 +193,15 @@ namespace CableAssembly.Models.API
                     try
                     {
                         // Get the DUT count set on the station
-                        int req = messenger.Send(new DUTCountRequestMessage());
+                        int dutCount = messenger.Send(new DUTCountRequestMessage());
                         // Check for disabled DUT count
-                        if (req < 0)
+                        if (dutCount < 0)
                         {
                             SendJSONResponse<string>(context, "DUT Count is disabled. Please check if test is loaded or has DUT count enabled.", (int)HttpStatusCode.Conflict);
                             break;
                         }
                         // Send value
-                        SendJSONResponse<DUTCountResponse>(context, new DUTCountResponse(req), (int)HttpStatusCode.OK);
+                        SendJSONResponse<DUTCountResponse>(context, new DUTCountResponse(dutCount), (int)HttpStatusCode.OK);
                     }
                     catch (Exception)
                     {

@@ -172,22 +172,22 @@ namespace CableAssembly.Models.Servers
             List<IStation> oldStations = this.stations;
             bool oldIsConnected = this.isConnected;
 
-            XNSAuthenticationResponse authenticationReponse;
+            XNSAuthenticationResponse authenticationResponse;
 
             try
             {
                 //Get a preliminary reference to the server so we can attempt to authenticate against it first.
                 serverConnection = serverFactory.CreateXNS(address);
-                authenticationReponse = await serverConnection.AuthenticateUserAsync(networkCredential);
+                authenticationResponse = await serverConnection.AuthenticateUserAsync(networkCredential);
 
                 //Return early to preserve the previous connection (possibly null) if the authentication attempt fails.
-                if (!authenticationReponse.Authenticated)
+                if (!authenticationResponse.Authenticated)
                 {
                     // Only the connection is put back here, since nothing else has been replaced
                     // yet at this point.
                     serverConnection = oldConnection;
 
-                    return authenticationReponse;
+                    return authenticationResponse;
                 }
 
                 //Grab server properties if we've authenticated against it successfully.
@@ -217,7 +217,7 @@ namespace CableAssembly.Models.Servers
                 throw;
             }
 
-            return authenticationReponse;
+            return authenticationResponse;
         }
 
         /// <summary>

@@ -163,10 +163,10 @@ namespace CableAssembly.Models.Stations
         {
             // ToList takes a snapshot first, because the loop removes items from the same
             // collection it reads.
-            foreach (IOSX connectedRLM in currentStation.Devices.OfType<IOSX>().ToList())
+            foreach (IOSX connectedOSX in currentStation.Devices.OfType<IOSX>().ToList())
             {
-                connectedRLM.Dispose();
-                currentStation.Devices.Remove(connectedRLM);
+                connectedOSX.Dispose();
+                currentStation.Devices.Remove(connectedOSX);
             }
         }
 
@@ -177,14 +177,14 @@ namespace CableAssembly.Models.Stations
         {
             // Each external-device switch on an initialized RLM that is not an RD-P becomes its
             // own RLMConnectedOSX, tagged with the serial number of the RLM that owns it.
-            List<RLMConnectedOSX> connectedRLMs = currentStation.Devices
+            List<RLMConnectedOSX> connectedOSXs = currentStation.Devices
                 .Where(device => device is IRLM && device is not IRDP && device.IsInitialized)
                 .SelectMany(detectedRLM => ((IRLM)detectedRLM).Switches
                 .Where(rlmSwitch => rlmSwitch is ExternalDeviceSwitch)
                 .Select(externalDeviceSwitch => new RLMConnectedOSX((ExternalDeviceSwitch)externalDeviceSwitch, detectedRLM.SerialNumber)))
                 .ToList();
 
-            currentStation.Devices.AddRange(connectedRLMs);
+            currentStation.Devices.AddRange(connectedOSXs);
         }
 
         /// <summary>
@@ -216,8 +216,8 @@ namespace CableAssembly.Models.Stations
 
             // The previous records are read before the rebuild, because the loop below overwrites
             // the dictionary entries.
-            CompositeDeviceRecord? singleModeRDP = rdps[EFiberType.SingleMode];
-            CompositeDeviceRecord? multimodeRDP = rdps[EFiberType.Multimode];
+            CompositeDeviceRecord? previousSingleModeRDP = rdps[EFiberType.SingleMode];
+            CompositeDeviceRecord? previousMultimodeRDP = rdps[EFiberType.Multimode];
 
             // All current RD-Ps are disposed and removed before being rebuilt, so the candidate
             // search never sees a stale composite device. The loop runs backwards so removing an
@@ -243,19 +243,19 @@ namespace CableAssembly.Models.Stations
                 // same device list. The PTM check leaves out devices that are already IRDPs, and
                 // the RLM check applies a fiber type, so the second pass does not build on the
                 // RD-P made by the first.
-                IRDP? singleModeRDPClass = await TryCreatingRDPFromDevicesList(currentStation.Devices, cameras, EFiberType.SingleMode, singleModeRDP);
+                IRDP? singleModeRDP = await TryCreatingRDPFromDevicesList(currentStation.Devices, cameras, EFiberType.SingleMode, previousSingleModeRDP);
 
                 // The record of the previous RD-P is replaced, or cleared to null, after every
                 // attempt. The next call then uses it to prefer the same subdevice again.
-                rdps[EFiberType.SingleMode] = singleModeRDPClass is null ? null : new CompositeDeviceRecord(singleModeRDPClass);
+                rdps[EFiberType.SingleMode] = singleModeRDP is null ? null : new CompositeDeviceRecord(singleModeRDP);
 
                 logger.LogInformation("Attempting to create {rdpType} RD-P/RD-SP:", fiberTypeToStringConverter.Convert(EFiberType.Multimode, false, false));
                 loggingService.Log(ELogLevel.Info, fiberTypeToStringConverter.Convert(EFiberType.Multimode, true, true) + ":");
-                IRDP? multimodeRDPClass = await TryCreatingRDPFromDevicesList(currentStation.Devices, cameras, EFiberType.Multimode, multimodeRDP);
+                IRDP? multimodeRDP = await TryCreatingRDPFromDevicesList(currentStation.Devices, cameras, EFiberType.Multimode, previousMultimodeRDP);
 
-                rdps[EFiberType.Multimode] = multimodeRDPClass is null ? null : new CompositeDeviceRecord(multimodeRDPClass);
+                rdps[EFiberType.Multimode] = multimodeRDP is null ? null : new CompositeDeviceRecord(multimodeRDP);
 
-                if (singleModeRDPClass is null && multimodeRDPClass is null)
+                if (singleModeRDP is null && multimodeRDP is null)
                 {
                     // This uses the same filter as AddConnectedDevicesToStation, initialized RLMs
                     // that are not RD-Ps, so the report lists exactly the RLMs that were
@@ -302,21 +302,21 @@ namespace CableAssembly.Models.Stations
                 {
                     List<IRLM> rdspDetectors = new();
 
-                    if (singleModeRDPClass is not null)
+                    if (singleModeRDP is not null)
                     {
                         // Subdevices[0] is treated as the meter the RD-P was built from. It is
                         // checked as an RD-SP detector only when that meter is an IRLM, so RD-Ps
                         // built from a PTM are left out of the camera check.
-                        IRLM? rdspDetector = singleModeRDPClass.Subdevices[0] as IRLM;
+                        IRLM? rdspDetector = singleModeRDP.Subdevices[0] as IRLM;
                         if (rdspDetector is not null)
                         {
                             rdspDetectors.Add(rdspDetector);
                         }
                     }
 
-                    if (multimodeRDPClass is not null)
+                    if (multimodeRDP is not null)
                     {
-                        IRLM? rdspDetector = multimodeRDPClass.Subdevices[0] as IRLM;
+                        IRLM? rdspDetector = multimodeRDP.Subdevices[0] as IRLM;
                         if (rdspDetector is not null)
                         {
                             rdspDetectors.Add(rdspDetector);
@@ -567,22 +567,22 @@ namespace CableAssembly.Models.Stations
             {
                 try
                 {
-                    IRDP singleModerdp = await CreateAndInitializeRDP(devices, rdpDevice, cameras);
+                    IRDP createdRDP = await CreateAndInitializeRDP(devices, rdpDevice, cameras);
 
                     // The log says "Recreated" only when the chosen device has the serial number
                     // of the previous subdevice; any other choice is logged as new.
                     if (existingRDP is not null && rdpDevice.SerialNumber == existingRDP.SubdeviceSerialNumber)
                     {
-                        logger.LogInformation("Recreated {rdp} using {device}.", singleModerdp.Name, $"{rdpDevice.Name}-{rdpDevice.SerialNumber}");
-                        loggingService.Log(ELogLevel.Info, catalogProvider.CurrentCatalog.GetString("Recreated {0} using {1}-{2}.", singleModerdp.Name, rdpDevice.Name, rdpDevice.SerialNumber));
+                        logger.LogInformation("Recreated {rdp} using {device}.", createdRDP.Name, $"{rdpDevice.Name}-{rdpDevice.SerialNumber}");
+                        loggingService.Log(ELogLevel.Info, catalogProvider.CurrentCatalog.GetString("Recreated {0} using {1}-{2}.", createdRDP.Name, rdpDevice.Name, rdpDevice.SerialNumber));
                     }
                     else
                     {
-                        logger.LogInformation("Created new {rdp} using {device}.", singleModerdp.Name, $"{rdpDevice.Name}-{rdpDevice.SerialNumber}");
-                        loggingService.Log(ELogLevel.Info, catalogProvider.CurrentCatalog.GetString("Created new {0} using {1}-{2}.", singleModerdp.Name, rdpDevice.Name, rdpDevice.SerialNumber));
+                        logger.LogInformation("Created new {rdp} using {device}.", createdRDP.Name, $"{rdpDevice.Name}-{rdpDevice.SerialNumber}");
+                        loggingService.Log(ELogLevel.Info, catalogProvider.CurrentCatalog.GetString("Created new {0} using {1}-{2}.", createdRDP.Name, rdpDevice.Name, rdpDevice.SerialNumber));
                     }
 
-                    return singleModerdp;
+                    return createdRDP;
                 }
                 catch (Exception ex)
                 {

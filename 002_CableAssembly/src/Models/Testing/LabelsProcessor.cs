@@ -89,8 +89,7 @@ namespace CableAssembly.Models.Testing {
                     throw new LabelGenerationFailedException(catalogProvider.CurrentCatalog.GetString("Failed to generate one or more label barcodes."));
                 }
 
-                var r = await server.GetDUTTestStateAsync(serialNumber);
-                dutTestState = r;
+                dutTestState = await server.GetDUTTestStateAsync(serialNumber);
 
                 messenger.Send(new LabelsGeneratedMessage(resultsLabels));
 
@@ -100,7 +99,7 @@ namespace CableAssembly.Models.Testing {
 
             // Printing and exporting only happen at a local station. The finished message is still
             // sent for other stations.
-            if (station.Station is LocalStation s) {
+            if (station.Station is LocalStation localStation) {
 
                 // All three conditions must hold: the labels were fetched, the DUT test is complete, and
                 // the finish was reported by the test itself, not by loading existing results.
@@ -118,7 +117,7 @@ namespace CableAssembly.Models.Testing {
                         // Printing needs a printer, print data and a passed test. A print failure
                         // is reported and does not stop the exports.
                         var printLabel =
-                            s.Printer != null
+                            localStation.Printer != null
                             && resultsLabels!.PrintLabelData != null
                             && message.Status.Passed;
 
@@ -128,7 +127,7 @@ namespace CableAssembly.Models.Testing {
 
                             try {
 
-                                await s.Printer!.PrintAsync(resultsLabels!.PrintLabelData);
+                                await localStation.Printer!.PrintAsync(resultsLabels!.PrintLabelData);
 
                             } catch(Exception ex) {
 
@@ -140,14 +139,14 @@ namespace CableAssembly.Models.Testing {
 
                         // One started message covers both exporters, even when both run.
                         var exportingLabel =
-                            (s.Exporter != null && resultsLabels?.ExportLabelData != null)
-                            || (s.SecondExporter != null && resultsLabels?.SecondExportLabelData != null);
+                            (localStation.Exporter != null && resultsLabels?.ExportLabelData != null)
+                            || (localStation.SecondExporter != null && resultsLabels?.SecondExportLabelData != null);
 
                         if (exportingLabel) {
                             messenger.Send(new LabelExportingStartedMessage());
                         }
 
-                        if (s.Exporter != null && (resultsLabels?.ExportLabelData != null)) {
+                        if (localStation.Exporter != null && (resultsLabels?.ExportLabelData != null)) {
 
                             // Empty data and an empty URL are reported as separate errors. A null
                             // URL is not caught here, and the format then falls back to Excel.
@@ -170,7 +169,7 @@ namespace CableAssembly.Models.Testing {
                                 try {
 
                                     // The export format follows the ending of the label URL.
-                                    await s.Exporter!.ExportAsync(resultsLabels!.ExportLabelData!, serialNumber!, DetermineExportFormat(resultsLabels.ExportLabelURL));
+                                    await localStation.Exporter!.ExportAsync(resultsLabels!.ExportLabelData!, serialNumber!, DetermineExportFormat(resultsLabels.ExportLabelURL));
 
                                 } catch(Exception ex) {
 
@@ -183,7 +182,7 @@ namespace CableAssembly.Models.Testing {
 
                         // The second exporter runs after the first, whatever the first one's
                         // outcome.
-                        if (s.SecondExporter != null && (resultsLabels?.SecondExportLabelData != null)) {
+                        if (localStation.SecondExporter != null && (resultsLabels?.SecondExportLabelData != null)) {
 
                             var exportDataIsEmpty = resultsLabels!.SecondExportLabelData!.Count() == 0;
 
@@ -203,7 +202,7 @@ namespace CableAssembly.Models.Testing {
 
                                 try {
 
-                                    await s.SecondExporter.ExportAsync(resultsLabels.SecondExportLabelData, serialNumber!, DetermineExportFormat(resultsLabels.SecondExportLabelURL));
+                                    await localStation.SecondExporter.ExportAsync(resultsLabels.SecondExportLabelData, serialNumber!, DetermineExportFormat(resultsLabels.SecondExportLabelURL));
 
                                 } catch(Exception ex) {
 
@@ -243,20 +242,17 @@ namespace CableAssembly.Models.Testing {
 
             if (resultsLabels.PrintLabelURL != null) {
                 logger.LogInformation("Checking print label for barcode failure...");
-                var s = catalogProvider.CurrentCatalog.GetString("Print Label");
-                CheckLabelForBarCodeFailure(s, resultsLabels.PrintLabelURL, details);
+                CheckLabelForBarCodeFailure(catalogProvider.CurrentCatalog.GetString("Print Label"), resultsLabels.PrintLabelURL, details);
             }
 
             if (resultsLabels.ExportLabelURL != null) {
                 logger.LogInformation("Checking export label for barcode failure...");
-                var s = catalogProvider.CurrentCatalog.GetString("Export Label");
-                CheckLabelForBarCodeFailure(s, resultsLabels.ExportLabelURL, details);
+                CheckLabelForBarCodeFailure(catalogProvider.CurrentCatalog.GetString("Export Label"), resultsLabels.ExportLabelURL, details);
             }
 
             if (resultsLabels.SecondExportLabelURL != null) {
                 logger.LogInformation("Checking second export label for barcode failure...");
-                var s = catalogProvider.CurrentCatalog.GetString("Second Export Label");
-                CheckLabelForBarCodeFailure(s, resultsLabels.SecondExportLabelURL, details);
+                CheckLabelForBarCodeFailure(catalogProvider.CurrentCatalog.GetString("Second Export Label"), resultsLabels.SecondExportLabelURL, details);
             }
 
             return details;

@@ -316,17 +316,17 @@ namespace CableAssembly.Models.Testing
                         ((RLMAndPTMTestBlockRunnerWithTracingSupport)this.runnerActions).RunTestBlockAsync(returnLossDevice, (IPTM)this.SecondDevice, dutSerialNumber, this.TestPlan, this.TestBlock, customFields, this, this, this);
                     }
                 }
-                else if (this.Device is IPTM polarizationDevice)
+                else if (this.Device is IPTM ptm)
                 {
                     this.DUTSerialNumber = dutSerialNumber;
 
                     if (this.runnerActions is PTMTestBlockRunnerWithTracingSupport PTMRunner)
                     {
-                        PTMRunner.RunTestBlockAsync(polarizationDevice, dutSerialNumber, this.TestPlan, this.TestBlock, customFields, this, this);
+                        PTMRunner.RunTestBlockAsync(ptm, dutSerialNumber, this.TestPlan, this.TestBlock, customFields, this, this);
                     }
                     else
                     {
-                        ((RLMAndPTMTestBlockRunnerWithTracingSupport)this.runnerActions).RunTestBlockAsync((IRLM)this.SecondDevice, polarizationDevice, dutSerialNumber, this.TestPlan, this.TestBlock, customFields, this, this, this);
+                        ((RLMAndPTMTestBlockRunnerWithTracingSupport)this.runnerActions).RunTestBlockAsync((IRLM)this.SecondDevice, ptm, dutSerialNumber, this.TestPlan, this.TestBlock, customFields, this, this, this);
                     }
                 }
             }

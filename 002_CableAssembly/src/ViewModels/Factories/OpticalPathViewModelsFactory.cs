@@ -14,17 +14,17 @@ namespace CableAssembly.ViewModels.Factories
         /// </summary>
         /// <param name="fiberToOpticalPathMap">The fiber to optical path map.</param>
         /// <returns></returns>
-        public IReadOnlyList<OpticalPathViewModel> CreatOpticalPathViewModels(Dictionary<string, FiberOpticalPath> fiberToOpticalPathMap)
+        public IReadOnlyList<OpticalPathViewModel> CreateOpticalPathViewModels(Dictionary<string, FiberOpticalPath> fiberToOpticalPathMap)
         {
             // One view model per dictionary entry, keyed by fiber name.
             return fiberToOpticalPathMap.Select(kvp =>
             {
                 // Switch index 0 is required; a path without it makes First throw. Indexes 1 and 2
                 // are optional and become null.
-                var osx1Channel = kvp.Value.Switches.First(swithcAndChannelPair => swithcAndChannelPair.SwitchIndex == 0).Channel;
-                var osx2Channel = kvp.Value.Switches.FirstOrDefault(swithcAndChannelPair => swithcAndChannelPair.SwitchIndex == 1)?.Channel;
-                var osx3Channel = kvp.Value.Switches.FirstOrDefault(swithcAndChannelPair => swithcAndChannelPair.SwitchIndex == 2)?.Channel;
-                return new OpticalPathViewModel(kvp.Key, osx1Channel, osx2Channel, osx3Channel, kvp.Value.Detector);
+                var outputChannel = kvp.Value.Switches.First(switchAndChannelPair => switchAndChannelPair.SwitchIndex == 0).Channel;
+                var switch1Channel = kvp.Value.Switches.FirstOrDefault(switchAndChannelPair => switchAndChannelPair.SwitchIndex == 1)?.Channel;
+                var switch2Channel = kvp.Value.Switches.FirstOrDefault(switchAndChannelPair => switchAndChannelPair.SwitchIndex == 2)?.Channel;
+                return new OpticalPathViewModel(kvp.Key, outputChannel, switch1Channel, switch2Channel, kvp.Value.Detector);
             }).ToList();
         }
     }

@@ -15,7 +15,7 @@ namespace CableAssembly.ViewModels.Factories
         /// <param name="currentFiber">The current fiber.</param>
         /// <param name="failedFibers">The failed fibers.</param>
         /// <returns></returns>
-        public IReadOnlyList<RealTimeFiberViewModel> CreatRealTimeFiberViewModels(IEnumerable<string> availableFibers, string currentFiber, IEnumerable<string> failedFibers)
+        public IReadOnlyList<RealTimeFiberViewModel> CreateRealTimeFiberViewModels(IEnumerable<string> availableFibers, string currentFiber, IEnumerable<string> failedFibers)
         {
             // failedFibers is searched once per fiber, so a lazy sequence is enumerated again each
             // time. A null currentFiber marks no fiber as current.

@@ -50,7 +50,7 @@ namespace CableAssembly.ViewModels.FirstTimeSetup
             await base.HandleNavigatingToAsync(isForwardNavigation, cancellationToken);
             // Registered only while this page is shown, so a later admin login elsewhere does not
             // restart the setup walk-through.
-            Messenger.Register<FirstTimeLoginViewModel, UserChangedMessage>(this, (r, m) => r.HandleUserChangedMesage(m));
+            Messenger.Register<FirstTimeLoginViewModel, UserChangedMessage>(this, (r, m) => r.HandleUserChangedMessage(m));
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace CableAssembly.ViewModels.FirstTimeSetup
         /// async void because the messenger expects a void handler; an error thrown by the
         /// navigation is not returned to the sender.
         /// </summary>
-        private async void HandleUserChangedMesage(UserChangedMessage message)
+        private async void HandleUserChangedMessage(UserChangedMessage message)
         {
             // Check if admin login was successful.
             if (message.NewUser == EUser.Admin)

@@ -63,7 +63,7 @@ namespace CableAssembly.ViewModels.Test_State
         /// Handles the test aborted status message.
         /// </summary>
         /// <param name="message">The message.</param>
-        public void HandleTestAbortedtStatusMessage(TestAbortedStatusMessage message)
+        public void HandleTestAbortedStatusMessage(TestAbortedStatusMessage message)
         {
             target.TestIsFinishing = false;
             target.TestIsActive = false;
