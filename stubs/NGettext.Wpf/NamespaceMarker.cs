@@ -1,5 +1,5 @@
-// Stand-in for the namespace NGettext.WPF of the NGettext.Wpf package (not served); the app imports it and uses nothing from it.
-namespace NGettext.WPF
+// Stand-in for the namespace NGettext.Wpf of the NGettext.Wpf package (not served); the app imports it and uses nothing from it.
+namespace NGettext.Wpf
 {
     /// <summary>
     /// Makes the namespace exist.

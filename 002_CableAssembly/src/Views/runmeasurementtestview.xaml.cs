@@ -9,7 +9,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using ModernWpf.Controls;
 
-using NGettext.WPF;
+using NGettext.Wpf;
 
 using CableAssembly.Results;
 using CableAssembly.UI;
