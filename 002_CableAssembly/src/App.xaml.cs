@@ -203,7 +203,7 @@ namespace CableAssembly
             SetupPasswordTags(serviceCollection);
 
             ////Cybevel.Core.Messaging
-            serviceCollection.AddSingleton<IMessenger>((IMessenger)WeakReferenceMessenger.Default);
+            serviceCollection.AddSingleton<IMessenger>(WeakReferenceMessenger.Default);
 
             SetupPages(serviceCollection);
 

@@ -86,9 +86,7 @@ namespace CableAssembly.Models
             }
 
             ITestBlockSpecificHardwareResolver singleResolver = GetResolver(testBlock);
-            CanStationRunTestBlockDetails singleDetails = singleResolver.DetailedCanStationRunTestBlock(testStation, testBlock);
-
-            return singleDetails;
+            return singleResolver.DetailedCanStationRunTestBlock(testStation, testBlock);
         }
 
         public (IDevice TestStationDevice, IDevice SecondDevice) GetTestBlockCapableDevices(TestStation testStation, TestBlock testBlock)
@@ -123,8 +121,7 @@ namespace CableAssembly.Models
             }
             
             ITestBlockSpecificHardwareResolver resolver = GetResolver(testBlock);
-            bool result = resolver.CanDeviceRunTestBlock(device, testBlock);
-            return result;
+            return resolver.CanDeviceRunTestBlock(device, testBlock);
         }
 
         public bool CanOrderedSetOfDevicesRunTestBlock(IEnumerable<IDevice> devices, TestBlock testBlock)

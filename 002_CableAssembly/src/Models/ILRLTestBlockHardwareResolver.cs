@@ -25,8 +25,7 @@ namespace CableAssembly.Models
 
         public bool CanDeviceRunTestBlock(IDevice device, TestBlock testBlock)
         {
-            CanDeviceRunTestBlockDetails details = DetailedCanDeviceRunTestBlock(device, testBlock);
-            return details.DeviceCanRunTestBlock;
+            return DetailedCanDeviceRunTestBlock(device, testBlock).DeviceCanRunTestBlock;
         }
 
         private CanDeviceRunTestBlockDetails DetailedCanDeviceRunTestBlock(IDevice device, TestBlock testBlock)

@@ -95,7 +95,7 @@ namespace CableAssembly.Models
             // judged by its largest cable; otherwise by the polarity mapping count. Subdevices[0]
             // must exist for any IRDP.
             if (device is IRDP irdp &&
-                (irdp.Subdevices[0] as IRLM) is IRLM rlm &&
+                irdp.Subdevices[0] is IRLM rlm &&
                 testBlock.Specification.Procedures[0].FiberToOpticalPathMap != null)
             {
                 var checkRLMDetails = switchHardwareResolver.RLMHasTestBlockSwitchesWithDetails(rlm, testBlock, ((IDevice)irdp).Name);

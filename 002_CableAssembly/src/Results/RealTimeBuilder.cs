@@ -100,10 +100,9 @@ class RealTimeBuilder
             }
         }
 
-        List<FiberReadingsEntry> preTestFiberReadingsEntry = new List<FiberReadingsEntry>()
+        return new List<FiberReadingsEntry>()
         {
             new FiberReadingsEntry(string.Empty, readings)
         };
-        return preTestFiberReadingsEntry;
     }
 }

@@ -168,7 +168,7 @@ namespace CableAssembly.ViewModels
                             loggingService.Log(ELogLevel.Warning, catalogProvider.CurrentCatalog.GetString("Could not find an installed VISA driver. VISA is required to detect/communicate with USB devices. Please install a VISA driver if you want to use local USB devices."));
                             await dialogService.ShowMessageAsync(catalogProvider.CurrentCatalog.GetString("Could not find an installed VISA driver. VISA is required to detect/communicate with USB devices. Please install a VISA driver if you want to use local USB devices."),
                                 new List<string> { catalogProvider.CurrentCatalog.GetString("OK") }, catalogProvider.CurrentCatalog.GetString("Warning!"),
-                                new List<MessageHyperlink>() { new MessageHyperlink(catalogProvider.CurrentCatalog.GetString("VISA driver"), 2, "https://instruments.example/resources/programming") });
+                                new List<MessageHyperlink>() { new MessageHyperlink(catalogProvider.CurrentCatalog.GetString("VISA driver"), MessageHyperlinkType.External, "https://instruments.example/resources/programming") });
                         }
 
                     }, () => !IsConnecting);

@@ -70,7 +70,7 @@ namespace CableAssembly.Views
             IFiberReadingsEntry entry;
             // The source is either a plain reading list or a ListCollectionView of
             // FiberResultsEntry. Any other source fails the cast.
-            if((datagrid.ItemsSource as IReadOnlyList<IFiberReadingsEntry>) is { } readingList)
+            if(datagrid.ItemsSource is IReadOnlyList<IFiberReadingsEntry> readingList)
             {
                 entry = readingList.FirstOrDefault()!;
             }

@@ -487,7 +487,7 @@ namespace CableAssembly.Models.Stations
         /// <param name="fiberType">The fiber type</param>
         /// <returns><see langword="true"/> if device is an <see cref="IRLM"/> and meets the hardware requirements, <see langword="false"/> otherwise</returns>
         private bool DeviceIsRLMAndMeetsHardwareRequirements(IDevice device, IReadOnlyList<CameraRecord> cameras, EFiberType fiberType)
-            => device is IRLM rlm && device.IsInitialized && (rlm as IFiberDevice)!.Fiber.FiberType == fiberType && rdpFactory.CheckIfRLMMeetsHardwareRequirements(rlm, cameras);
+            => device is IRLM rlm && device.IsInitialized && rlm.Fiber.FiberType == fiberType && rdpFactory.CheckIfRLMMeetsHardwareRequirements(rlm, cameras);
 
         /// <summary>
         /// Check if the device is an <see cref="IPTM"/> and meets the hardware requirements.

@@ -14,12 +14,6 @@ namespace Cybevel.Core.Presentation
             Target = target;
         }
 
-        /// <param name="type">The number of a <see cref="MessageHyperlinkType"/>.</param>
-        public MessageHyperlink(string text, int type, string target)
-            : this(text, (MessageHyperlinkType)type, target)
-        {
-        }
-
         internal string Text { get; }
 
         internal MessageHyperlinkType Type { get; }

@@ -2,7 +2,7 @@
 namespace Cybevel.Core.Presentation
 {
     /// <summary>
-    /// What a <see cref="MessageHyperlink"/> opens. The app also passes the kind as its number (2).
+    /// What a <see cref="MessageHyperlink"/> opens.
     /// </summary>
     public enum MessageHyperlinkType
     {
