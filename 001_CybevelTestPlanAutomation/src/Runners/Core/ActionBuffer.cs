@@ -46,10 +46,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Core
             // after the action is not cancelled; an Abort leaves it cancelled.
             if (action.Action != ETestBlockAction.Abort)
             {
-                lock (tokenGate)
-                {
-                    internalCancellationTokenSourceProvider.CurrentCancellationTokenSource.Reset();
-                }
+                ResetCancellation();
             }
             return action;
         }
@@ -81,10 +78,7 @@ namespace Cybevel.TestPlanAutomation.Runners.Core
             var action = actionBufferDelegate.Receive();
             if (action.Action != ETestBlockAction.Abort)
             {
-                lock (tokenGate)
-                {
-                    internalCancellationTokenSourceProvider.CurrentCancellationTokenSource.Reset();
-                }
+                ResetCancellation();
             }
             return action;
         }
@@ -101,12 +95,20 @@ namespace Cybevel.TestPlanAutomation.Runners.Core
             // value.
             if (hasReceivedAction && action.Action != ETestBlockAction.Abort)
             {
-                lock (tokenGate)
-                {
-                    internalCancellationTokenSourceProvider.CurrentCancellationTokenSource.Reset();
-                }
+                ResetCancellation();
             }
             return hasReceivedAction;
+        }
+
+        /// <summary>
+        /// Re-arms the cancellation once an action is taken, never between a send and its cancellation.
+        /// </summary>
+        private void ResetCancellation()
+        {
+            lock (tokenGate)
+            {
+                internalCancellationTokenSourceProvider.CurrentCancellationTokenSource.Reset();
+            }
         }
     }
 }
