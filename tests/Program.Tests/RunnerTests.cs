@@ -131,6 +131,12 @@ public class RunnerTests(XNSServerFixture server)
         Assert.Equal([1, 2, 3, 4], results.ExpectedMapping);
         Assert.Equal([2, 1, 3, 4], results.DetectedMapping);
         Assert.False(results.OverallPassed);
+
+        // The server refuses results without a serial number, and the run says so.
+        var refused = new Operator(runner);
+        await runner.RunTestBlockAsync(ptm, "", plan, polarity, Fields, refused, new Collector<IPolarityResult>());
+
+        Assert.Contains(refused.Statuses, status => status is ErrorStatus error && error.Message.StartsWith("Could not send polarity results"));
     }
 
     [Fact]

@@ -252,11 +252,13 @@ namespace Cybevel.TestPlanAutomation.Servers
         {
             HttpResponseMessage response = await client.PostAsJsonAsync(URL + "device/results", serverRLMResults, options);
             await response.Content.ReadAsStringAsync();
+            response.EnsureSuccessStatusCode();
         }
 
         async Task IInternalXNS.SendServerPolarityResults(ServerPolarityResults serverPolarityResults)
         {
             var response = await client.PostAsJsonAsync(URL + "device/results", serverPolarityResults, writeOptions);
+            response.EnsureSuccessStatusCode();
         }
 
         private CombinedDUTResults CreateEmptyCombinedResults(string serialNumber)
