@@ -132,6 +132,12 @@ public class RunnerTests(XNSServerFixture server)
         Assert.Equal([2, 1, 3, 4], results.DetectedMapping);
         Assert.False(results.OverallPassed);
 
+        // A passed polarity test is all that a polarity-only DUT needs.
+        ptm.FiberMapping.Configure([1, 2, 3, 4]);
+        await runner.RunTestBlockAsync(ptm, "POL-2", plan, polarity, Fields, new Operator(runner), new Collector<IPolarityResult>());
+
+        Assert.Equal(EDUTTestState.Complete, await server.XNS.GetDUTTestStateAsync("POL-2"));
+
         // The server refuses results without a serial number, and the run says so.
         var refused = new Operator(runner);
         await runner.RunTestBlockAsync(ptm, "", plan, polarity, Fields, refused, new Collector<IPolarityResult>());

@@ -191,7 +191,7 @@ namespace Cybevel.TestPlanAutomation.Servers
             }
             else
             {
-                return combinedDUTResults.PolarityResults.OverallPassed == null ? EDUTTestState.NoResults : EDUTTestState.Incomplete;
+                return combinedDUTResults.PolarityResults.OverallPassed == null ? EDUTTestState.NoResults : combinedDUTResults.PolarityResults.OverallPassed == true ? EDUTTestState.Complete : EDUTTestState.Incomplete;
             }
         }
         public async Task<CombinedDUTResults> GetLatestResultsForDUTAsync(string serialNumber)
