@@ -677,17 +677,15 @@ namespace Cybevel.TestPlanAutomation.Runners.Components
                         }
                     }
 
-                    // On abort, rlResults can still be null or hold the previous wavelength's
-                    // readings, and it is used before cancellation is checked.
+                    if (runnerComponentsProvider.CurrentRunnerCore.InternalCancellationToken.IsCancellationRequested)
+                    {
+                        return fiberResults;
+                    }
+
                     foreach (var result in rlResults)
                     {
                         resultsProgress.Report(result);
                         fiberResults.Results.Add(result);
-                    }
-
-                    if (runnerComponentsProvider.CurrentRunnerCore.InternalCancellationToken.IsCancellationRequested)
-                    {
-                        return fiberResults;
                     }
                 }
             }
