@@ -85,6 +85,7 @@ public class RunnerTests(XNSServerFixture server)
 
         Assert.True(Last<FinishedStatusWithCableResults>(@operator).Passed);
         Assert.Equal(16, readings.Values.Count);
+        Assert.Equal(["Connect end B of cable 1", "Connect end B of cable 2"], @operator.Statuses.OfType<PausedStatus>().Select(status => status.Message));
         CombinedDUTResults results = await server.XNS.GetLatestResultsForDUTAsync("ILRL-1");
         FiberMeasurements fiber1b = results.ILRLResults.FiberMeasurements.Single(fiber => fiber.Fiber == "1b");
         IReadingResult il1b = readings.Values.First(reading => reading.Fiber == "1b" && reading.MeasurementType == EMeasurementType.IL);

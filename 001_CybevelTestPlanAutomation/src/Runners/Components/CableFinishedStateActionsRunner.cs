@@ -193,7 +193,7 @@ internal class CableFinishedStateActionsRunner(
         {
             testStateInformation.RetestFailedOnly = false;
         }
-        testStateInformation.PromptMode = EPromptMode.SkipPrompt;
+        testStateInformation.PromptMode = EPromptMode.Normal;
 
         if (testStateInformation.CablesTestQueue.Count > 0)
         {
