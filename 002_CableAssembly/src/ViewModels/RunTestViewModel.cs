@@ -481,7 +481,17 @@ namespace CableAssembly.ViewModels
                             // raised during preparation from clearing the running flag.
                             this.IsRunningTestBlock = true;
                             this.PreparingTest = true;
-                            await this.Test.PrepareTestStartAsync();
+                            try
+                            {
+                                await this.Test.PrepareTestStartAsync();
+                            }
+                            catch
+                            {
+                                // A failed preparation starts no test, so both flags are cleared.
+                                this.PreparingTest = false;
+                                this.IsRunningTestBlock = false;
+                                throw;
+                            }
                             this.PreparingTest = false;
 
                             // The field values are read after preparation, so edits made while
@@ -985,7 +995,7 @@ namespace CableAssembly.ViewModels
                 this.IsRunningTestBlock = false;
                 // Length is cleared after a polarity-only run that needs a length, so the next
                 // unit has to have its length entered again.
-                if (this.Test.MeasurementMode == EMeasurementMode.PolarityOnly && this.Test.RequiresUserInputLength)
+                if (this.Test?.MeasurementMode == EMeasurementMode.PolarityOnly && this.Test.RequiresUserInputLength)
                 {
                     this.Length = string.Empty;
                 }
