@@ -20,7 +20,7 @@ namespace CableAssembly.Converters
             return measurementType switch
             {
                 EMeasurementType.IL => "IL",
-                EMeasurementType.Length => "RL",
+                EMeasurementType.Length => "Length",
                 EMeasurementType.RLa => "RLa",
                 EMeasurementType.RLb => "RLb",
                 EMeasurementType.RLtotal => "RLtotal",
